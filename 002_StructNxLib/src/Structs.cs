@@ -1,0 +1,10 @@
+namespace StructNxLib
+{
+    /// <summary>
+    /// Declares no members; the exchanged types are defined in StructNx.cs and Enums.cs.
+    /// </summary>
+    public class Structs
+    {
+
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace STRUCT_MASTER
+{
+    /// <summary>
+    /// A page of manual deposit requests for the client view.
+    /// </summary>
+    [DataContract]
+    public class WLT_MANUAL_DEPT_REQ_CLNT_GET_ALL
+    {
+        [DataMember]
+        public int Count;
+        [DataMember]
+        public List<WLT_MANUAL_DEPT_REQ_CLNT_GET> lstReq;
+    }
+}
