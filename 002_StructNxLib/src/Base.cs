@@ -31,7 +31,8 @@ namespace StructNxLib
         [EnumMemberAttribute()]
         READ = 0,
         [EnumMemberAttribute()]
-        UNREAD = 1
+        UNREAD = 1,
+        STATUS_MSG_UNREAD = UNREAD
     }
 
     [DataContractAttribute()]
@@ -115,7 +116,10 @@ namespace StructNxLib
         [EnumMemberAttribute()]
         WITHDRAW_ACC_REQ = 8,
         [EnumMemberAttribute()]
-        DEPT_SRC_CHANGE = 9
+        DEPT_SRC_CHANGE = 9,
+        CHANGE_PASSWORD = CHG_PWD,
+        RESET_PASSWORD = RESET_PWD,
+        REFER_CODE_VERIFY = REFERCODE
     }
     [DataContractAttribute()]
     public enum TDK_OTP_STATUS
@@ -128,6 +132,7 @@ namespace StructNxLib
         REJECT = 3,
         [EnumMemberAttribute()]
         RESUBMIT = 4,
+        VERIFIED = SUCCESS,
     }
     [DataContractAttribute()]
     public enum TDK_OTP_TYPE
@@ -141,7 +146,8 @@ namespace StructNxLib
         /// combinations carry no meaning.
         /// </summary>
         [EnumMemberAttribute()]
-        BOTH = 3
+        BOTH = 3,
+        SMS = PHONE
     }
 
     /// <summary>

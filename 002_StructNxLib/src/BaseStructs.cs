@@ -945,6 +945,8 @@ namespace StructNxLib
 
         [DataMember]
         public string Email;
+        [DataMember]
+        public EXEC_ROLE_TYPE oType;
     }
 
     [DataContract]

@@ -26,7 +26,7 @@ namespace StructNxLib
 	/// renaming an EnumMember here or below changes what the other side must accept.
 	/// </summary>
 	[DataContract]
-    public enum FILTER_TYPE : short { [EnumMember]NONE, [EnumMember]NAME, [EnumMember]EMAIL, [EnumMember]ACCOUNT, [EnumMember]ANY, [EnumMember]RESERVE1, [EnumMember]RESERVE2, [EnumMember]PHONE, [EnumMember]USER_CODE, [EnumMember]USER_ID, [EnumMember]STATUS};
+    public enum FILTER_TYPE : short { [EnumMember]NONE, [EnumMember]NAME, [EnumMember]EMAIL, [EnumMember]ACCOUNT, [EnumMember]ANY, [EnumMember]RESERVE1, [EnumMember]RESERVE2, [EnumMember]PHONE, [EnumMember]USER_CODE, [EnumMember]USER_ID, [EnumMember]STATUS, [EnumMember]NAME_ARABIC = 11, ID = USER_ID, PROFILE = USER_ID, Email = EMAIL, Name = NAME, NAME_EN = NAME, NAME_DETAIL = NAME, WORD_PHONE = PHONE};
 
 	/// <summary>
 	/// Numbering starts at 1, so an unset field of this type holds 0, which matches no member. The
@@ -34,13 +34,13 @@ namespace StructNxLib
 	/// KYC_STATUS.
 	/// </summary>
 	[DataContract]
-	public enum RMK_SOURCE { [EnumMember]USER = 1, [EnumMember]TRANSACTION, [EnumMember]LEDGER, [EnumMember]KYC, [EnumMember]REQUEST };
+	public enum RMK_SOURCE { [EnumMember]USER = 1, [EnumMember]TRANSACTION, [EnumMember]LEDGER, [EnumMember]KYC, [EnumMember]REQUEST, CLIENT = USER };
 
 	[DataContract]
 	public enum RMK_CREATED_BY { [EnumMember]USER = 1, [EnumMember]ADMIN };
 
 	[DataContract]
-	public enum REF_TYPE { [EnumMember] USER_PWD = 1, [EnumMember]ALPHA_NUMERIC_LONG, [EnumMember]ALPHA_NUMERIC_SHORT, [EnumMember]NUMERIC_LONG, [EnumMember]NUMERIC_SHORT, [EnumMember]SHORT_UNIQUE, [EnumMember]TRANS_REF_NUM, [EnumMember]TRANS_REF_ALPNUM};
+	public enum REF_TYPE { [EnumMember] USER_PWD = 1, [EnumMember]ALPHA_NUMERIC_LONG, [EnumMember]ALPHA_NUMERIC_SHORT, [EnumMember]NUMERIC_LONG, [EnumMember]NUMERIC_SHORT, [EnumMember]SHORT_UNIQUE, [EnumMember]TRANS_REF_NUM, [EnumMember]TRANS_REF_ALPNUM, [EnumMember]ALPHA = 9, [EnumMember]ALPHABETICAL = 10, USER_PASS = USER_PWD, NUM_SHORT = NUMERIC_SHORT, NUMERIC = NUMERIC_SHORT, NUM_LONG = NUMERIC_LONG, A_NUM_SHORT = ALPHA_NUMERIC_SHORT, A_NUM_LONG = ALPHA_NUMERIC_LONG, SH_UNI = SHORT_UNIQUE, TRANS_ALP_NUM = TRANS_REF_ALPNUM};
 
 	[DataContract]
 	public enum SINGLE_MULTIPLE { [EnumMember]SINGLE = 1, [EnumMember]MULTIPLE };
@@ -76,7 +76,7 @@ namespace StructNxLib
 	public enum OPEN_CLOSE { [EnumMember]OPEN = 0, [EnumMember] CLOSE };
 
 	[DataContract]
-	public enum STATUS { [EnumMember]NONE = 0, [EnumMember] PENDING, [EnumMember] CANCELLED, [EnumMember] REJECTED, [EnumMember] IN_PROCESS, [EnumMember] SUCCESS, [EnumMember] FREEZE, [EnumMember] PARTIAL_PROCESS };
+	public enum STATUS { [EnumMember]NONE = 0, [EnumMember] PENDING, [EnumMember] CANCELLED, [EnumMember] REJECTED, [EnumMember] IN_PROCESS, [EnumMember] SUCCESS, [EnumMember] FREEZE, [EnumMember] PARTIAL_PROCESS, NEW = PENDING, APPROVED = SUCCESS };
 
 	/// <summary>
 	/// Each order type is one bit, so several combine with bitwise OR. TYPE_ALL 255 is the OR of
@@ -343,7 +343,10 @@ namespace StructNxLib
 		[EnumMember]SUPER_ADMIN,
 		[EnumMember]ADMIN,
 		[EnumMember]EMPLOYEE,
-		[EnumMember]PARTNER
+		[EnumMember]PARTNER,
+		[EnumMember]PRIME_ADMIN = 5,
+		[EnumMember]ADMIN_DIRECTOR = 6,
+		[EnumMember]EXECUTIVE_FRAMEWORK_DEF = 7
 	};
 
 	/// <summary>
@@ -418,7 +421,9 @@ namespace StructNxLib
 		[EnumMember]REJECT,
 		[EnumMember]RESUBMIT,
 		[EnumMember]SUSPEND,
-		[EnumMember]UPLOAD
+		[EnumMember]UPLOAD,
+		Pending = PENDING,
+		Approve = SUCCESS
 	};
 
 	/// <summary>
@@ -478,7 +483,14 @@ namespace StructNxLib
 		[DataMember]logSeverityInfo = 1,
 		[DataMember]logSeverityWarning = 2,
 		[DataMember]logSeverityError = 3,
-		[DataMember]logSeverityFatal = 4
+		[DataMember]logSeverityFatal = 4,
+		[DataMember]ALL = 99,//No severity filter in GET_ADM_LOGS, not a level
+		DEBUG = logSeverityDebug, Debug = logSeverityDebug, LDBG = logSeverityDebug, VERBOSE = logSeverityDebug, L0 = logSeverityDebug,
+		INFO = logSeverityInfo, Info = logSeverityInfo, INFORM = logSeverityInfo, Information = logSeverityInfo, INFORMATION = logSeverityInfo, Informational = logSeverityInfo, LINFO = logSeverityInfo, S_INFO = logSeverityInfo,
+		Important = logSeverityInfo, None = logSeverityInfo, L1 = logSeverityInfo, Low = logSeverityInfo, MAX = logSeverityInfo, MAX_MIN = logSeverityInfo, PROCESS = logSeverityInfo, Value = logSeverityInfo,
+		WARNING = logSeverityWarning, Medium = logSeverityWarning,
+		ERROR = logSeverityError, Error = logSeverityError, error = logSeverityError, ERR = logSeverityError, LERROR = logSeverityError, S_ERROR = logSeverityError, EXCEPTION = logSeverityError, L3 = logSeverityError,
+		FATAL = logSeverityFatal, Fatal = logSeverityFatal, CRITICAL = logSeverityFatal, Critical = logSeverityFatal
 	};
 
 	[DataContract]
@@ -487,7 +499,8 @@ namespace StructNxLib
 		[DataMember]None = 0,
 		[DataMember]Client = 0,
 		[DataMember]Admin = 1,
-		[DataMember]Both = 2
+		[DataMember]Both = 2,
+		UNKNOWN = None
 	};
 
 	/// <summary>
@@ -498,6 +511,17 @@ namespace StructNxLib
 	{
 		[DataMember]logFile = 0,
 		[DataMember]logDB = 1,
-		[DataMember]logDB_File = 2
+		[DataMember]logDB_File = 2,
+		DATABASE = logDB,
+		BOTH = logDB_File
 	};
+
+	[DataContract]
+	public enum OrderState { };
+
+	[DataContract]
+	public enum PlacedType { };
+
+	[DataContract]
+	public enum TradeType { };
 }

@@ -775,7 +775,11 @@ namespace StructNxLib
         [EnumMember]
         ENABLE = 1,
         [EnumMember]
-        DISABLE = 2
+        DISABLE = 2,
+        [EnumMember]
+        NONE = 0,
+        Enable = ENABLE, ENABLED = ENABLE, ON = ENABLE, Selected = ENABLE,
+        Disable = DISABLE, DISABLED = DISABLE, NotSelected = DISABLE
     };
 
     [DataContract]
@@ -789,7 +793,11 @@ namespace StructNxLib
         [EnumMember]
         BALANCE = 1,
         [EnumMember]
-        CREDIT = 2
+        CREDIT = 2,
+        [EnumMember]
+        CREDIT_DEPOSIT = 3,
+        CREDIT_BALANCE = BALANCE, TYPE_DEPOSIT = BALANCE,
+        TYPE_WRITEUP = CREDIT_DEPOSIT
     };
 
     [DataContract]

@@ -746,6 +746,51 @@ namespace CommissionLib
             }
             return oResp;
         }
+        /// <summary>
+        /// Keeps the profile's dashboard row of today's earnings that GET_AFL_USER_COMM reads: Mode 1
+        /// (cash-back) adds to Recent_Val1 (TodayCB), Mode 3 (holding bonus) to Recent_Val2 (TodayHD).
+        /// A new day starts from zero when the date moves on.
+        /// </summary>
+        private bool UPDATE_AFL_STAT(int Profile, int Mode, double Comm, DateTime dtTm)
+        {
+            try
+            {
+                if (oConnection.State != ConnectionState.Open)
+                    InitializeDB();
+
+                string sCol = (Mode == 3) ? "[Recent_Val2]" : "[Recent_Val1]";
+                string strQ = "Update tbl_AFL_Stat_DSH set [Recent_Val1] = 0, [Recent_Val2] = 0, [Recent_Val3] = 0 where Profile = @Profile and [UpdatedOn] < @Day";
+                using (SqlCommand oCmd = new SqlCommand(strQ, oConnection))
+                {
+                    oCmd.Parameters.AddWithValue("@Profile", Profile);
+                    oCmd.Parameters.AddWithValue("@Day", dtTm.Date);
+                    oCmd.ExecuteNonQuery();
+                }
+                strQ = "Update tbl_AFL_Stat_DSH set " + sCol + " = " + sCol + " + @Comm, [UpdatedOn] = @dtTm where Profile = @Profile";
+                using (SqlCommand oCmd = new SqlCommand(strQ, oConnection))
+                {
+                    oCmd.Parameters.AddWithValue("@Profile", Profile);
+                    oCmd.Parameters.AddWithValue("@Comm", Comm);
+                    oCmd.Parameters.AddWithValue("@dtTm", dtTm);
+                    if (oCmd.ExecuteNonQuery() > 0)
+                        return true;
+                }
+                strQ = "Insert into tbl_AFL_Stat_DSH ([Profile], [UpdatedOn], [RewardID_Achi], [RewardID_Await], [Perc_Val1], [Perc_Val2], [Perc_Val3], [Recent_Val1], [Recent_Val2], [Recent_Val3]) values (@Profile, @dtTm, 0, 0, 0, 0, 0, @CB, @HD, 0)";
+                using (SqlCommand oCmd = new SqlCommand(strQ, oConnection))
+                {
+                    oCmd.Parameters.AddWithValue("@Profile", Profile);
+                    oCmd.Parameters.AddWithValue("@dtTm", dtTm);
+                    oCmd.Parameters.AddWithValue("@CB", (Mode == 3) ? 0 : Comm);
+                    oCmd.Parameters.AddWithValue("@HD", (Mode == 3) ? Comm : 0);
+                    return oCmd.ExecuteNonQuery() > 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                oLogMsg.logMsg("UPDATE_AFL_STAT " + ex.Message, LogItemSeverity.Error);
+            }
+            return false;
+        }
         #endregion
     }
 }

@@ -1,7 +1,7 @@
-using StructCRMLib = Struct_CRM_Library.StructCRMLib;
+using StructCRMLib;
 using System;
 using System.Collections.Generic;
-using StructNxLib = StructLib_Nx.StructNxLib;
+using StructNxLib;
 using System.Data.SqlClient;
 namespace CommissionLib 
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.Net.NetworkInformation;
-using MetaQuotes.MT5ManagerAPI;
+using MT5ManagerAPI;
 using System.Data.SqlClient;
 using WalletAPI;
 using LoggerNxLib;

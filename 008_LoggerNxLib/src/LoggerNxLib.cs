@@ -478,6 +478,14 @@ namespace LoggerNxLib
             stWriter.Flush();
         }
 
+        /// <summary>
+        /// Same as logMsg(Msg, severity) at Info severity: file only.
+        /// </summary>
+        public void logMsg(string Msg)
+        {
+            logMsg(Msg, LogItemSeverity.logSeverityInfo);
+        }
+
         private string getPath()
         {
 

@@ -64,7 +64,11 @@ namespace STRUCT_MASTER
         [EnumMember]
         INITIATED = 2,
         [EnumMember]
-        COMPLETED=3
+        COMPLETED=3,
+        [EnumMember]
+        PRECRED_COMPLETE = 4,
+        [EnumMember]
+        BENE_CREDIT_COMPLETE = 5
     }
 
     [DataContract]
@@ -91,13 +95,26 @@ namespace STRUCT_MASTER
         DEALER = 2
     }
 
+    /// <summary>
+    /// Written to tbl_CashCard.[Status], which otherwise holds CMT_STATUS values (0 to 7), so a
+    /// redeemed card takes 8 and is no longer PENDING.
+    /// </summary>
+    [DataContract]
+    public enum CMT_CC_SUCCESS
+    {
+        [EnumMember]
+        CC_SUCCESS_REDEEM = 8
+    }
+
     [DataContract]
     public enum CMT_DEBIT_CREDIT
     {
         [EnumMember]
         DEBIT = 1,
         [EnumMember]
-        CREDIT = 2
+        CREDIT = 2,
+        Debit = DEBIT, WALLET_DEBIT = DEBIT,
+        Credit = CREDIT, REFILL_CREDIT = CREDIT
     }
     [DataContract]
     public enum CMT_FILTER_TYPE
@@ -113,7 +130,12 @@ namespace STRUCT_MASTER
         [EnumMember]
         MGCode=4,
         [EnumMember]
-        PHONE=5
+        PHONE=5,
+        [EnumMember]
+        ACCNUM = 6,
+        FILTER_BY_NAME = NAME, User_Name = NAME, UserName = NAME, BYCUSTOMERNAME = NAME,
+        Email = EMAIL, FILTER_BY_EMAIL = EMAIL, BYEMAIL = EMAIL,
+        FILTER_BY_WALLETID = USERID, ProfileID = USERID, LoginID = USERID, BYPROFILEID = USERID
     }
 
     [DataContract]
@@ -221,7 +243,21 @@ namespace STRUCT_MASTER
         [EnumMember]
         SCANNER = 5,
         [EnumMember]
-        CASH = 6
+        CASH = 6,
+        [EnumMember]
+        API = 7,
+        [EnumMember]
+        TRANS_SOURCE_API = 8,
+        [EnumMember]
+        TRANS_SOURCE_WEB = 9,
+        [EnumMember]
+        TRANSFERS = 10,
+        [EnumMember]
+        MERCHANT = 11,
+        [EnumMember]
+        ADMIN = 12,
+        [EnumMember]
+        Client = 13
     }
 
     /// <summary>
@@ -250,7 +286,9 @@ namespace STRUCT_MASTER
         [EnumMember]
         SUCCESS_W_PENDING = 6,
         [EnumMember]
-        SUCCESS_D_PENDING = 7
+        SUCCESS_D_PENDING = 7,
+        Pending = PENDING, INPROCESS = PENDING, TRANS_STATUS_AWAITED = PENDING,
+        Approved = SUCCESS, COMPLETED = SUCCESS, Confirmed = SUCCESS, TRANS_STATUS_CONFIRMED = SUCCESS, VERIFIED = SUCCESS
     }
 
     [DataContract]
@@ -259,7 +297,11 @@ namespace STRUCT_MASTER
         [EnumMember]
         AUTO = 1,
         [EnumMember]
-        MANUAL = 2
+        MANUAL = 2,
+        [EnumMember]
+        NONE = 0,
+        APOINT = AUTO, DIRECT_EX = AUTO,
+        INPROCESS = MANUAL, MAKER = MANUAL
     }
 
     /// <summary>
@@ -282,7 +324,23 @@ namespace STRUCT_MASTER
         [EnumMember]
         DEPOSIT_W_PENDING = 6,
         [EnumMember]
-        DEPOSIT_D_PENDING = 7
+        DEPOSIT_D_PENDING = 7,
+        [EnumMember]
+        BINANCE = 8,
+        [EnumMember]
+        MERCHANT = 9,
+        [EnumMember]
+        REFILL = 10,
+        [EnumMember]
+        FUND_TRANSFER = 11,
+        [EnumMember]
+        Cashcard = 12,
+        [EnumMember]
+        LW_FUNDS_WITHDRAW = 13,
+        Send = SEND, INTERNAL = SEND, TRANS_INSTANT_INTERNAL = SEND,
+        Receive = RECEIVE, RECV = RECEIVE, TRANS_INSTANT_INTERNAL_CREDIT = RECEIVE,
+        Deposit = DEPOSIT, TRANS_INSTANT_DEBIT = DEPOSIT,
+        Withdraw = WITHDRAW, TRANS_INSTANT_CREDIT = WITHDRAW
     }
 
     /// <summary>
@@ -506,6 +564,10 @@ namespace STRUCT_MASTER
         [EnumMember]
         PARTIAL_PROCESSED = 4,
         [EnumMember]
-        REJECTED = 5
+        REJECTED = 5,
+        [EnumMember]
+        ALL_FAIL = 6,
+        ALL_SUCCESS = PROCESSED,
+        PARTIAL_SUCCESS = PARTIAL_PROCESSED
     }
 }

@@ -1,6 +1,6 @@
 using LoggerNxLib;
 using Newtonsoft.Json;
-using Reference_Generator;
+using GenerateRefLib;
 using STRUCT_MASTER;
 using StructNxLib;
 using System;
@@ -11,7 +11,7 @@ using System.Data.SqlClient;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using Transac_Remark_generator;
+using RemarkLib;
 
 namespace WalletAPI
 {

@@ -1,0 +1,81 @@
+using StructNxLib;
+using System;
+using System.Threading;
+
+namespace NxService
+{
+    /// <summary>
+    /// The service that hosts the libraries: it reads the INI and creates one object per library
+    /// from its settings. The libraries start their own worker threads, so the service runs by
+    /// itself once built.
+    /// </summary>
+    public class NxService
+    {
+        public ConfigNxLib.ConfigNxLib oConfig;
+        public LoggerNxLib.LoggerNxLib oLogger;
+        public GenerateRefLib.GenerateRefLib oGenerateRef;
+        public CurrencyAPIRate.CurrencyAPIRate oCurrencyRate;
+        public AuthenticationAPI.AuthenticationAPI oAuthentication;
+        public ExecutiveLib.ExecutiveLib oExecutive;
+        public MessageNxLib.MessageNxLib oMessage;
+        public SupportTicketNxLib.SupportTicketNxLib oSupportTicket;
+        public UserKYCAPI.UserKYCAPI oUserKYC;
+        public VerificationAPI.VerificationAPI oVerification;
+        public WalletAPI.WalletAPI oWallet;
+        public CommissionLib.CommissionLib oCommissionAFL;
+        public CommissionLib.CommissionLib oCommissionIB;
+
+        public NxService(string IniPath)
+        {
+            oConfig = new ConfigNxLib.ConfigNxLib(IniPath);
+            LoggerNxINI oLog = oConfig.oLogger;
+            DBConfigNxINI oDB = oConfig.oDBConfig;
+
+            oLogger = new LoggerNxLib.LoggerNxLib(oLog, oDB, "NxService.log");
+            oLogger.logMsg("NxService: starting from " + IniPath, LogItemSeverity.logSeverityInfo);
+            oGenerateRef = new GenerateRefLib.GenerateRefLib(oLog, oDB, "GenerateRef.log");
+            oCurrencyRate = new CurrencyAPIRate.CurrencyAPIRate(oDB, oLog, "CurrencyRate.log");
+            SessionINI oSession = oConfig.oSessionINI;
+            if (oSession != null && oSession.Activate == ENABLE_DISABLE.ENABLE)
+                oAuthentication = new AuthenticationAPI.AuthenticationAPI(oLog, oDB, "Authentication.log", oSession.Session_Token_Len, oSession.Session_Idle_Min);
+            oExecutive = new ExecutiveLib.ExecutiveLib(oLog, oDB, "Executive.log");
+            oMessage = new MessageNxLib.MessageNxLib(oLog, oDB, "Message.log");
+            oSupportTicket = new SupportTicketNxLib.SupportTicketNxLib(oLog, oDB, "SupportTicket.log");
+            oUserKYC = new UserKYCAPI.UserKYCAPI(oLog, oDB, "UserKYC.log");
+            oVerification = new VerificationAPI.VerificationAPI(oLog, oDB, "Verification.log");
+            oWallet = new WalletAPI.WalletAPI(oLog, oDB, "Wallet.log");
+            oCommissionAFL = new CommissionLib.CommissionLib(oLog, oDB, "CommissionAFL.log");
+            if (oConfig.oMT_DLL_Path != null && !string.IsNullOrEmpty(oConfig.oMT_DLL_Path.Path))
+            {
+                oCommissionIB = new CommissionLib.CommissionLib(oLog, oDB, oConfig.oMT_DLL_Path, "CommissionIB.log");
+                oCommissionIB.Evt_WLT_Trans += CREDIT_IB_COMMISSION;
+                oCommissionIB.INITIALIZE_IB_COMM();
+            }
+            oLogger.logMsg("NxService: every library is set up", LogItemSeverity.logSeverityInfo);
+        }
+
+        /// <summary>
+        /// Hands an IB commission on to the wallet: the amount is credited to the BALANCE account
+        /// of the referrer.
+        /// </summary>
+        private void CREDIT_IB_COMMISSION(object o, CommissionLib.IB_WLTDEPT_Args e)
+        {
+            int Profile = Convert.ToInt32(e.oTrans.ReferBy);
+            STRUCT_MASTER.CMT_USER_ACCOUNT_INFO oAccount = oWallet.GET_USER_ACCOUNT_BY_TAG(Profile, "BALANCE");
+            Ret_STRING oRet = oWallet.MAKE_WALLET_CREDIT(Profile, oAccount.Account, e.oTrans.Amt);
+            oLogger.logMsg("CREDIT_IB_COMMISSION: " + e.oTrans.Remarks + " " + e.oTrans.Amt + " to " + oAccount.Account + " ref " + oRet.Result, LogItemSeverity.logSeverityInfo);
+        }
+
+        public static void Main(string[] args)
+        {
+            if (args.Length != 1)
+            {
+                Console.Error.WriteLine("usage: NxService.exe <ini>");
+                Environment.Exit(2);
+            }
+            new NxService(args[0]);
+            Console.WriteLine("NxService running; stop it with Ctrl+C");
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

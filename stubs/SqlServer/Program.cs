@@ -1,0 +1,1 @@
+Console.WriteLine(typeof(SQLitePCL.raw).Assembly.FullName);
