@@ -40,7 +40,7 @@ namespace WalletAPI
         private STRUCT_MASTER.CMT_SETTINGS oSettings = null;
         private int defAccountTye = 0;
         private int Count = 1000;
-        private string URL_Fenrivel = "https://client.garlatix.com:4009/";
+        private string URL_Fenrivel = Environment.GetEnvironmentVariable("NX_GATEWAY_URL") ?? "https://client.garlatix.com:4009/";
         private DateTime dt = new DateTime(2026, 8, 29, 0, 10, 0);
 
         /// <summary>
