@@ -67,10 +67,13 @@ namespace RemarkLib
                 if (oConnection.State != ConnectionState.Open)
                     InitializeDB();
 
-                DateTime dtNow = DateTime.UtcNow;
+                // One batch: the thread and its first message are stored together or not at all.
                 bool blnClient = oRMK.CreatedBy == RMK_CREATED_BY.USER;
                 string sQuery = "INSERT INTO tbl_Cfg_Remarks (UserID, Reference, Subject, Source, CreatedBy, Status, LastClntCount, LastAdmCount, CreatedOn, UpdatedOn)";
-                sQuery += " VALUES (@UserID, @Reference, @Subject, @Source, @CreatedBy, @Status, @LastClntCount, @LastAdmCount, @CreatedOn, @CreatedOn); SELECT @@IDENTITY AS RemarkID";
+                sQuery += " VALUES (@UserID, @Reference, @Subject, @Source, @CreatedBy, @Status, @LastClntCount, @LastAdmCount, @CreatedOn, @CreatedOn);";
+                sQuery += " INSERT INTO tbl_Cfg_Remarks_Msg (RemarkID, Message, Attachment, Source, CreatedBy, CreatedOn)";
+                sQuery += " VALUES (@@IDENTITY, @Message, @Attachment, @Source, @CreatedBy, @CreatedOn);";
+                sQuery += " SELECT RemarkID FROM tbl_Cfg_Remarks_Msg WHERE MsgID = @@IDENTITY";
                 using (SqlCommand oCmd = new SqlCommand(sQuery, oConnection))
                 {
                     oCmd.Parameters.AddWithValue("@UserID", oRMK.UserID);
@@ -81,21 +84,10 @@ namespace RemarkLib
                     oCmd.Parameters.AddWithValue("@Status", (int)STATUS.PENDING);
                     oCmd.Parameters.AddWithValue("@LastClntCount", blnClient ? 1 : 0);
                     oCmd.Parameters.AddWithValue("@LastAdmCount", blnClient ? 0 : 1);
-                    oCmd.Parameters.AddWithValue("@CreatedOn", dtNow);
-                    int nRemarkID = Convert.ToInt32(oCmd.ExecuteScalar());
-
-                    sQuery = "INSERT INTO tbl_Cfg_Remarks_Msg (RemarkID, Message, Attachment, Source, CreatedBy, CreatedOn)";
-                    sQuery += " VALUES (@RemarkID, @Message, @Attachment, @Source, @CreatedBy, @CreatedOn)";
-                    oCmd.CommandText = sQuery;
-                    oCmd.Parameters.Clear();
-                    oCmd.Parameters.AddWithValue("@RemarkID", nRemarkID);
+                    oCmd.Parameters.AddWithValue("@CreatedOn", DateTime.UtcNow);
                     oCmd.Parameters.AddWithValue("@Message", oRMK.Message);
                     oCmd.Parameters.AddWithValue("@Attachment", oRMK.Attachment);
-                    oCmd.Parameters.AddWithValue("@Source", (int)oRMK.Source);
-                    oCmd.Parameters.AddWithValue("@CreatedBy", (int)oRMK.CreatedBy);
-                    oCmd.Parameters.AddWithValue("@CreatedOn", dtNow);
-                    oCmd.ExecuteNonQuery();
-                    ret.Result = nRemarkID;
+                    ret.Result = Convert.ToInt32(oCmd.ExecuteScalar());
                 }
             }
             catch (Exception ex)
