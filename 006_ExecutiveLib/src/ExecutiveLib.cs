@@ -226,13 +226,14 @@ namespace ExecutiveLib
 
                 if (n_Count <= 0)
                 {
-                    string sqlString = "Insert into  tbl_EC_Master ([Master], [Status]) values (@Master, @Status)";
+                    string sqlString = "Insert into  tbl_EC_Master ([Master], [Status]) values (@Master, @Status); SELECT @@IDENTITY as MasterID";
                     using (SqlCommand ocmd = new SqlCommand(sqlString, oConnection))
                     {
                         ocmd.Parameters.Add("@Master", Convert.ToString(oExecMaster.Master));
                         ocmd.Parameters.Add("@Status", Convert.ToInt32(oExecMaster.oEnable));
 
-                        ocmd.ExecuteNonQuery();
+                        oExecMaster.MasterID = Convert.ToInt32(ocmd.ExecuteScalar());
+                        ht_Master_Permit[oExecMaster.MasterID] = oExecMaster;
                         oRet.Result = true;
                         oRet.MSG_USER = "Master been added successfully ";
                         oLogMsg.logMsg("ADD_EXECH_MASTER: Master been added successfully"  , LogItemSeverity.ERROR);
@@ -292,6 +293,8 @@ namespace ExecutiveLib
                         ocmd.Parameters.Add("@EC_MasterID", Convert.ToInt32(oMasterStat.MasterID));
                         ocmd.Parameters.Add("@Status", Convert.ToInt32(oMasterStat.oEnable));
                         ocmd.ExecuteNonQuery();
+                        if (ht_Master_Permit.Contains(oMasterStat.MasterID))
+                            ((EXEC_DEPT_MASTER)ht_Master_Permit[oMasterStat.MasterID]).oEnable = oMasterStat.oEnable;
                         oRet.Result = true;
                         oRet.MSG_USER = "Master Status Updated ";
                         oLogMsg.logMsg("UPDATE_EXECH_MASTER: " + oRet.MSG_USER, LogItemSeverity.ERROR);
@@ -347,6 +350,7 @@ namespace ExecutiveLib
                     {
                         ocmd.Parameters.Add("@EC_MasterID", Convert.ToInt32(MasterID));
                         ocmd.ExecuteNonQuery();
+                        ht_Master_Permit.Remove(MasterID);
                         oRet.Result = true;
                         oRet.MSG_USER = "Master deleted successfully ";
                         oLogMsg.logMsg("DEL_EXECH_MASTER: " + oRet.MSG_USER, LogItemSeverity.ERROR);
@@ -855,7 +859,7 @@ namespace ExecutiveLib
                             StructNxLib.EXEC_INFO_SNAP oExecSnap = new EXEC_INFO_SNAP();
                             oExecSnap.ExecID = nExecID;
                             oExecSnap.Email = oExec.Email;
-                            oExecSnap.Name = oExec.Email;
+                            oExecSnap.Name = oExec.Name;
                             oExecSnap.oType = oExec.oRole;
 
                             if (!ht_Exec_Info.Contains(oExecSnap.ExecID))
@@ -1122,7 +1126,7 @@ namespace ExecutiveLib
                             StructNxLib.EXEC_INFO_SNAP oExecSnap = new EXEC_INFO_SNAP();
                             oExecSnap.ExecID = nExecID;
                             oExecSnap.Email = oExec.Email;
-                            oExecSnap.Name = oExec.Email;
+                            oExecSnap.Name = oExec.Name;
                             oExecSnap.oType = oExec.oRole;
                             if (!ht_Exec_Info.Contains(oExecSnap.ExecID))
                                 ht_Exec_Info.Add(oExecSnap.ExecID, oExecSnap);

@@ -33,7 +33,7 @@ namespace SupportTicketNxLib
             {
                 oLoggerINIObj = oLoggerINI;
                 oDBConfigObj = oDBConfig;
-                oLogMsg = new LoggerNxLib.LoggerNxLib(oLoggerINI, oDBConfig, "StatEngineNx.log");
+                oLogMsg = new LoggerNxLib.LoggerNxLib(oLoggerINI, oDBConfig, Logger);
                 if (oDBConfig.DataSource != null)
                 {
                     SqlConnectionStringBuilder connString_Builder = new SqlConnectionStringBuilder();

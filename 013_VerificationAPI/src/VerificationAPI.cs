@@ -423,6 +423,31 @@ namespace VerificationAPI
                         oRet.MSG_USER = "Your email already been verified";
                     }
                 }
+                if (oRet.Result != "")
+                {
+                    MAILER_PARAM oMailerParam = new MAILER_PARAM();
+                    Hashtable htTemplateData = new Hashtable();
+                    String Username = "Sir/Madam";
+                    htTemplateData.Add("[#User_Name]", Username);
+                    htTemplateData.Add("[#OTP]", RANDOM_OTP);
+
+                    oMailerParam.lstTo = new List<String>();
+                    oMailerParam.lstCc = new List<String>();
+                    oMailerParam.lstBcc = new List<String>();
+
+                    using (SqlCommand cmd = new SqlCommand("Select [Email] from tbl_Users with (nolock) where [ProfileID] = @ProfileID", oConnection))
+                    {
+                        cmd.Parameters.Add("@ProfileID", oGenerateOTP.ProfileId);
+                        oMailerParam.lstTo.Add(Convert.ToString(cmd.ExecuteScalar()));
+                    }
+
+                    oMailerParam.htTemplate = new Hashtable();
+                    oMailerParam.htTemplate = htTemplateData;
+                    oMailerParam.MailType = "OTP_EMAIL";
+                    oMailerParam.Dealer = 1001;
+
+                    oMailerObj.MAKE_EMAIL(oMailerParam);
+                }
             }
             catch (Exception e)
             {
@@ -528,20 +553,6 @@ namespace VerificationAPI
                         oRet.MSG_USER = "Your phone number already been verified";
                     }
                 }
-                MAILER_PARAM oMailerParam = new MAILER_PARAM();
-                Hashtable htTemplateData = new Hashtable();
-                String Username = "Sir/Madam";
-                htTemplateData.Add("[#User_Name]", Username);
-
-                oMailerParam.lstTo = new List<String>();
-                oMailerParam.lstCc = new List<String>();
-                oMailerParam.lstBcc = new List<String>();
-
-                oMailerParam.htTemplate = new Hashtable();
-                oMailerParam.htTemplate = htTemplateData;
-                oMailerParam.MailType = "OTP_EMAIL";
-
-                oMailerObj.MAKE_EMAIL(oMailerParam);
             }
             catch (Exception e)
             {
