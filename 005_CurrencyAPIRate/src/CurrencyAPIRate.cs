@@ -87,18 +87,17 @@ namespace CurrencyAPIRate
 
                     RATE_SOURCE oRateObj = lstSource[i];
 
-                    // Each source gets a dedicated thread running GET_OPENRATE_RATES, whatever its
-                    // Type column says. The loop inside never ends, so these threads live for the
-                    // life of the process.
-                    ThreadStart starter = delegate { GET_OPENRATE_RATES(oRateObj); };
+                    // Each source gets a dedicated thread running the poller its Type column names:
+                    // GET_EXCHRATEAPI_RATES for EXCHANGE_RATE, GET_OPENRATE_RATES otherwise. The
+                    // loop inside never ends, so these threads live for the life of the process.
+                    ThreadStart starter = delegate { if (oRateObj.oSourceType == RATE_SOURCE_OPEN_EXCH.EXCHANGE_RATE) GET_EXCHRATEAPI_RATES(oRateObj); else GET_OPENRATE_RATES(oRateObj); };
                     Thread thread = new Thread(new ThreadStart(starter));
-                    thread.Start();
 
-                    // The source is registered after its thread starts. The loop checks
-                    // ht_Source_Info before fetching, so an early first pass may find no entry and
-                    // just sleep one cycle.
+                    // The source is registered before its thread starts: the loop checks
+                    // ht_Source_Info before fetching, so its first pass finds the entry.
                     if (!ht_Source_Info.Contains(oRateObj.CurrSourceID))
                         ht_Source_Info.Add(oRateObj.CurrSourceID, oRateObj);
+                    thread.Start();
                 }
             }
             catch (Exception ex)
@@ -289,8 +288,9 @@ namespace CurrencyAPIRate
         }
 
         /// <summary>
-        /// Result is always false on return, even after a successful insert. The duplicate check
-        /// matches SymbolMap against SourcePair.
+        /// Result is true once a new mapping is inserted. The row is written the way GET_SUB_PAIR
+        /// reads it back (Symbol = SourcePair, SymbolMap = MasterPair), and the duplicate check
+        /// matches SymbolMap against MasterPair.
         /// </summary>
         public StructNxLib.Ret_BOOL ADD_SUB_PAIR(MASTER_SYMBOL oMasterSym)
         {
@@ -310,7 +310,7 @@ namespace CurrencyAPIRate
 
                 using (SqlCommand oCmd = new SqlCommand(sQuery, oConnection))
                 {
-                    oCmd.Parameters.Add("@SymbolMap", oMasterSym.SourcePair);
+                    oCmd.Parameters.Add("@SymbolMap", oMasterSym.MasterPair);
 
                     using (SqlDataReader oReader = oCmd.ExecuteReader())
                     {
@@ -328,10 +328,11 @@ namespace CurrencyAPIRate
 
                     using (SqlCommand ins_oCmdBlng = new SqlCommand(ins_QueryBilling, oConnection))
                     {
-                        ins_oCmdBlng.Parameters.Add("@Symbol", oMasterSym.MasterPair);
-                        ins_oCmdBlng.Parameters.Add("@SymbolMap", oMasterSym.SourcePair);
+                        ins_oCmdBlng.Parameters.Add("@Symbol", oMasterSym.SourcePair);
+                        ins_oCmdBlng.Parameters.Add("@SymbolMap", oMasterSym.MasterPair);
                         ins_oCmdBlng.Parameters.Add("@Reverse", oMasterSym.Reverse);
                         ins_oCmdBlng.ExecuteNonQuery();
+                        retObj.Result = true;
                     }
                 }
                 if (!ht_Master_Source.Contains(oMasterSym.MasterPair))
@@ -516,7 +517,7 @@ namespace CurrencyAPIRate
                         }
 
                         string Base = oRateObj.BASE;
-                        string baseUrl = "https://openexchangerates.org/api/latest.json?app_id=YOUR_APP_ID";
+                        string baseUrl = oRateObj.URL;
 
                         using (var httpClient = new HttpClient())
                         {
@@ -558,9 +559,7 @@ namespace CurrencyAPIRate
                             MANAGER_QUOTE_HT(SourceID, oOrder_Book.rates.JPY, Base + "JPY");
 
                             oOrder_Book.rates.BDT = tradeList.rates.BDT;
-                            // BDT is stored under the suffix "BPT", so the pair key does not match
-                            // the field name.
-                            MANAGER_QUOTE_HT(SourceID, oOrder_Book.rates.BDT, Base + "BPT");
+                            MANAGER_QUOTE_HT(SourceID, oOrder_Book.rates.BDT, Base + "BDT");
 
                             oOrder_Book.rates.PKR = tradeList.rates.PKR;
                             MANAGER_QUOTE_HT(SourceID, oOrder_Book.rates.PKR, Base + "PKR");
@@ -655,7 +654,7 @@ namespace CurrencyAPIRate
                             MANAGER_QUOTE_HT(SourceID, oOrder_Book.conversion_rates.AUD, Base + "AUD");
 
                             oOrder_Book.conversion_rates.BDT = tradeList.conversion_rates.BDT;
-                            MANAGER_QUOTE_HT(SourceID, oOrder_Book.conversion_rates.BDT, Base + "BPT");
+                            MANAGER_QUOTE_HT(SourceID, oOrder_Book.conversion_rates.BDT, Base + "BDT");
 
 
 
@@ -873,12 +872,9 @@ namespace CurrencyAPIRate
                     }
                 }
 
-                // A pair is added to ht_Master_Quote only on its first quote. Later quotes for the
-                // same pair update the database row and ht_Source_Quote, but not this table, so
-                // GET_SYMBOL_PRICE and the EUR/GBP legs in CALC_RATE_BY_BASE keep the first value
-                // seen.
-                if (!ht_Master_Quote.Contains(pair))
-                    ht_Master_Quote.Add(pair, Rate);
+                // Every quote replaces the pair's entry, so GET_SYMBOL_PRICE and the EUR/GBP legs
+                // in CALC_RATE_BY_BASE use the latest value.
+                ht_Master_Quote[pair] = Rate;
 
 
                 // ht_Master_Source is keyed by MasterPair, which is read from the SymbolMap
@@ -892,8 +888,7 @@ namespace CurrencyAPIRate
                     double Rev = 1 / Rate;
                     Rev = Math.Round(Rev, 5);
 
-                    if (!ht_Master_Quote.Contains(PAIR))
-                        ht_Master_Quote.Add(PAIR, Rev);
+                    ht_Master_Quote[PAIR] = Rev;
                 }
 
                 oLogMsg.logMsg("MANAGER_QUOTE_HT: " + pair + "," + Rate.ToString(), StructNxLib.LogItemSeverity.Value);

@@ -440,7 +440,7 @@ namespace WalletAPI
                                         {
 
                                             UPDATE_RL_TRANS_LIMIT(oReq.SenderID, D_Ret_Send.Overall, D_Ret_Send.Daily);
-                                            UPDATE_RL_TRANS_LIMIT(Recv_Acct.Account, D_Ret_Recv.Overall, D_Ret_Recv.Daily);
+                                            UPDATE_RL_TRANS_LIMIT(Recv_Acct.Account, D_Ret_Recv.Overall, D_Ret_Recv.Daily, 2);
 
                                             D_User_Debit_Trans.Status = CMT_STATUS.TRANS_STATUS_AWAITED;
                                             if (Fee_Def.Type == CMT_TRANS_PROCESS_TYPE.DIRECT_EX) D_User_Debit_Trans.Status = CMT_STATUS.TRANS_STATUS_CONFIRMED;

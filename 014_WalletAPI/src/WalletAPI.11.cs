@@ -105,7 +105,7 @@ namespace WalletAPI
                                         if (oReq.Amount < oAccountObj.Balance)
                                         {
                                             UPDATE_RL_TRANS_LIMIT(oReq.SenderID, oValidSender.Overall, oValidSender.Daily);
-                                            UPDATE_RL_TRANS_LIMIT(oReceipt_Account.Account, oValidReceipt.Overall, oValidReceipt.Daily);
+                                            UPDATE_RL_TRANS_LIMIT(oReceipt_Account.Account, oValidReceipt.Overall, oValidReceipt.Daily, 2);
                                             CMT_USER_VALIDATE_FEE_PROCESS oValidation = GET_USER_PROCESS_TYPE(oReceipt_Account.Account, oReq.SenderID, CMT_TRANS_TYPE.BINANCE);
                                             CMT_USER_TRANS oLedgerFrom = new CMT_USER_TRANS();
                                             oLedgerFrom.Account = oReq.SenderID;

@@ -577,20 +577,19 @@ namespace WalletAPI
                 {
                     string sqlupdate1 = "Update tbl_WLT_Bulk_Payout set [Status] = @Status ";
                     // Receipt and OutReference must not be null, because .Length is read on both;
-                    // a null throws and is logged. The Receipt test adds the OutReference column,
-                    // and the OutReference test adds the Receipt column.
-                    if (oDetails.Receipt.Length > 0)
+                    // a null throws and is logged. Each one is written only when it is set.
+                    if (oDetails.OutReference.Length > 0)
                         sqlupdate1 += ", OutReference = @OutReference ";
-                   if (oDetails.OutReference.Length > 0)
+                   if (oDetails.Receipt.Length > 0)
                         sqlupdate1 += ", Receipt = @Receipt ";
                     sqlupdate1 += " where  WalletPayoutID = @WalletPayoutID";
                     using (SqlCommand cmd1 = new SqlCommand(sqlupdate1, oConnection))
                     {
                         // These tests must match the ones that built the SQL text. If the text
                         // names a parameter that was not added, the update fails.
-                        if (oDetails.Receipt.Length > 0)
-                            cmd1.Parameters.Add("@OutReference", oDetails.OutReference);
                         if (oDetails.OutReference.Length > 0)
+                            cmd1.Parameters.Add("@OutReference", oDetails.OutReference);
+                        if (oDetails.Receipt.Length > 0)
                             cmd1.Parameters.Add("@Receipt", oDetails.Receipt);                        
                         cmd1.Parameters.Add("@Status", (int)oDetails.Status);
                         cmd1.Parameters.Add("@WalletPayoutID", oDetails.WalletPayoutID);

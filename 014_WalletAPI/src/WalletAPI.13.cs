@@ -273,8 +273,8 @@ namespace WalletAPI
                     using (SqlCommand cmd = new SqlCommand(sql_2, oConnection))
                     {
                         cmd.Parameters.Add("@Total_Amt_Req", SqlDbType.Decimal).Value = dbTotal;
-                        cmd.Parameters.Add("@Total_Amt_Success", SqlDbType.Decimal).Value = dbFail;
-                        cmd.Parameters.Add("@Total_Amt_Failed", SqlDbType.Decimal).Value = dbSuccessAmt;
+                        cmd.Parameters.Add("@Total_Amt_Success", SqlDbType.Decimal).Value = dbSuccessAmt;
+                        cmd.Parameters.Add("@Total_Amt_Failed", SqlDbType.Decimal).Value = dbFail;
                         cmd.Parameters.Add("@Status", SqlDbType.Int).Value = (int)status;
                         cmd.Parameters.Add("@FileID", SqlDbType.BigInt).Value = oFileParam.FileID;
                         cmd.ExecuteNonQuery();

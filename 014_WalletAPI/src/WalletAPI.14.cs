@@ -393,7 +393,8 @@ namespace WalletAPI
                 // A null search value becomes an empty string. '%' + '' + '%' then matches every
                 // non-null field.
                 object oValue = (object)oParam.Value ?? "";
-                string sSql = "Select count(*), SUM(oRecpt.[Amount]) from tbl_Trans_Manual_Recpt oRecpt with (nolock),tbl_Users oUser, tbl_Cfg_Remarks oRemarkObj with (nolock) ,  tbl_Trans_Bank oBank with (nolock)  where oRecpt.[UserID] = oUser.[ProfileID] and oRecpt.[BankID] = oBank.[BankID] ";
+                // tbl_Cfg_Remarks is joined only together with its join condition (Reserve2 set).
+                string sSql = "Select count(*), SUM(oRecpt.[Amount]) from tbl_Trans_Manual_Recpt oRecpt with (nolock),tbl_Users oUser, " + (iInfo > 0 ? "tbl_Cfg_Remarks oRemarkObj with (nolock) , " : "") + " tbl_Trans_Bank oBank with (nolock)  where oRecpt.[UserID] = oUser.[ProfileID] and oRecpt.[BankID] = oBank.[BankID] ";
                 if (iInfo > 0) sSql += " and oRecpt.[RemarkID] = oRemarkObj.RemarkID";
                 if (oType != FILTER_TYPE.NONE)
                 {
@@ -436,7 +437,7 @@ namespace WalletAPI
                 if (iInfo == 1) sSql += "  , oRemarkObj.LastAdmCount ";
 
                 sSql += "from tbl_Trans_Manual_Recpt oRecpt with (nolock), tbl_Users oUser with (nolock), ";
-                sSql += "   tbl_Trans_Bank oBank with (nolock) , tbl_Cfg_Remarks oRemarkObj with (nolock) where oRecpt.[UserID] = oUser.[ProfileID] and oRecpt.[BankID] = oBank.[BankID] ";
+                sSql += "   tbl_Trans_Bank oBank with (nolock) " + (iInfo > 0 ? ", tbl_Cfg_Remarks oRemarkObj with (nolock) " : "") + "where oRecpt.[UserID] = oUser.[ProfileID] and oRecpt.[BankID] = oBank.[BankID] ";
                 if (iInfo > 0) sSql += " and oRecpt.[RemarkID] = oRemarkObj.RemarkID";
                 if (oType != FILTER_TYPE.NONE)
                 {
@@ -546,11 +547,12 @@ namespace WalletAPI
 
                 if (iSrc > 0)
                 {
-                    sSql = "Select count(*) from tbl_WLT_Manual_Dept with (nolock) where UTR = @UTR and DeptSrcID = @DeptID and [Status] = 1";
+                    sSql = "Select count(*) from tbl_WLT_Manual_Dept with (nolock) where UTR = @UTR and DeptSrcID = @DeptID and [Status] = @Approved";
                     using (SqlCommand oCmd = new SqlCommand(sSql, oConnection))
                     {
                         oCmd.Parameters.Add("@UTR", oUpdt.TransRef);
-                        oCmd.Parameters.Add("@DeptID", oUpdt.PayID);
+                        oCmd.Parameters.Add("@DeptID", iSrc);
+                        oCmd.Parameters.Add("@Approved", (int)STATUS.APPROVED);
                         using (SqlDataReader oRdr = oCmd.ExecuteReader())
                         {
                             if (oRdr.Read())
@@ -559,7 +561,7 @@ namespace WalletAPI
                             }
                         }
                     }
-                    // The update proceeds only when the count of status-1 rows found is zero.
+                    // The update proceeds only when no approved row with this UTR and source exists.
                     if (iCnt <= 0)
                     {
                         bool isDone = false;

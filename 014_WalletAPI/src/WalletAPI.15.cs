@@ -58,8 +58,8 @@ namespace WalletAPI
                         oCmd.Parameters.Add("@UserID", SqlDbType.Int).Value = oReq.oReq.UserID;
                         oCmd.Parameters.Add("@DeptSrcID", SqlDbType.Int).Value = oReq.oReq.DeptSrcID;
                         oCmd.Parameters.Add("@Status", SqlDbType.Int).Value = 1;
-                        oCmd.Parameters.Add("@Amount", SqlDbType.Int).Value = oReq.oReq.Amount;
-                        oCmd.Parameters.Add("@Amount_Orig", SqlDbType.Int).Value = oReq.oReq.Amount;
+                        oCmd.Parameters.Add("@Amount", SqlDbType.Float).Value = oReq.oReq.Amount;
+                        oCmd.Parameters.Add("@Amount_Orig", SqlDbType.Float).Value = oReq.oReq.Amount;
                         oCmd.Parameters.Add("@UTR", SqlDbType.NVarChar).Value = oReq.oReq.UTR;
                         oCmd.Parameters.Add("@Receipt", SqlDbType.NVarChar).Value = oReq.oReq.Receipt;
                         oCmd.Parameters.Add("@Timestamp", SqlDbType.DateTime).Value = dtNow;
@@ -136,8 +136,8 @@ namespace WalletAPI
                         oCmd.Parameters.Add("@Source", SqlDbType.Int).Value = oTrans.oTrans.Source;
                         oCmd.Parameters.Add("@type", SqlDbType.Int).Value = rRet.Result;
                         oCmd.Parameters.Add("@Status", SqlDbType.Int).Value = oTrans.oTrans.Status;
-                        oCmd.Parameters.Add("@Amount", SqlDbType.Int).Value = oTrans.oTrans.Amount;
-                        oCmd.Parameters.Add("@Currency", SqlDbType.Int).Value = oTrans.oTrans.Currency;
+                        oCmd.Parameters.Add("@Amount", SqlDbType.Float).Value = oTrans.oTrans.Amount;
+                        oCmd.Parameters.Add("@Currency", SqlDbType.NVarChar).Value = oTrans.oTrans.Currency;
                         oCmd.Parameters.Add("@UTR", SqlDbType.NVarChar).Value = oTrans.oTrans.UTR;
                         oCmd.Parameters.Add("@Receipt", SqlDbType.NVarChar).Value = oTrans.oTrans.Receipt;
                         oCmd.Parameters.Add("@dateTime", SqlDbType.DateTime).Value = dtNow;
@@ -522,8 +522,8 @@ namespace WalletAPI
                         oCmd.Parameters.Add("@Status", SqlDbType.Int).Value = 1;
                         oCmd.Parameters.Add("@CreatedBy", SqlDbType.Int).Value = (int)oSource.oSource.Source;
                         oCmd.Parameters.Add("@Fee", SqlDbType.Float).Value = oSource.oSource.Fee;
-                        oCmd.Parameters.Add("@Processing", SqlDbType.Float).Value = oSource.oSource.Processing;
-                        oCmd.Parameters.Add("@Currency", SqlDbType.Int).Value = oSource.oSource.Currency;
+                        oCmd.Parameters.Add("@Processing", SqlDbType.NVarChar).Value = oSource.oSource.Processing;
+                        oCmd.Parameters.Add("@Currency", SqlDbType.NVarChar).Value = oSource.oSource.Currency;
                         oCmd.Parameters.Add("@Reserve1", SqlDbType.NVarChar).Value = oSource.oSource.Reserve1;
                         oCmd.Parameters.Add("@Reserve2", SqlDbType.NVarChar).Value = oSource.oSource.Reserve2;
                         oCmd.Parameters.Add("@Reserve3", SqlDbType.NVarChar).Value = oSource.oSource.Reserve3;
@@ -558,8 +558,8 @@ namespace WalletAPI
                     {
                         oCmd.Parameters.Add("@Source", SqlDbType.Int).Value = (int)oSource.oSource.Source;
                         oCmd.Parameters.Add("@Fee", SqlDbType.Float).Value = oSource.oSource.Fee;
-                        oCmd.Parameters.Add("@Processing", SqlDbType.Float).Value = oSource.oSource.Processing;
-                        oCmd.Parameters.Add("@Currency", SqlDbType.Int).Value = oSource.oSource.Currency;
+                        oCmd.Parameters.Add("@Processing", SqlDbType.NVarChar).Value = oSource.oSource.Processing;
+                        oCmd.Parameters.Add("@Currency", SqlDbType.NVarChar).Value = oSource.oSource.Currency;
                         oCmd.Parameters.Add("@Reserve1", SqlDbType.NVarChar).Value = oSource.oSource.Reserve1;
                         oCmd.Parameters.Add("@Reserve2", SqlDbType.NVarChar).Value = oSource.oSource.Reserve2;
                         oCmd.Parameters.Add("@Reserve3", SqlDbType.NVarChar).Value = oSource.oSource.Reserve3;

@@ -599,13 +599,12 @@ namespace WalletAPI
 
             try
             {
-                // The key is boxed as long. An entry stored under an int profile does not match,
-                // and the default object comes back.
-                if (this.ht_User_Account_BY_ID.Contains(Profile))
+                // The table is keyed by the boxed int profile, so the long is cast before the lookup.
+                if (this.ht_User_Account_BY_ID.Contains((int)Profile))
                 {
                     ArrayList Accounts_Info;
 
-                    Accounts_Info = (ArrayList)this.ht_User_Account_BY_ID[Profile];
+                    Accounts_Info = (ArrayList)this.ht_User_Account_BY_ID[(int)Profile];
 
                     if (Accounts_Info.Count == 1)
                     {

@@ -61,9 +61,7 @@ namespace WalletAPI
                     string strQuery = "Insert into tbl_Adm_AccountType (AccountType,Currency,Lmt_UserNonSend_Overall,Lmt_UserNonSend_Single,Lmt_UserNonSend_Daily,Lmt_UserSend_Overall,Lmt_UserSend_Single,Lmt_UserSend_Daily,Lmt_UserNonRecv_Overall,Lmt_UserNonRecv_Single,Lmt_UserNonRecv_Daily,Lmt_UserRecv_Overall,Lmt_UserRecv_Single,Lmt_UserRecv_Daily,Lmt_UserNonUpload_Overall,Lmt_UserNonUpload_Single,Lmt_UserNonUpload_Daily,Lmt_UserUpload_Overall,Lmt_UserUpload_Single,Lmt_UserUpload_Daily,Lmt_UserNonTurnOver_Overall,Lmt_UserNonTurnOver_Daily,Lmt_UserTurnOver_Overall,Lmt_UserTurnOver_Daily,[Default],CreatedOn,UpdatedOn,Fee_Dept,Fee_WDraw,Fee_Send,Fee_Recv,";
                     strQuery+=" Lmt_UserNonWDraw_Overall, Lmt_UserNonWDraw_Single, Lmt_UserNonWDraw_Daily, Lmt_UserWDraw_Overall, Lmt_UserWDraw_Single, Lmt_UserWDraw_Daily , Process_Dept, Process_WDraw, Process_Send, Process_Recv, Multiple)";
                     strQuery+="values (@accountType,@currency,@lmt_UserNonSend_Overall,@lmt_UserNonSend_Single,@lmt_UserNonSend_Daily,@lmt_UserSend_Overall,@lmt_UserSend_Single,@lmt_UserSend_Daily,@lmt_UserNonRecv_Overall,@lmt_UserNonRecv_Single,@lmt_UserNonRecv_Daily,@lmt_UserRecv_Overall,@lmt_UserRecv_Single,@lmt_UserRecv_Daily,@lmt_UserNonUpload_Overall,@lmt_UserNonUpload_Single,@lmt_UserNonUpload_Daily,@lmt_UserUpload_Overall,@lmt_UserUpload_Single,@lmt_UserUpload_Daily,@lmt_UserNonTurnOver_Overall,@lmt_UserNonTurnOver_Daily,@lmt_UserTurnOver_Overall, ";
-                    // The trailing SELECT @@IDENTITY returns the new id, but ExecuteNonQuery
-                    // throws that result set away. @@IDENTITY can also come from a trigger's
-                    // insert, so reading it needs SCOPE_IDENTITY.
+                    // The trailing SELECT @@IDENTITY returns the new id, read by ExecuteScalar.
                     strQuery+=" @lmt_UserTurnOver_Daily,@Endefault,@createdOn,@updatedOn,@fee_Dept,@fee_WDraw,@fee_Send,@fee_Recv, @Lmt_UserNonWDraw_Overall, @Lmt_UserNonWDraw_Single, @Lmt_UserNonWDraw_Daily, @Lmt_UserWDraw_Overall, @Lmt_UserWDraw_Single, @Lmt_UserWDraw_Daily, @Process_Dept, @Process_WDraw, @Process_Send, @Process_Recv, @Multiple); SELECT @@IDENTITY as AccountTypeId ";
                
                     using (SqlCommand sqlCommand = new SqlCommand(strQuery, oConnection))
@@ -101,7 +99,7 @@ namespace WalletAPI
                         // table is checked for an existing default.
                         bool isDef = VALIDATE_ACCOUNT_TYPE_DEF();
 
-                        if (!isDef)
+                        if (isDef)
                         isDefault = (int)ENABLE_DISABLE.Enable;
                         
                         sqlCommand.Parameters.Add("@Endefault", isDefault);
@@ -134,7 +132,11 @@ namespace WalletAPI
 
                         sqlCommand.Parameters.Add("@Multiple", (int)oAccountType.Multiple);
 
-                        sqlCommand.ExecuteNonQuery();
+                        // The new package joins the package cache (and becomes the cached default
+                        // when it is the first), so accounts can be opened on it at once.
+                        oAccountType.AccountTypeId = Convert.ToInt32(sqlCommand.ExecuteScalar());
+                        ht_Wallet_Pkg[oAccountType.AccountTypeId] = oAccountType;
+                        if (isDefault == (int)ENABLE_DISABLE.Enable) defAccountTye = oAccountType.AccountTypeId;
                         // Result becomes true once the type row is written. A failure in the
                         // admin-account loop below still reaches the catch, but the type row stays
                         // and no transaction rolls it back.

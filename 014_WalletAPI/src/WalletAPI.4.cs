@@ -81,8 +81,8 @@ namespace WalletAPI
                     oRiskLMT.Debit = StructNxLib.ENABLE_DISABLE.ENABLE;
                     oRiskLMT.Credit = StructNxLib.ENABLE_DISABLE.ENABLE;
                     DateTime tCre = DateTime.Now.ToUniversalTime();
-                    String sQuery = "Insert into tbl_User_Account_Lmt (LoginId, Account, Currency, [Status], Balance, Pending, Status_PerTrans_Recv, Lmt_PerTrans_Recv, Lmt_Daily_Recv, Curr_Daily_Recv, Lmt_Overall_Recv, Curr_Overall_Recv, Status_PerTrans_Send, Lmt_PerTrans_Send, Lmt_Daily_Send, Curr_Daily_Send, Lmt_Overall_Send, Curr_Overall_Send,Status_PerTrans_Dept, Lmt_PerTrans_Dept, Lmt_Daily_Dept, Curr_Daily_Dept, Lmt_Overall_Dept, Curr_Overall_Dept, Status_PerTrans_WDraw, Lmt_PerTrans_WDraw, Lmt_Daily_WDraw, Curr_Daily_WDraw, Lmt_Overall_WDraw, Curr_Overall_WDraw, CreatedOn, UpdatedOn, Fee_Dept, Fee_WDraw, Fee_Send, Fee_Recv, Process_Dept, Process_WDraw, Process_Send, Process_Recv, Debit, Credit)";
-                    sQuery += "values (@profile, @account, @Curr, @status, @balance, @pending, @status_PerTrans_Recv, @lmt_PerTrans_Recv, @lmt_Daily_Recv, @curr_Daily_Recv, @lmt_Overall_Recv, @curr_Overall_Recv, @status_PerTrans_Send, @lmt_PerTrans_Send, @lmt_Daily_Send, @curr_Daily_Send, @lmt_Overall_Send, @curr_Overall_Send, @status_PerTrans_Dept, @lmt_PerTrans_Dept, @lmt_Daily_Dept, @curr_Daily_Dept, @lmt_Overall_Dept, @curr_Overall_Dept, @status_PerTrans_WDraw, @lmt_PerTrans_WDraw, @lmt_Daily_WDraw, @curr_Daily_WDraw, @lmt_Overall_WDraw, @curr_Overall_WDraw, @createdOn, @updatedOn, @fee_Dept, @fee_WDraw, @fee_Send, @fee_Recv, @Process_Dept, @Process_WDraw, @Process_Send, @Process_Recv, @Debit, @Credit)";
+                    String sQuery = "Insert into tbl_User_Account_Lmt (LoginId, Account, Currency, [Status], Balance, Pending, Status_PerTrans_Recv, Lmt_PerTrans_Recv, Lmt_Daily_Recv, Curr_Daily_Recv, Lmt_Overall_Recv, Curr_Overall_Recv, Status_PerTrans_Send, Lmt_PerTrans_Send, Lmt_Daily_Send, Curr_Daily_Send, Lmt_Overall_Send, Curr_Overall_Send,Status_PerTrans_Dept, Lmt_PerTrans_Dept, Lmt_Daily_Dept, Curr_Daily_Dept, Lmt_Overall_Dept, Curr_Overall_Dept, Status_PerTrans_WDraw, Lmt_PerTrans_WDraw, Lmt_Daily_WDraw, Curr_Daily_WDraw, Lmt_Overall_WDraw, Curr_Overall_WDraw, CreatedOn, UpdatedOn, Fee_Dept, Fee_WDraw, Fee_Send, Fee_Recv, Process_Dept, Process_WDraw, Process_Send, Process_Recv, Debit, Credit, [Tag])";
+                    sQuery += "values (@profile, @account, @Curr, @status, @balance, @pending, @status_PerTrans_Recv, @lmt_PerTrans_Recv, @lmt_Daily_Recv, @curr_Daily_Recv, @lmt_Overall_Recv, @curr_Overall_Recv, @status_PerTrans_Send, @lmt_PerTrans_Send, @lmt_Daily_Send, @curr_Daily_Send, @lmt_Overall_Send, @curr_Overall_Send, @status_PerTrans_Dept, @lmt_PerTrans_Dept, @lmt_Daily_Dept, @curr_Daily_Dept, @lmt_Overall_Dept, @curr_Overall_Dept, @status_PerTrans_WDraw, @lmt_PerTrans_WDraw, @lmt_Daily_WDraw, @curr_Daily_WDraw, @lmt_Overall_WDraw, @curr_Overall_WDraw, @createdOn, @updatedOn, @fee_Dept, @fee_WDraw, @fee_Send, @fee_Recv, @Process_Dept, @Process_WDraw, @Process_Send, @Process_Recv, @Debit, @Credit, @Tag)";
 
                     using (SqlCommand cmd = new SqlCommand(sQuery, oConnection))
                     {
@@ -130,6 +130,7 @@ namespace WalletAPI
                         cmd.Parameters.Add("@Process_Recv", (int)oRiskLMT.Info_Recv.Type);
                         cmd.Parameters.Add("@Debit", (int)oRiskLMT.Debit);
                         cmd.Parameters.Add("@Credit", (int)oRiskLMT.Credit);
+                        cmd.Parameters.Add("@Tag", oRiskLMT.Tag);
 
                         // The caches below are touched only after the row has been written. If the
                         // insert throws, memory and the table stay in step.
@@ -179,16 +180,16 @@ namespace WalletAPI
                         }
 
                         // Per-tag account set: arrAccount keeps the IDs without duplicates.
-                        // Accounts is a running string in which each ID is preceded by a quote and
-                        // followed by a comma. Example: adding A1 then B2 gives "'A1,'B2,".
+                        // Accounts is the quoted, comma-separated list PROCESS_UPLOAD builds.
+                        // Example: adding A1 then B2 gives "'A1','B2',".
                         if (!ht_Tag_Accounts.Contains(oRiskLMT.Tag))
                         {
                             STRUCT_MASTER.CMT_WLT_CURR_ALL canAccount = new STRUCT_MASTER.CMT_WLT_CURR_ALL();
                             canAccount.arrAccount = new ArrayList();
                             canAccount.arrAccount.Add(oRiskLMT.AccountID);
                             // On a new entry Accounts starts as null, and string += treats null as
-                            // empty, so the first append gives "'A1,".
-                            canAccount.Accounts += "'" + oRiskLMT.AccountID + ",";
+                            // empty, so the first append gives "'A1',".
+                            canAccount.Accounts += "'" + oRiskLMT.AccountID + "',";
                             ht_Tag_Accounts.Add(oRiskLMT.Tag, canAccount);
                         }
                         else
@@ -199,7 +200,7 @@ namespace WalletAPI
                             if (!canAccount.arrAccount.Contains(oRiskLMT.AccountID))
                             {
                                 canAccount.arrAccount.Add(oRiskLMT.AccountID);
-                                canAccount.Accounts += "'" + oRiskLMT.AccountID + ",";
+                                canAccount.Accounts += "'" + oRiskLMT.AccountID + "',";
                                 ht_Tag_Accounts[oRiskLMT.Tag] = canAccount;
                             }
                         }
@@ -456,9 +457,7 @@ namespace WalletAPI
                                 DateTime tCreated = System.Convert.ToDateTime(reader.GetValue(42));
                                 temp.oTimestamp.Tm_Str = tCreated.ToString("yyyy-MM-dd HH:mm:ss");
 
-                                // Tag is read back here, although the insert above does not write
-                                // a Tag column. Convert.ToString turns a NULL Tag into an empty
-                                // string.
+                                // Convert.ToString turns a NULL Tag into an empty string.
                                 temp.Tag = System.Convert.ToString(reader.GetValue(43));
                                 res.Add(temp);
                             }

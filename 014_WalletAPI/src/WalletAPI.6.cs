@@ -397,12 +397,13 @@ namespace WalletAPI
                     oCmd.Parameters.Add("@LoginID", SqlDbType.Int).Value = Profile;
                     using (SqlDataReader oRead = oCmd.ExecuteReader())
                     {
-                        if (oRead.Read())
+                        while (oRead.Read())
                         {
                             if (!oRead.IsDBNull(0))
                             {
                                 CMT_USER_PAY_DEPT_SOURCE PayObj1 = new CMT_USER_PAY_DEPT_SOURCE();
                                 TIMESTAMP_INFO oTime = new TIMESTAMP_INFO();
+                                PayObj1.oTimestamp = oTime;
 
                                 PayObj1.Profile = Convert.ToInt32(oRead.GetValue(0));
                                 PayObj1.SourceID = Convert.ToInt32(oRead.GetValue(1));
@@ -625,7 +626,7 @@ namespace WalletAPI
                     oCmd.Parameters.Add("@LoginID", SqlDbType.Int).Value = Profile;
                     using (SqlDataReader oRead = oCmd.ExecuteReader())
                     {
-                        if (oRead.Read())
+                        while (oRead.Read())
                         {
                             if (!oRead.IsDBNull(0))
                             {

@@ -226,8 +226,8 @@ namespace WalletAPI
                     if (oFilter == null) return oRetData;
                     if (oConnection.State != ConnectionState.Open) InitializeDB();
 
-                    string sql_Select = "select oTrans.[TransID], oTrans.[LoginID], oTrans.[LedgerID], oTrans.[TransType], oTrans.[Dept_WDrawID], oTrans.[Status], oTrans.[Reserve1], oTrans.[Reserve2], oTrans.[Reserve3], oTrans.[Reserve4], oTrans.[Reserve5], oTrans.[Reserve6], oTrans.[CreatedOn], oTrans.[Reserve7], ";
-                    sql_Select += " oTrans.[Reserve8], oTrans.[Reserve9], oTrans.[Reserve10] from tbl_User_Out_Trans oTrans with(nolock), tbl_Users oUsers with(nolock) where oUsers.LoginID = oTrans.LoginID ";
+                    string sql_Select = "select count(*) ";
+                    sql_Select += " from tbl_User_Out_Trans oTrans with(nolock), tbl_Users oUsers with(nolock) where oUsers.ProfileID = oTrans.LoginID ";
                     if (oFilter.oFilter == CMT_FILTER_TYPE.ProfileID)
                         sql_Select += " and oTrans.LoginID = @LoginID ";
                     if (oFilter.oFilter == CMT_FILTER_TYPE.Email)
@@ -256,7 +256,7 @@ namespace WalletAPI
                     if (oRetData.Count > 0)
                     {
                         string sql = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oTrans.[CreatedOn] desc) RowNr,oTrans.[TransID], oTrans.[LoginID], oTrans.[LedgerID], oTrans.[TransType], oTrans.[Dept_WDrawID], oTrans.[Status], oTrans.[Reserve1], oTrans.[Reserve2], oTrans.[Reserve3], ";
-                        sql += " oTrans.[Reserve4], oTrans.[Reserve5], oTrans.[Reserve6], oTrans.[CreatedOn], oTrans.[Reserve7],  oTrans.[Reserve8], oTrans.[Reserve9], oTrans.[Reserve10] from tbl_User_Out_Trans oTrans with (nolock), tbl_Users oUsers with (nolock) where oUsers.LoginID = oTrans.LoginID ";
+                        sql += " oTrans.[Reserve4], oTrans.[Reserve5], oTrans.[Reserve6], oTrans.[CreatedOn], oTrans.[Reserve7],  oTrans.[Reserve8], oTrans.[Reserve9], oTrans.[Reserve10] from tbl_User_Out_Trans oTrans with (nolock), tbl_Users oUsers with (nolock) where oUsers.ProfileID = oTrans.LoginID ";
                         if (oFilter.oFilter == CMT_FILTER_TYPE.ProfileID)
                         {
                             int iProf = Convert.ToInt32(oFilter.Value);
@@ -279,26 +279,27 @@ namespace WalletAPI
 
                             using (SqlDataReader reader = cmd.ExecuteReader())
                             {
-                                if (reader.Read())
+                                while (reader.Read())
                                 {
                                     if (!reader.IsDBNull(0))
                                     {
+                                        // Ordinal 0 is RowNr and 13 is CreatedOn.
                                         CMT_USER_OUT_TRANS UserITC = new CMT_USER_OUT_TRANS();
-                                        UserITC.Profile = Convert.ToInt32(reader.GetValue(0));
-                                        UserITC.LedgerID = Convert.ToInt64(reader.GetValue(1));
-                                        UserITC.oTransType = (CMT_DEBIT_CREDIT)Convert.ToInt32(reader.GetValue(2));
-                                        UserITC.Dept_WDraw_ID = Convert.ToInt32(reader.GetValue(3));
-                                        UserITC.Status = (CMT_STATUS)Convert.ToInt32(reader.GetValue(3));
-                                        UserITC.Reserve1 = reader.GetValue(5).ToString();
-                                        UserITC.Reserve2 = reader.GetValue(6).ToString();
-                                        UserITC.Reserve3 = reader.GetValue(7).ToString();
-                                        UserITC.Reserve4 = reader.GetValue(8).ToString();
-                                        UserITC.Reserve5 = reader.GetValue(9).ToString();
-                                        UserITC.Reserve6 = reader.GetValue(10).ToString();
-                                        UserITC.Reserve7 = reader.GetValue(11).ToString();
-                                        UserITC.Reserve8 = reader.GetValue(12).ToString();
-                                        UserITC.Reserve9 = reader.GetValue(13).ToString();
-                                        UserITC.Reserve10 = reader.GetValue(14).ToString();
+                                        UserITC.Profile = Convert.ToInt32(reader.GetValue(2));
+                                        UserITC.LedgerID = Convert.ToInt64(reader.GetValue(3));
+                                        UserITC.oTransType = (CMT_DEBIT_CREDIT)Convert.ToInt32(reader.GetValue(4));
+                                        UserITC.Dept_WDraw_ID = Convert.ToInt32(reader.GetValue(5));
+                                        UserITC.Status = (CMT_STATUS)Convert.ToInt32(reader.GetValue(6));
+                                        UserITC.Reserve1 = reader.GetValue(7).ToString();
+                                        UserITC.Reserve2 = reader.GetValue(8).ToString();
+                                        UserITC.Reserve3 = reader.GetValue(9).ToString();
+                                        UserITC.Reserve4 = reader.GetValue(10).ToString();
+                                        UserITC.Reserve5 = reader.GetValue(11).ToString();
+                                        UserITC.Reserve6 = reader.GetValue(12).ToString();
+                                        UserITC.Reserve7 = reader.GetValue(14).ToString();
+                                        UserITC.Reserve8 = reader.GetValue(15).ToString();
+                                        UserITC.Reserve9 = reader.GetValue(16).ToString();
+                                        UserITC.Reserve10 = reader.GetValue(17).ToString();
                                         oRetData.lstTrans.Add(UserITC);
                                     }
                                 }

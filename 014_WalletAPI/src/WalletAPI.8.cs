@@ -177,11 +177,13 @@ namespace WalletAPI
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
-                string sql_Count = "Select count(*) from tbl_CashCard with (nolock) where [CreatedFrom] =@createdFrom and [Status]=1";
+                // Only a ProfileID filter carries a number; the other filters count every card.
+                string sql_Count = "Select count(*) from tbl_CashCard with (nolock) where [Status]=1";
+                if (oFilter.oFilter == CMT_FILTER_TYPE.ProfileID) sql_Count += " and [CreatedFrom] =@createdFrom";
                 using (SqlCommand cmd = new SqlCommand(sql_Count, oConnection))
                 {
-                    int profileID = Convert.ToInt32(oFilter.Value);
-                    cmd.Parameters.Add("@createdFrom", System.Data.SqlDbType.Int).Value = profileID;
+                    if (oFilter.oFilter == CMT_FILTER_TYPE.ProfileID)
+                        cmd.Parameters.Add("@createdFrom", System.Data.SqlDbType.Int).Value = Convert.ToInt32(oFilter.Value);
                     using (SqlDataReader reader = cmd.ExecuteReader())
                     {
 

@@ -260,6 +260,7 @@ namespace WalletAPI
                             oRisk.Profile = oAccountReq.Profile;
                             oRisk.Balance = 0;
                             oRisk.Curr = oAcc.Currency;
+                            oRisk.Tag = "BALANCE";
                             oRisk.Info_Dept = new STRUCT_MASTER.CMT_ADM_ACT_TRANS();
                             oRisk.Info_Recv = new STRUCT_MASTER.CMT_ADM_ACT_TRANS();
                             oRisk.Info_WDraw = new STRUCT_MASTER.CMT_ADM_ACT_TRANS();
@@ -597,19 +598,20 @@ namespace WalletAPI
         }
 
         /// <summary>
-        /// Overwrites the cached running send totals with the given values rather than adding to
-        /// them. Callers pass the already-summed overall and daily amounts. Unknown accounts are
-        /// ignored, and nothing is written to the database.
+        /// Overwrites the cached running send totals (Send_Recv 2: receive totals) with the given
+        /// values rather than adding to them. Callers pass the already-summed overall and daily
+        /// amounts. Unknown accounts are ignored, and nothing is written to the database.
         /// </summary>
-        void UPDATE_RL_TRANS_LIMIT(string Account, double Overall,double Limit)
+        void UPDATE_RL_TRANS_LIMIT(string Account, double Overall,double Limit, int Send_Recv = 1)
         {
             try
             {
                 if (ht_User_Account_Rsk.Contains(Account))
                 {
                     CMT_USER_RISK_LMT oUser = (CMT_USER_RISK_LMT)ht_User_Account_Rsk[Account];
-                    oUser.oSend.Curr_Overall = Overall;
-                    oUser.oSend.Curr_Daily = Limit;
+                    CMT_LMT_CURR oLmt = Send_Recv == 2 ? oUser.oRecv : oUser.oSend;
+                    oLmt.Curr_Overall = Overall;
+                    oLmt.Curr_Daily = Limit;
                     ht_User_Account_Rsk[Account] = oUser;
                 }
             }

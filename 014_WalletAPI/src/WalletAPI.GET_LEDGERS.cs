@@ -352,9 +352,9 @@ namespace WalletAPI
 
                 string sCurrency                = oFilter.Reserve1 ?? "";
 
-                string sql_LastSnap = "select top 1 Balance, Pending from tbl_WLT_Adm_Snap_TM with (nolock) where [LastUpdate] > @dtTime ";
+                string sql_LastSnap = "select top 1 Balance, Pending from tbl_WLT_Adm_Snap_TM with (nolock) where [Timestamp] > @dtTime ";
                 sql_LastSnap += " and [Currency] = @Currency";
-                sql_LastSnap += " ORDER BY [LastUpdate] asc";
+                sql_LastSnap += " ORDER BY [Timestamp] asc";
                 using (SqlCommand cmd = new SqlCommand(sql_LastSnap, oConnection))
                 {
                     cmd.Parameters.Add("@dtTime", dtFrom);
@@ -564,7 +564,7 @@ namespace WalletAPI
 
                 if (accounts.Length > 0)
                 {
-                    string sql_Select = "SELECT top 15 LoginID, Account, [Status], [Source], TransType, Amount FROM tbl_UserLedger with (nolock)";
+                    string sql_Select = "SELECT top 15 LoginID, Account, [Status], [Source], Debit_Credit, Amount FROM tbl_UserLedger with (nolock)";
 
                     if (accounts.Length > 0)
                         accounts = accounts.Substring(0, accounts.Length - 1);

@@ -196,14 +196,16 @@ namespace WalletAPI
                         // maps to 23:55:55 on the same date. The daily lookups and inserts must
                         // use this same normalised value, or each entry would start its own row.
                         Daily_WLT_Date = new DateTime(Daily_WLT_Date.Year, Daily_WLT_Date.Month, Daily_WLT_Date.Day, 23, 55, 55);
-                        string Curr = "";
+                        string Curr = ((STRUCT_MASTER.CMT_USER_ACCOUNT_INFO)ht_User_Account_Info[oStat.Account]).Currency;
 
+                        // The admin totals have columns only for deposits, withdrawals and internal
+                        // transfers, so other types (a transfer's receiving leg) skip both admin blocks.
+                        if (oStat.oTransType == STRUCT_MASTER.CMT_TRANS_TYPE.DEPOSIT || oStat.oTransType == STRUCT_MASTER.CMT_TRANS_TYPE.WITHDRAW || oStat.oTransType == STRUCT_MASTER.CMT_TRANS_TYPE.INTERNAL)
+                        {
                         try
                         {
-                            // Amount and Condition only get a value when a row exists and its
-                            // transaction type matches one of the tracked columns. An empty
-                            // Condition therefore means a new row is inserted instead of the
-                            // existing one being updated.
+                            // Amount and Condition only get a value when a row exists, so an
+                            // empty Condition means a new row is inserted.
                             double DBDept = 0, DBWithdraw = 0, DBInternal = 0, Amount = 0;
                             string Condition = "";
                             string qryWLTStat = "Select [Deposit], [Withdraw], [Internal] from Stat_WLT_Adm_Dept_Daily with (nolock) where [Curr] = @Curr and [Timestamp] = @Timestamp ";
@@ -400,6 +402,7 @@ namespace WalletAPI
 
                                 oUpdDBWallet.ExecuteNonQuery();
                             }
+                        }
                         }
 
                         // Per-account running totals. In these user tables an INTERNAL transaction

@@ -298,7 +298,7 @@ namespace WalletAPI
                     {
                         UpdateCom.Parameters.Add("@profile", oADMLmt.Profile);
                         UpdateCom.Parameters.Add("@status", oADMLmt.Status);
-                        UpdateCom.Parameters.Add("@status_PerTrans_Send", oADMLmt.oTransType);
+                        UpdateCom.Parameters.Add("@status_PerTrans_Send", oADMLmt.Status);
                         UpdateCom.Parameters.Add("@lmt_PerTrans_Send", oADMLmt.Lmt_PerTrans);
                         UpdateCom.Parameters.Add("@lmt_Daily_Send", oADMLmt.Lmt_Daily);
                         UpdateCom.Parameters.Add("@lmt_Overall_Send", oADMLmt.Lmt_Overall);
@@ -319,7 +319,7 @@ namespace WalletAPI
                     {
                         UpdateCom.Parameters.Add("@profile", oADMLmt.Profile);
                         UpdateCom.Parameters.Add("@status", oADMLmt.Status);
-                        UpdateCom.Parameters.Add("@status_PerTrans_Recv", oADMLmt.oTransType);
+                        UpdateCom.Parameters.Add("@status_PerTrans_Recv", oADMLmt.Status);
                         UpdateCom.Parameters.Add("@lmt_PerTrans_Recv", oADMLmt.Lmt_PerTrans);
                         UpdateCom.Parameters.Add("@lmt_Daily_Recv", oADMLmt.Lmt_Daily);
                         UpdateCom.Parameters.Add("@lmt_Overall_Recv", oADMLmt.Lmt_Overall);
@@ -338,7 +338,7 @@ namespace WalletAPI
                     {
                         UpdateCom.Parameters.Add("@profile", oADMLmt.Profile);
                         UpdateCom.Parameters.Add("@status", oADMLmt.Status);
-                        UpdateCom.Parameters.Add("@status_PerTrans_WDraw", oADMLmt.oTransType);
+                        UpdateCom.Parameters.Add("@status_PerTrans_WDraw", oADMLmt.Status);
                         UpdateCom.Parameters.Add("@lmt_PerTrans_WDraw", oADMLmt.Lmt_PerTrans);
                         UpdateCom.Parameters.Add("@lmt_Daily_WDraw", oADMLmt.Lmt_Daily);
                         UpdateCom.Parameters.Add("@lmt_Overall_WDraw", oADMLmt.Lmt_Overall);
@@ -357,7 +357,7 @@ namespace WalletAPI
                     {
                         UpdateCom.Parameters.Add("@profile", oADMLmt.Profile);
                         UpdateCom.Parameters.Add("@status", oADMLmt.Status);
-                        UpdateCom.Parameters.Add("@status_PerTrans_Dept", oADMLmt.oTransType);
+                        UpdateCom.Parameters.Add("@status_PerTrans_Dept", oADMLmt.Status);
                         UpdateCom.Parameters.Add("@lmt_PerTrans_Dept", oADMLmt.Lmt_PerTrans);
                         UpdateCom.Parameters.Add("@lmt_Daily_Dept", oADMLmt.Lmt_Daily);
                         UpdateCom.Parameters.Add("@lmt_Overall_Dept", oADMLmt.Lmt_Overall);

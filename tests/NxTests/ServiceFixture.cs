@@ -41,6 +41,7 @@ namespace NxTests
             foreach (string sFile in Directory.Exists(sSeeds) ? Directory.GetFiles(sSeeds, "*.sql") : new string[0])
                 Exec(File.ReadAllText(sFile));
             Exec("INSERT INTO tbl_Mail_SMTP (DealerId, Server, Port, PartnerId, UserName, Password, EnableSSL, Timeout) VALUES (1001, '127.0.0.1', @p0, 1001, 'noreply@nx.test', '', 0, 10000)", SmtpPort);
+            Exec("INSERT INTO tbl_Curr_Source (CurrSourceID, [Type], PriorityIdx, URL, Base, LastScan, [Status]) VALUES (1, 1, 1, @p0, 'USD', '2024-01-01', 1), (2, 2, 2, @p1, 'USD', '2024-01-01', 1)", "http://127.0.0.1:" + HttpPort + "/openrate", "http://127.0.0.1:" + HttpPort + "/exchrate/");
 
             Environment.SetEnvironmentVariable("NX_GATEWAY_URL", "http://127.0.0.1:" + HttpPort + "/");
             string sIni = Path.Combine(WorkDir, "NxService.ini");
