@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
@@ -74,12 +75,12 @@ namespace CommissionLib
                                 AFL_REFR_PRM_SRC_COMM oSRC = new AFL_REFR_PRM_SRC_COMM();
 
                                 oSRC.Source = Convert.ToInt32(oReader.GetValue(1));
-                                oSRC.Comm = Convert.ToInt32(oReader.GetValue(2));
+                                oSRC.Comm = Convert.ToDouble(oReader.GetValue(2));
 
                                 DateTime tmSRC = Convert.ToDateTime(oReader.GetValue(3));
                                 oSRC.oTm = GET_TIMESTAMP(tmSRC);
 
-                                oSRC.Value = Convert.ToInt32(oReader.GetValue(4));
+                                oSRC.Value = Convert.ToDouble(oReader.GetValue(4));
                                 oResp.lstStar.Add(oSRC);
                             }
                         }
@@ -121,7 +122,7 @@ namespace CommissionLib
                         {
                             if (!oReader.IsDBNull(0))
                             {
-                                dbComm = Convert.ToInt32(oReader.GetValue(0));
+                                dbComm = Convert.ToDouble(oReader.GetValue(0));
                             }
 
                         }
@@ -219,12 +220,12 @@ namespace CommissionLib
                                 AFL_REFR_PRM_LVL_COMM oLVL = new AFL_REFR_PRM_LVL_COMM();
 
                                 oLVL.Level = Convert.ToInt32(oReader.GetValue(1));
-                                oLVL.Comm = Convert.ToInt32(oReader.GetValue(2));
+                                oLVL.Comm = Convert.ToDouble(oReader.GetValue(2));
 
                                 DateTime tmLVH = Convert.ToDateTime(oReader.GetValue(3));
                                 oLVL.oTm = GET_TIMESTAMP(tmLVH);
 
-                                oLVL.Value = Convert.ToInt32(oReader.GetValue(4));
+                                oLVL.Value = Convert.ToDouble(oReader.GetValue(4));
                                 oResp.lstStar.Add(oLVL);
                             }
                         }
@@ -577,6 +578,18 @@ namespace CommissionLib
                     }
                     if (count > 0)
                     {
+                        // A new password is set on the profile and mailed to its owner.
+                        string sPwd = oGenerateRef.GET_REF_SH_UNIQ();
+                        strQ = "Update tbl_Users set [Password] = @Pass where Phone = @Phone ";
+                        using (SqlCommand cmdUpd = new SqlCommand(strQ, oConnection))
+                        {
+                            cmdUpd.Parameters.Add("@Pass", sPwd);
+                            cmdUpd.Parameters.Add("@Phone", oRstPwd.Email_Phone);
+                            cmdUpd.ExecuteNonQuery();
+                            ret.Result = true;
+                            ret.MSG_USER = "Password reset successfully ";
+                        }
+                        MAIL_AFL_USER_BY_PHONE(oRstPwd.Email_Phone, "AFL_RESET_PWD", "[#Pass]", sPwd);
                     }
                     else
                     {
@@ -656,6 +669,7 @@ namespace CommissionLib
                         }
                         if (sUID.Length > 0)
                         {
+                            MAIL_AFL_USER_BY_PHONE(oRstPwd.Email_Phone, "AFL_RESET_URL", "[#Token]", sUID);
                         }
 
                     }
@@ -790,6 +804,47 @@ namespace CommissionLib
                 oLogMsg.logMsg("UPDATE_AFL_STAT " + ex.Message, LogItemSeverity.Error);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Mails an affiliate one of the template mails of dealer 1001, as VerificationAPI mails its
+        /// messages: [#User_Name] and the given token are put in place.
+        /// </summary>
+        private void MAIL_AFL_USER(string sTo, string sName, string sMailType, string sToken, string sValue)
+        {
+            MAILER_PARAM oMailerParam = new MAILER_PARAM();
+            oMailerParam.lstTo = new List<String>();
+            oMailerParam.lstCc = new List<String>();
+            oMailerParam.lstBcc = new List<String>();
+            oMailerParam.lstTo.Add(sTo);
+            oMailerParam.htTemplate = new Hashtable();
+            oMailerParam.htTemplate.Add("[#User_Name]", sName);
+            oMailerParam.htTemplate.Add(sToken, sValue);
+            oMailerParam.MailType = sMailType;
+            oMailerParam.Dealer = 1001;
+            oMailerObj.MAKE_EMAIL(oMailerParam);
+        }
+
+        /// <summary>
+        /// Mails the tbl_Users profile of the phone through MAIL_AFL_USER.
+        /// </summary>
+        private void MAIL_AFL_USER_BY_PHONE(string sPhone, string sMailType, string sToken, string sValue)
+        {
+            string sName = "", sEmail = "";
+            string strQ = "select [First], [Email] from tbl_Users with (nolock) where Phone = @Phone ";
+            using (SqlCommand cmdSel = new SqlCommand(strQ, oConnection))
+            {
+                cmdSel.Parameters.Add("@Phone", sPhone);
+                using (SqlDataReader oReader = cmdSel.ExecuteReader())
+                {
+                    if (oReader.Read())
+                    {
+                        sName = Convert.ToString(oReader.GetValue(0));
+                        sEmail = Convert.ToString(oReader.GetValue(1));
+                    }
+                }
+            }
+            MAIL_AFL_USER(sEmail, sName, sMailType, sToken, sValue);
         }
         #endregion
     }

@@ -93,6 +93,7 @@ namespace CommissionLib
 
                                 oTrade.oReq.oTime = new TIMESTAMP_INFO();
                                 DateTime dt_Req = Convert.ToDateTime(oReader.GetValue(8));
+                                oTrade.oReq.oTime = GET_TIMESTAMP(dt_Req);
                                 oTrade.oReq.Status = Convert.ToInt32(oReader.GetValue(9));                                
 
                                 ret_Val.lstWDraw.Add(oTrade);
@@ -232,7 +233,7 @@ namespace CommissionLib
                             oTrans.Type = STRUCT_MASTER.CMT_TRANS_TYPE.DEPOSIT;
 
                             CMT_TRANS_RESP oResp = oWalletAPI.MAKE_WALLET_TRANS_INSTANT(oTrans);
-                            if (oResp.TransRef != null)
+                            if (!string.IsNullOrEmpty(oResp.TransRef))
                             {
                                 b_IsSuccess = true;
                                 oLogMsg.logMsg("UPDATE_ADM_WITHDRAW_REQ: Wallet balance deposited ", LogItemSeverity.MAX);
@@ -330,7 +331,7 @@ namespace CommissionLib
                         oTrans.Type = STRUCT_MASTER.CMT_TRANS_TYPE.WITHDRAW;
 
                         CMT_TRANS_RESP oResp = oWalletAPI.MAKE_WALLET_TRANS_INSTANT(oTrans);
-                        if (oResp.TransRef != null)
+                        if (!string.IsNullOrEmpty(oResp.TransRef))
                         {
                             string str_Query = "Insert into tbl_WLT_WDraw ([ProfileID], [Amt], [CB_BL], [Comment], [Timestamp], [Status] ) values (@ProfileID, @Amt, @CB_BL, @Comment, @Time, @Status) ";
 
@@ -587,7 +588,7 @@ namespace CommissionLib
                 if (Count > 0)
                 {
                     string str_Update_Item = " [Status_Login] = @Value ";
-                    if (oParam.Login_Trans == 2) str_Update_Item = " [Status_Login] = @Value ";
+                    if (oParam.Login_Trans == 2) str_Update_Item = " [Status_Trade] = @Value ";
 
                     string str_Update = "Update tbl_AFL_Users set " + str_Update_Item + " where [ProfileID] = @Profile ";
                     using (SqlCommand cmd = new SqlCommand(str_Update, oConnection))
@@ -645,7 +646,7 @@ namespace CommissionLib
                 if (oParam.oType == FILTER_TYPE.ID)
                 {
                     nProfile = Convert.ToInt32(oParam.Value);
-                    str_Input += " where [LoginId] = @LoginId ";
+                    str_Input += " where [ProfileID] = @LoginId ";
                 }
                 if (oParam.oType == FILTER_TYPE.EMAIL) str_Input = str_Input + " where [Email] LIKE '%' + @Value + '%'";
                 if (oParam.oType == FILTER_TYPE.WORD_PHONE) str_Input = str_Input + " where [Phone] LIKE '%' + @Value + '%'";

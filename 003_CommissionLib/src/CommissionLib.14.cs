@@ -473,8 +473,6 @@ namespace CommissionLib
                     {
                         strQry = " Select oLmt.Loginid, oLmt.Account, oUserSnap.Balance, oUserSnap.Min_Bal, oUserSnap.Max_Bal from tbl_User_Account_Lmt oLmt, tbl_WLT_User_Bal_Snap_T oUserSnap where ";
                         strQry += " oLmt.Account = oUserSnap.Account and oLmt.Tag = 'BALANCE' AND oUserSnap.Balance > 0 and oUserSnap.[Timestamp] = @Timestamp ";
-                        // Restricts the backfill to a single login.
-                        strQry += " and oLmt.Loginid = 2206 ";
                         strQry += " order by LoginId asc ";
                         using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
                         {
@@ -524,7 +522,7 @@ namespace CommissionLib
                                                     oEarn.Comm = EarnComm;
 
                                                     StructCRMLib.ADL_DB_CFG oQry = new ADL_DB_CFG();
-                                                    oQry.Type = AFL_DB_TYPE.INSERT_AFL_ADM_EARN;
+                                                    oQry.Type = AFL_DB_TYPE.COMMISSION_AFFILIATE;
                                                     oQry.Data = oEarn;
 
                                                     // Earnings are only queued here. The insert into the

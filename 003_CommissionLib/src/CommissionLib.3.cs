@@ -640,7 +640,7 @@ namespace CommissionLib
                     List<StructCRMLib.IBNx_REFERAL> lstRefer = new List<StructCRMLib.IBNx_REFERAL>();
                     for (int i = 0; i < al.Count; i++)
                     {
-                        Int64 ReferBy_Serch = (Int64)al[i];
+                        Int64 ReferBy_Serch = Convert.ToInt64(al[i]);
                         string strSelect = "select [MasterId], [TotalBusiness], [TotalLots], [TotalRefer], [SelfBusiness], [SelfLots], [SelfRefer] from tbl_IBReferal with (nolock) where referredby = @ReferBy";
                         using (SqlCommand cmd = new System.Data.SqlClient.SqlCommand(strSelect, oConnection))
                         {
@@ -653,11 +653,11 @@ namespace CommissionLib
                                     {
                                         StructCRMLib.IBNx_REFERAL oReferal = new StructCRMLib.IBNx_REFERAL();
                                         oReferal.MasterID = Convert.ToInt32(dr.GetValue(0));
-                                        oReferal.TotalBusiness = Convert.ToInt32(dr.GetValue(1));
-                                        oReferal.TotalLots = Convert.ToInt32(dr.GetValue(2));
+                                        oReferal.TotalBusiness = Convert.ToDouble(dr.GetValue(1));
+                                        oReferal.TotalLots = Convert.ToDouble(dr.GetValue(2));
                                         oReferal.TotalRefer = Convert.ToInt32(dr.GetValue(3));
-                                        oReferal.SelfBusiness = Convert.ToInt32(dr.GetValue(4));
-                                        oReferal.SelfLots = Convert.ToInt32(dr.GetValue(5));
+                                        oReferal.SelfBusiness = Convert.ToDouble(dr.GetValue(4));
+                                        oReferal.SelfLots = Convert.ToDouble(dr.GetValue(5));
                                         oReferal.SelfRefer = Convert.ToInt32(dr.GetValue(6));
 
                                         // Name and email are filled in only for referrals found in

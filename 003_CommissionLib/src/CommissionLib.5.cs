@@ -234,7 +234,7 @@ namespace CommissionLib
             {
                 // A non-numeric part throws a FormatException here. That exception propagates to
                 // the caller's catch, which ends the whole read.
-                commission.Comm = Convert.ToInt32(values[0]);
+                commission.Comm = Convert.ToDouble(values[0]);
                 commission.Val_User = Convert.ToInt32(values[1]);
                 commission.Val_Business = Convert.ToDouble(values[2]);
             }

@@ -38,7 +38,7 @@ namespace CommissionLib
                 SqlCommand oReferSql;
                 SqlDataReader oReferReader;
                 ///GET Referal Info 
-                GetReferSql += " oRefer.Directlot, oRefer.DirectRefer, oRefer.Directlot ";
+                GetReferSql += " oRefer.Directlot, oRefer.DirectRefer, oRefer.DirectBusiness ";
                 GetReferSql += "from tbl_IBReferal oRefer with (nolock), tbl_AFL_Commission_Plan oCommm with (nolock) where [MasterId] = @ProfileId and oCommm.CommissionId = oRefer.CommissionPlan";
                 using (oReferSql = new SqlCommand(GetReferSql, oConnection))
                 {
@@ -76,7 +76,7 @@ namespace CommissionLib
                 SqlDataReader oReferChildReader;
                 int nLevel = 0;
                 List<StructCRMLib.IBNx_REFERAL_GET_INFO> sReferralInfo;
-                GetReferChildSql += " oUser.[ReferCode], oUser.[CreatedOn], oRefer.Directlot, oRefer.DirectRefer, oRefer.Directlot from tbl_IBReferal oRefer with(nolock), ";
+                GetReferChildSql += " oUser.[ReferCode], oUser.[CreatedOn], oRefer.Directlot, oRefer.DirectRefer, oRefer.DirectBusiness from tbl_IBReferal oRefer with(nolock), ";
                 GetReferChildSql += " tbl_Users oUser with(nolock) , tbl_AFL_Commission_Plan oCommm  with (nolock) where oRefer.MasterId = oUser.ProfileId and oCommm.CommissionId = oRefer.CommissionPlan and oRefer.[ReferredBy] = @Refer ";
 
                 // This is the frontier of ids whose children are fetched in the next pass. It is
@@ -125,13 +125,6 @@ namespace CommissionLib
                                         subreferralChild.Commission = Convert.ToString(oReferChildReader.GetValue(12));
                                         subreferralChild.Refer = Convert.ToString(oReferChildReader.GetValue(13));
                                         DateTime lastLogin = Convert.ToDateTime(oReferChildReader.GetValue(14));
-                                        // These three fields belong to the master object and are
-                                        // overwritten by every child row. After the walk they hold
-                                        // the values from the last child row read at the deepest
-                                        // level.
-                                        retInfo.oMasterObj.DirectLots = Convert.ToDouble(oReferChildReader.GetValue(15));
-                                        retInfo.oMasterObj.DirectRefer = Convert.ToDouble(oReferChildReader.GetValue(16));
-                                        retInfo.oMasterObj.DirectBusiness = Convert.ToDouble(oReferChildReader.GetValue(17));
                                         subreferralChild.oCreated = GET_TIMESTAMP(lastLogin);
                                         sReferralInfo.Add(subreferralChild);
                                         // The children found in this pass become the frontier for

@@ -261,9 +261,9 @@ namespace CommissionLib
                     }
                 }
 
-                string query = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oCommObj.[Timestamp] desc) RowNr, oCommObj.Commission, oCommObj.Lot, oCommObj.[Level], oUser.[First], oUser.Email ";
-                query += " from tbl_IB_SubIB_Earn oCommObj with (nolock), tbl_Users oUser with (nolock)  where oUser.ProfileId = oCommObj.Referral and oUser.ProfileId = @Profile and ";
-                query += " oCommObj.[Timestamp] > @dtFrom and oCommObj.[Timestamp] < @dtTo ";
+                string query = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [Timestamp] desc) RowNr, [id], [Commission], [Timestamp], [Status] ";
+                query += " from tbl_IB_Earn with (nolock) where [Profile] = @ProfileId and ";
+                query += " [Timestamp] > @dtFrom and [Timestamp] <= @dtTo ";
 
                 query += " ) t WHERE RowNr BETWEEN @Initial AND @MaxCount ";
 
@@ -548,8 +548,8 @@ namespace CommissionLib
                 {
                     cmdQ.Parameters.AddWithValue("@Initial", oFilter.Initial);
                     cmdQ.Parameters.AddWithValue("@MaxCount", oFilter.MaxCount);
-                    cmdQ.Parameters.Add("@dtFrom", oFilter.dtFrom);
-                    cmdQ.Parameters.Add("@dtTo", oFilter.dtTo);
+                    cmdQ.Parameters.Add("@dtFrom", dtFrom);
+                    cmdQ.Parameters.Add("@dtTo", dtTo);
                     cmdQ.Parameters.AddWithValue("@Value", "" + oFilter.Value);
 
                     using (SqlDataReader reader = cmdQ.ExecuteReader())

@@ -298,8 +298,8 @@ namespace CommissionLib
 
                 if(count<= 0)
                 {
-                    // Timestamp is filled from dtVal, while TimestampVal is filled from
-                    // TriggerLog. The duplicate check above compares TimestampVal against dtVal.
+                    // Timestamp and TimestampVal are both filled from dtVal; the duplicate check
+                    // above compares TimestampVal against dtVal.
                     string qUERY1 = "Insert into tbl_AFL_Reward_Trg ([RewardID], [Profile], [TriggerLog], [Timestamp], [Status], [TimestampVal]) values (@RewardID, @Profile, @TrgLog, @Time, @Status, @TimeLog )";
                     using (SqlCommand oCmd = new SqlCommand(qUERY1, oConnection))
                     {
@@ -308,7 +308,7 @@ namespace CommissionLib
                         oCmd.Parameters.Add("@TrgLog", oReward.TriggerLog);
                         oCmd.Parameters.Add("@Time", oReward.dtVal);
                         oCmd.Parameters.Add("@Status", (object)1);
-                        oCmd.Parameters.Add("@TimeLog", oReward.TriggerLog);
+                        oCmd.Parameters.Add("@TimeLog", oReward.dtVal);
                         oCmd.ExecuteNonQuery();
 
                         ret.Result = true;
@@ -422,9 +422,7 @@ namespace CommissionLib
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59); 
 
                 string qUERY = "Select count(*) from  tbl_AFL_Reward_Trg oReward with (nolock), tbl_Users oUser with (nolock) where oReward.[Profile] = oUser.ProfileId  ";
-                // This filter compares the trigger id, RewardTrgID, not the reward config id, even
-                // though the parameter is named RewardID.
-                if (oParam.RewardID > 0) qUERY += " and oReward.[RewardTrgID] = @RewardID ";
+                if (oParam.RewardID > 0) qUERY += " and oReward.[RewardID] = @RewardID ";
 
                 if (oParam.oType != FILTER_TYPE.NONE)
                 {
@@ -460,7 +458,7 @@ namespace CommissionLib
                 string qUERY1 = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oReward.[Timestamp] desc) RowNr, oReward.[RewardTrgID], oReward.[RewardID], oReward.[Profile], oReward.[TriggerLog], ";
                 qUERY1 += " oReward.[Timestamp], oReward.[Status], oReward.[TimestampVal] from tbl_AFL_Reward_Trg oReward with (nolock), tbl_Users oUser with (nolock) where oReward.[Profile] = oUser.ProfileId   ";
 
-                if (oParam.RewardID > 0) qUERY1 += " and oReward.[RewardTrgID] = @RewardID ";
+                if (oParam.RewardID > 0) qUERY1 += " and oReward.[RewardID] = @RewardID ";
 
                 if (oParam.oType != FILTER_TYPE.NONE)
                 {

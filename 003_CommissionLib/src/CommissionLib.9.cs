@@ -59,7 +59,7 @@ namespace CommissionLib
 
                             if (iLevel > oSharing.lstShare.Count)
                             {
-                                iLevel = 10;
+                                iLevel = oSharing.lstShare.Count;
                             }
 
                             // Sharing is different then 0 thus this is commissiong bonus 
@@ -201,8 +201,8 @@ namespace CommissionLib
                             {
                                 if (!dr.IsDBNull(0))
                                 {
-                                    dLvlDC = Convert.ToInt32(dr.GetValue(0));
-                                    dValueDC = Convert.ToInt32(dr.GetValue(1));
+                                    dLvlDC = Convert.ToDouble(dr.GetValue(0));
+                                    dValueDC = Convert.ToDouble(dr.GetValue(1));
                                 }
                             }
                         }
@@ -244,7 +244,7 @@ namespace CommissionLib
                             {
                                 if (!dr.IsDBNull(0))
                                 {
-                                    dEarn = Convert.ToInt32(dr.GetValue(0));
+                                    dEarn = Convert.ToDouble(dr.GetValue(0));
                                 }
                             }
                         }
@@ -293,13 +293,13 @@ namespace CommissionLib
                         {
                             if (!dr.IsDBNull(0))
                             {
-                                dCash = Convert.ToInt32(dr.GetValue(0));
-                                dEarn1 = Convert.ToInt32(dr.GetValue(1));
-                                dVal1 = Convert.ToInt32(dr.GetValue(2));
-                                dVal2 = Convert.ToInt32(dr.GetValue(3));
-                                dVal3 = Convert.ToInt32(dr.GetValue(4));
-                                dVal4 = Convert.ToInt32(dr.GetValue(5));
-                                dVal5 = Convert.ToInt32(dr.GetValue(6));
+                                dCash = Convert.ToDouble(dr.GetValue(0));
+                                dEarn1 = Convert.ToDouble(dr.GetValue(1));
+                                dVal1 = Convert.ToDouble(dr.GetValue(2));
+                                dVal2 = Convert.ToDouble(dr.GetValue(3));
+                                dVal3 = Convert.ToDouble(dr.GetValue(4));
+                                dVal4 = Convert.ToDouble(dr.GetValue(5));
+                                dVal5 = Convert.ToDouble(dr.GetValue(6));
                                 // bVal records that an overall row exists, which selects update
                                 // over insert.
                                 bVal = true;
@@ -541,13 +541,13 @@ namespace CommissionLib
                                 AFL_RFR_SRC_COMM_GET oComm = new AFL_RFR_SRC_COMM_GET();
                                 oComm.oComm = new AFL_RFR_SRC_COMM();
                                 oComm.oComm.oSource = (AFL_COMMISSION_SOURCE)Convert.ToInt32(dr.GetValue(1));
-                                oComm.oComm.Comm = Convert.ToInt32(dr.GetValue(2));
+                                oComm.oComm.Comm = Convert.ToDouble(dr.GetValue(2));
 
                                 DateTime dtTm = Convert.ToDateTime(dr.GetValue(3));
                                 oComm.oComm.oTm = GET_TIMESTAMP(dtTm);
 
                                 oComm.oComm.Lvl = Convert.ToInt32(dr.GetValue(4));
-                                oComm.oComm.Value1 = Convert.ToInt32(dr.GetValue(5));
+                                oComm.oComm.Value1 = Convert.ToDouble(dr.GetValue(5));
 
                                 int iProfile1 = Convert.ToInt32(dr.GetValue(6));
 
@@ -616,7 +616,7 @@ namespace CommissionLib
                         {
                             if (!dr.IsDBNull(0))
                             {
-                                dTmpVal = Convert.ToInt32(dr.GetValue(0));
+                                dTmpVal = Convert.ToDouble(dr.GetValue(0));
                             }
                         }
                     }
@@ -641,6 +641,8 @@ namespace CommissionLib
 
 
                     oIns.ExecuteNonQuery();
+                    ret.Result = true;
+                    ret.MSG_USER = "Commission been added for level and source ";
                 }
             }
             catch (Exception ex)
@@ -731,13 +733,13 @@ namespace CommissionLib
                                 AFL_REFR_PRM_LVL_SRC_COMM oActSrc = new AFL_REFR_PRM_LVL_SRC_COMM();
 
                                 oActSrc.Source = Convert.ToInt32(dr.GetValue(1));
-                                oActSrc.Comm = Convert.ToInt32(dr.GetValue(2));
+                                oActSrc.Comm = Convert.ToDouble(dr.GetValue(2));
 
                                 DateTime dtTm = Convert.ToDateTime(dr.GetValue(3));
                                 oActSrc.oTm = GET_TIMESTAMP(dtTm);
 
                                 oActSrc.Level = Convert.ToInt32(dr.GetValue(4));
-                                oActSrc.Value = Convert.ToInt32(dr.GetValue(5));
+                                oActSrc.Value = Convert.ToDouble(dr.GetValue(5));
 
 
                                 ret.lstStar.Add(oActSrc);
@@ -787,7 +789,7 @@ namespace CommissionLib
                         {
                             if (!dr.IsDBNull(0))
                             {
-                                dTmpVal = Convert.ToInt32(dr.GetValue(0));
+                                dTmpVal = Convert.ToDouble(dr.GetValue(0));
                             }
                         }
                     }

@@ -289,7 +289,7 @@ namespace CommissionLib
                                                 if (oComm.oCommmission.HoldingType == StructCRMLib.AFL_SHARING_TYPE.AMOUNT)
                                                     RawValue =  oComm.oCommmission.Holding_Share;
 
-                                                if (oComm.oCommmission.InvestType == StructCRMLib.AFL_SHARING_TYPE.FEE)
+                                                if (oComm.oCommmission.HoldingType == StructCRMLib.AFL_SHARING_TYPE.FEE)
                                                     RawValue =  oEarn.Comm;
 
                                                 SharingID = oComm.oCommmission.Holding_ShareID;
@@ -308,7 +308,7 @@ namespace CommissionLib
                                                 if (oComm.oCommmission.DeptType == StructCRMLib.AFL_SHARING_TYPE.AMOUNT)
                                                     RawValue = oComm.oCommmission.Dept_Share;
 
-                                                if (oComm.oCommmission.InvestType == StructCRMLib.AFL_SHARING_TYPE.FEE)
+                                                if (oComm.oCommmission.DeptType == StructCRMLib.AFL_SHARING_TYPE.FEE)
                                                     RawValue = oEarn.Comm;
 
                                                 SharingID = oComm.oCommmission.Dept_ShareID;
@@ -326,7 +326,7 @@ namespace CommissionLib
                                                 if (oComm.oCommmission.WdrawType == StructCRMLib.AFL_SHARING_TYPE.AMOUNT)
                                                     RawValue =  oComm.oCommmission.WDraw_Share;
 
-                                                if (oComm.oCommmission.InvestType == StructCRMLib.AFL_SHARING_TYPE.FEE)
+                                                if (oComm.oCommmission.WdrawType == StructCRMLib.AFL_SHARING_TYPE.FEE)
                                                     RawValue =  oEarn.Comm;
 
                                                 SharingID = oComm.oCommmission.WDraw_ShareID;
@@ -356,18 +356,18 @@ namespace CommissionLib
                                                 RawValue = 0;
 
                                                 if (oComm.oCommmission.ProfitType == StructCRMLib.AFL_SHARING_TYPE.PERCENTAGE)
-                                                    RawValue =  Math.Round(oComm.oCommmission.Invest_Share * oEarn.Comm / 100, 2);
+                                                    RawValue =  Math.Round(oComm.oCommmission.Profit_Share * oEarn.Comm / 100, 2);
 
                                                 if (oComm.oCommmission.ProfitType == StructCRMLib.AFL_SHARING_TYPE.MULTIPLIER)
-                                                    RawValue =  oComm.oCommmission.Invest_Share * oEarn.Comm;
+                                                    RawValue =  oComm.oCommmission.Profit_Share * oEarn.Comm;
 
                                                 if (oComm.oCommmission.ProfitType == StructCRMLib.AFL_SHARING_TYPE.AMOUNT)
-                                                    RawValue =  oComm.oCommmission.Invest_Share;
+                                                    RawValue =  oComm.oCommmission.Profit_Share;
 
-                                                if (oComm.oCommmission.InvestType == StructCRMLib.AFL_SHARING_TYPE.FEE)
+                                                if (oComm.oCommmission.ProfitType == StructCRMLib.AFL_SHARING_TYPE.FEE)
                                                     RawValue =  oEarn.Comm;
 
-                                                SharingID = oComm.oCommmission.Invest_ShareID;
+                                                SharingID = oComm.oCommmission.Profit_ShareID;
                                             }
                                             // An entry is queued for raw processing whenever a
                                             // sharing ID is set, even if RawValue came out as 0. A
@@ -505,7 +505,7 @@ namespace CommissionLib
                                                         // window as its timestamp, not the time of the run.
                                                         oEarn.oTm = GET_TIMESTAMP(dtTo);
                                                         oEarn.Comm = Holding_Bonus;
-                                                        quAFL_DB.Enqueue(oEarn);
+                                                        quAFL_DB.Enqueue(new StructCRMLib.ADL_DB_CFG { Type = StructCRMLib.AFL_DB_TYPE.COMMISSION_AFFILIATE, Data = oEarn });
                                                     }
                                                     break;
                                                 }
@@ -526,6 +526,7 @@ namespace CommissionLib
                             oWCmd.Parameters.Add("@StatMthly", dtChk);
                             oWCmd.ExecuteNonQuery();
                         }
+                        oStatInfo.dtMonthly = dtChk;
                     }
                 }
                 catch (Exception ex)
@@ -599,7 +600,7 @@ namespace CommissionLib
                                             oEarn.oSource = StructCRMLib.AFL_COMMISSION_SOURCE.CASHBACK;
                                             oEarn.oTm = oTm_Trx;
                                             oEarn.Comm = AddVal;
-                                            quAFL_DB.Enqueue(oEarn);
+                                            quAFL_DB.Enqueue(new StructCRMLib.ADL_DB_CFG { Type = StructCRMLib.AFL_DB_TYPE.COMMISSION_AFFILIATE, Data = oEarn });
                                             break;
                                         }
                                     }
@@ -607,15 +608,15 @@ namespace CommissionLib
                             }
                         }
 
-                        // The value written is one day after the current daily mark, stored in the
-                        // StatWeekly column.
+                        // The next daily mark is one day after the current one.
                         DateTime dtChk = oStatInfo.dtDaily.AddDays(1);
-                        string strWUpdt = "Update tbl_Stat_CalcTm set StatWeekly = @StatWkly  ";
+                        string strWUpdt = "Update tbl_Stat_CalcTm set StatDaily = @StatWkly  ";
                         using (SqlCommand oWCmd = new SqlCommand(strWUpdt, oConnection))
                         {
                             oWCmd.Parameters.Add("@StatWkly", dtChk);
                             oWCmd.ExecuteNonQuery();
                         }
+                        oStatInfo.dtDaily = dtChk;
 
                     }
                 }
@@ -767,8 +768,8 @@ namespace CommissionLib
                             StructCRMLib.IBNx_SHARING_PLAN_GET oShare = GET_IBNx_SHARING_PLAN(oTrx1);
 
                             // The plan must have at least SelectedIdx entries for anyone to be
-                            // paid. A chain of a single entry gives Idx -1.
-                            if (SelectedIdx <= oShare.lstShare.Count)
+                            // paid. A chain of a single entry has no one to pay.
+                            if (SelectedIdx >= 1 && SelectedIdx <= oShare.lstShare.Count)
                             {
                                 int Idx = (SelectedIdx - 1);
                                 List<StructCRMLib.IBNx_LVL_COMM_INFO> lstComm = new List<StructCRMLib.IBNx_LVL_COMM_INFO>();

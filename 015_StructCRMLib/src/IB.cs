@@ -75,8 +75,7 @@ namespace StructCRMLib
         [DataMember]
         public double Val_Business;
         /// <summary>
-        /// A percentage: the engines divide it by 100, so it is a double even though the
-        /// stored level text is read with Convert.ToInt32.
+        /// A percentage: the engines divide it by 100, so it is a double.
         /// </summary>
         [DataMember]
         public double Comm;

@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NxTests;
+using STRUCT_MASTER;
+using StructCRMLib;
+using Xunit;
+
+namespace CommissionTests
+{
+    /// <summary>
+    /// The IB workers the program starts (CommissionLib in IB mode, INITIALIZE_IB_COMM called by
+    /// NxService): deals in the MT5 stand-in become multi-level commission, statistics, referral
+    /// business and a wallet credit of the referrer. Chain 300 &lt;- 301 &lt;- 302 and the top-level
+    /// trader 303 are seeded in Seeds/ib.sql.
+    /// </summary>
+    [Collection("service")]
+    public class IbWorkerTests
+    {
+        private static readonly object oLock = new object();
+        private static DateTime dtDeal;
+        private static readonly List<IBNx_WALT_TRANS> lstEvt = new List<IBNx_WALT_TRANS>();
+        private readonly ServiceFixture fx;
+
+        public IbWorkerTests(ServiceFixture fixture)
+        {
+            fx = fixture;
+        }
+
+        /// <summary>
+        /// Once for the class, as a caller of the running program would: load the referrer's
+        /// wallet account into the program's wallet, register the MT5 accounts of 302 and 303,
+        /// start the history import and give the stand-in the accounts and deals. The trade worker's
+        /// cursor starts at the schema's StatTm and moves one hour a second, so the deal is put a few
+        /// windows ahead of it; a second deal of each account, 59 days back, is only in the import's range.
+        /// </summary>
+        private DateTime Trade()
+        {
+            lock (oLock)
+            {
+                if (dtDeal != DateTime.MinValue)
+                    return dtDeal;
+                CommissionLib.CommissionLib oIB = fx.Service.oCommissionIB;
+                oIB.Evt_WLT_Trans += (o, e) => { lock (lstEvt) lstEvt.Add(e.oTrans); };
+                fx.Service.oWallet.INITIAL_WALLET_PR(new Hashtable { { 300, new CMT_USER_INFO { LoginID = 300, First = "Ian", oContact = new CMT_USER_CONTACT { Email = "ian@ib.test" } } } });
+                oIB.ADD_PROFILE_REFER_ACCOUNT(302, 5302);
+                oIB.ADD_PROFILE_REFER_ACCOUNT(303, 5303);
+
+                DateTime dtCursor = Convert.ToDateTime(fx.Scalar("SELECT StatTm FROM tbl_Stat_CalcTm"));
+                DateTime dtTrade = dtCursor.AddHours(3).AddMinutes(30);
+                Assert.True(dtTrade < DateTime.UtcNow.AddHours(-2), "the trade worker's cursor must lag behind the clock");
+                string sOld = DateTime.UtcNow.Date.AddDays(-59).AddHours(12).ToString("yyyy-MM-dd HH:mm:ss");
+                File.WriteAllText(Path.Combine(fx.Mt5Dir, "accounts.txt"), "5302 1000 1010\n5303 500 495\n");
+                File.WriteAllText(Path.Combine(fx.Mt5Dir, "deals.txt"),
+                    "5302 " + dtTrade.ToString("yyyy-MM-dd HH:mm:ss") + " TRADE EURUSD BUY 4000 10\n" +
+                    "5303 " + dtTrade.ToString("yyyy-MM-dd HH:mm:ss") + " TRADE GBPUSD SELL 2000 -5\n" +
+                    "5302 " + sOld + " TRADE EURUSD SELL 2500 7\n" +
+                    "5303 " + sOld + " TRADE EURUSD SELL 2500 7\n");
+                oIB.INITIALIZE_USR_STAT();
+                dtDeal = dtTrade;
+                return dtDeal;
+            }
+        }
+
+        private object Val(string sSql, params object[] args)
+        {
+            return fx.Scalar(sSql, args);
+        }
+
+        [Fact]
+        public void StartUp_ConnectsTheSeededManagerAndRunsTheTradeCursor()
+        {
+            List<TRX_MANAGER> lstMan = fx.Service.oCommissionIB.GET_CRM_MANAGER();
+            TRX_MANAGER oMan = Assert.Single(lstMan);
+            Assert.Equal(1, oMan.ManagerIndex);
+            Assert.Equal(1001, oMan.ManagerID);
+            Assert.Equal("host:443", oMan.Server);
+
+            DateTime dtStat = Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm"));
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) > dtStat, 10));
+        }
+
+        [Fact]
+        public void TradeCommission_PaysEachUplineLevelFromTheSharingPlan()
+        {
+            DateTime dtDay = Trade().AddMinutes(30).Date;
+            // the event of the second level is raised after all its rows are written
+            Assert.True(ServiceFixture.WaitFor(() => { lock (lstEvt) return lstEvt.Any(e => e.ReferBy == 300); }, 60));
+
+            // 0.4 lot: level 1 (301) at 5 per lot, level 2 (300) at the fractional 2.5 of the plan's second row
+            Assert.Equal(2.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 302 AND [Referral] = 301 AND [Level] = 1 AND [Timestamp] = @p0 AND [Lot] = 0.4 AND [Status] = 0", dtDay), 6);
+            Assert.Equal(1.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 302 AND [Referral] = 300 AND [Level] = 2 AND [Timestamp] = @p0", dtDay), 6);
+            Assert.Equal(2L, Convert.ToInt64(Val("SELECT count(*) FROM tbl_IB_SubIB_Comm WHERE [Account] = 5302 AND [Profile] = 302")));
+            Assert.Equal(2.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 301 AND [FromCount] = 1 AND [Status] = 1"), 6);
+            Assert.Equal(1.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 300"), 6);
+            Assert.Equal(3.0, (double)Val("SELECT [Commission] FROM tbl_IB_Adm_Daily_Earn WHERE [Timestamp] = @p0 AND [FromCount] = 2", dtDay), 6);
+            lock (lstEvt)
+            {
+                Assert.Contains(lstEvt, e => e.MasterID == 302 && e.ReferBy == 301 && Math.Abs(e.Amt - 2.0) < 1e-9 && e.Remarks == "IB Commission from 301");
+                Assert.Contains(lstEvt, e => e.MasterID == 302 && e.ReferBy == 300 && Math.Abs(e.Amt - 1.0) < 1e-9);
+                Assert.DoesNotContain(lstEvt, e => e.MasterID == 303);
+            }
+            Assert.True(Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) > dtDeal);
+        }
+
+        [Fact]
+        public void TradeCommission_IsCreditedToTheReferrersWalletByTheProgram()
+        {
+            Trade();
+            Assert.True(ServiceFixture.WaitFor(() => (double)Val("SELECT Balance FROM tbl_User_Account_Lmt WHERE Account = '3000000300'") > 0, 60));
+            Assert.Equal(1.0, (double)Val("SELECT Balance FROM tbl_User_Account_Lmt WHERE Account = '3000000300'"), 6);
+            Assert.Equal(1.0, Convert.ToDouble(Val("SELECT Amount FROM tbl_UserLedger WHERE LoginId = 300 AND Account = '3000000300'")), 6);
+        }
+
+        [Fact]
+        public void TradingStatistics_AreWrittenForTheWindowAndByTheHistoryImport()
+        {
+            DateTime dtDay = Trade().AddMinutes(30).Date;
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val("SELECT count(*) FROM tbl_Stat_Daily_User WHERE [Profile] IN (302, 303) AND [Timestamp] = @p0", dtDay)) == 2, 60));
+            Assert.Equal(0.6, (double)Val("SELECT [Lots] FROM tbl_Stat_Daily_Snap WHERE [Timestamp] = @p0", dtDay), 6);
+            Assert.Equal(5.0, (double)Val("SELECT [NetPL] FROM tbl_Stat_Daily_Snap WHERE [Timestamp] = @p0 AND [Profit] = 10 AND [Loss] = -5", dtDay), 6);
+            Assert.Equal(0.4, (double)Val("SELECT [TradedLot] FROM tbl_Stat_Overall_User WHERE [MasterID] = 302 AND [Account] = 5302"), 6);
+            Assert.Equal(1010.0, (double)Val("SELECT [Equity] FROM tbl_Stat_Daily_User WHERE [Profile] = 302 AND [Account] = 5302 AND [Timestamp] = @p0 AND [Balance] = 1000", dtDay), 6);
+
+            // the import walks 61 days per account, one a second
+            DateTime dtOld = DateTime.UtcNow.Date.AddDays(-59);
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val("SELECT count(*) FROM tbl_Stat_Daily_User WHERE [Account] = 5302 AND [Timestamp] = @p0", dtOld)) == 1, 150));
+            Assert.Equal(0.25, (double)Val("SELECT [TradedLot] FROM tbl_Stat_Daily_User WHERE [Account] = 5302 AND [Timestamp] = @p0 AND [Profit] = 7", dtOld), 6);
+        }
+
+        [Fact]
+        public void ReferralStatistics_AddTheLotsUpTheChain_AlsoForATraderWithoutReferrer()
+        {
+            Trade();
+            Assert.True(ServiceFixture.WaitFor(() => (double)Val("SELECT SelfLots FROM tbl_IBReferal WHERE MasterId = 302") > 0
+                && (double)Val("SELECT SelfLots FROM tbl_IBReferal WHERE MasterId = 303") > 0, 150));
+            Assert.Equal(0.4, (double)Val("SELECT SelfLots FROM tbl_IBReferal WHERE MasterId = 302"), 6);
+            Assert.Equal(0.4, (double)Val("SELECT Directlot FROM tbl_IBReferal WHERE MasterId = 301"), 6);
+            Assert.Equal(0.4, (double)Val("SELECT TotalLots FROM tbl_IBReferal WHERE MasterId = 301"), 6);
+            Assert.Equal(0.4, (double)Val("SELECT TotalLots FROM tbl_IBReferal WHERE MasterId = 300 AND Directlot = 0"), 6);
+            Assert.Equal(0.2, (double)Val("SELECT SelfLots FROM tbl_IBReferal WHERE MasterId = 303"), 6);
+        }
+
+        /// <summary>
+        /// The affiliate sharing engine (in affiliate mode), fed by the backfill of balance snapshots:
+        /// 344 and 348 earn 500 cash-back each, 10% of it is shared through a one-level plan although
+        /// their chains (-> 347 -> 346) are two levels deep.
+        /// </summary>
+        [Fact]
+        public void SharingEngine_PaysTheLevelsOfTheDeepestTierWhenTheChainIsDeeperThanThePlan()
+        {
+            DateTime dtSnap = new DateTime(2026, 1, 5);
+            foreach (string sAccount in new[] { "IB344", "IB348" })
+                fx.Exec("INSERT INTO tbl_WLT_User_Bal_Snap_T ([Timestamp], Account, Balance, Min_Bal, Max_Bal) VALUES (@p0, @p1, 250000, 250000, 250000)", dtSnap, sAccount);
+            fx.Service.oCommissionAFL.BACKFILL_CALC_CB_LVL();
+
+            string sPaid = "SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 347 AND [From] IN (344, 348) AND [Level] = 1 AND Commission = 2.5 AND [Timestamp] = @p0";
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val(sPaid, dtSnap)) == 2, 90));
+            Assert.Equal(0, Convert.ToInt32(Val("SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 346")));
+            // both level payments of the same time add up in the admin's daily level income
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToDouble(Val("SELECT [Value] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap) ?? 0.0) == 100, 20));
+            Assert.Equal(5.0, (double)Val("SELECT [Commission] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap), 6);
+        }
+    }
+}
