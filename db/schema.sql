@@ -1083,3 +1083,8 @@ INSERT INTO [dbo].[tbl_Stat_CalcTm] ([StatTm], [Duration_Min], [Adjustment], [St
 INSERT INTO [dbo].[tbl_Stat_Overall_Snap] ([w_Deposit], [w_Withdraw], [a_Deposit], [a_Withdraw], [Lots], [Profit], [Loss], [NetPL], [Commission], [ActiveTrader], [InActiveTrader], [LastUpdated]) VALUES (0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '2026-01-01 00:00:00');
 INSERT INTO [dbo].[tbl_AFL_Adm_Ovl_Com] ([DailyCash], [LvlIncome], [Val1], [Val2], [Val3], [Val4], [Val5], [LastTm]) VALUES (0, 0, 0, 0, 0, 0, 0, '2026-01-01 00:00:00');
 INSERT INTO [dbo].[tbl_Settings_Misc] ([ResetURL], [Fee_Source]) VALUES ('', 0);
+
+-- Settings that point at this machine: the stand-ins of the README's start (SMTP on 2525, rate sources on 8480).
+INSERT INTO [dbo].[tbl_Mail_SMTP] ([DealerId], [Server], [Port], [PartnerId], [UserName], [Password], [EnableSSL], [Timeout]) VALUES (1001, '127.0.0.1', 2525, 1001, 'noreply@nx.test', '', 0, 10000);
+INSERT INTO [dbo].[tbl_Curr_Source] ([CurrSourceID], [Type], [PriorityIdx], [URL], [Base], [LastScan], [Status]) VALUES (1, 1, 1, 'http://127.0.0.1:8480/openrate', 'USD', '2026-01-01 00:00:00', 1);
+INSERT INTO [dbo].[tbl_Curr_Source] ([CurrSourceID], [Type], [PriorityIdx], [URL], [Base], [LastScan], [Status]) VALUES (2, 2, 2, 'http://127.0.0.1:8480/exchrate/', 'USD', '2026-01-01 00:00:00', 1);

@@ -40,8 +40,9 @@ namespace NxTests
             string sSeeds = Path.Combine(SqlStandIn.RepoRoot, "tests", typeof(ServiceFixture).Assembly.GetName().Name, "Seeds");
             foreach (string sFile in Directory.Exists(sSeeds) ? Directory.GetFiles(sSeeds, "*.sql") : new string[0])
                 Exec(File.ReadAllText(sFile));
-            Exec("INSERT INTO tbl_Mail_SMTP (DealerId, Server, Port, PartnerId, UserName, Password, EnableSSL, Timeout) VALUES (1001, '127.0.0.1', @p0, 1001, 'noreply@nx.test', '', 0, 10000)", SmtpPort);
-            Exec("INSERT INTO tbl_Curr_Source (CurrSourceID, [Type], PriorityIdx, URL, Base, LastScan, [Status]) VALUES (1, 1, 1, @p0, 'USD', '2024-01-01', 1), (2, 2, 2, @p1, 'USD', '2024-01-01', 1)", "http://127.0.0.1:" + HttpPort + "/openrate", "http://127.0.0.1:" + HttpPort + "/exchrate/");
+            // the settings rows of db/schema.sql, pointed at this run's stand-ins
+            Exec("UPDATE tbl_Mail_SMTP SET Port = @p0 WHERE DealerId = 1001", SmtpPort);
+            Exec("UPDATE tbl_Curr_Source SET URL = REPLACE(URL, ':8480/', @p0)", ":" + HttpPort + "/");
 
             Environment.SetEnvironmentVariable("NX_GATEWAY_URL", "http://127.0.0.1:" + HttpPort + "/");
             string sIni = Path.Combine(WorkDir, "NxService.ini");
