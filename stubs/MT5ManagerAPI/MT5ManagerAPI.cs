@@ -65,12 +65,6 @@ namespace MT5ManagerAPI
                     Volume = double.Parse(f[6], CultureInfo.InvariantCulture),
                     Profit = double.Parse(f[7], CultureInfo.InvariantCulture)
                 };
-                if (blnTrade)
-                    oAll.Profit += oDeal.Profit;
-                else if (oDeal.Profit >= 0)
-                    oAll.Deposit += oDeal.Profit;
-                else
-                    oAll.Withdraw += oDeal.Profit;
                 oAll.lstDeal.Add(oDeal);
             }
             return oAll;
