@@ -1,5 +1,8 @@
 using StructNxLib;
 using System;
+using System.Collections;
+using System.Data.SqlClient;
+using System.IO;
 using System.Threading;
 
 namespace NxService
@@ -44,14 +47,48 @@ namespace NxService
             oUserKYC = new UserKYCAPI.UserKYCAPI(oLog, oDB, "UserKYC.log");
             oVerification = new VerificationAPI.VerificationAPI(oLog, oDB, "Verification.log");
             oWallet = new WalletAPI.WalletAPI(oLog, oDB, "Wallet.log");
+            Hashtable htWalletUsers = new Hashtable(), htProfiles = new Hashtable();
+            READ_USERS(oDB, htWalletUsers, htProfiles);
+            oWallet.INITIAL_WALLET_PR(htWalletUsers);
             oCommissionAFL = new CommissionLib.CommissionLib(oLog, oDB, "CommissionAFL.log");
             if (oConfig.oMT_DLL_Path != null && !string.IsNullOrEmpty(oConfig.oMT_DLL_Path.Path))
             {
                 oCommissionIB = new CommissionLib.CommissionLib(oLog, oDB, oConfig.oMT_DLL_Path, "CommissionIB.log");
                 oCommissionIB.Evt_WLT_Trans += CREDIT_IB_COMMISSION;
+                oCommissionIB.INITIAL_USER_PROFILE_HASH(htProfiles);
                 oCommissionIB.INITIALIZE_IB_COMM();
             }
             oLogger.logMsg("NxService: every library is set up", LogItemSeverity.logSeverityInfo);
+        }
+
+        /// <summary>
+        /// Reads the users of tbl_Users once, keyed by ProfileID as their readers look them up: for
+        /// the wallet as CMT_USER_INFO (e-mail in oContact), for the IB commission as TRX_PROFILE.
+        /// </summary>
+        private void READ_USERS(DBConfigNxINI oDB, Hashtable htWalletUsers, Hashtable htProfiles)
+        {
+            try
+            {
+                string sConn = new SqlConnectionStringBuilder { DataSource = oDB.DataSource, UserID = oDB.UserID, Password = oDB.Password, InitialCatalog = oDB.InitialCataLog, IntegratedSecurity = false, ConnectTimeout = 30 }.ConnectionString;
+                using (SqlConnection oConn = new SqlConnection(sConn))
+                using (SqlCommand oCmd = new SqlCommand("SELECT ProfileID, First, Last, Email, Phone FROM tbl_Users WHERE ProfileID IS NOT NULL", oConn))
+                {
+                    oConn.Open();
+                    using (SqlDataReader oRead = oCmd.ExecuteReader())
+                        while (oRead.Read())
+                        {
+                            int Profile = Convert.ToInt32(oRead.GetValue(0));
+                            string First = Convert.ToString(oRead.GetValue(1)), Email = Convert.ToString(oRead.GetValue(3)), Phone = Convert.ToString(oRead.GetValue(4));
+                            htWalletUsers[Profile] = new STRUCT_MASTER.CMT_USER_INFO { LoginID = Profile, First = First, Last = Convert.ToString(oRead.GetValue(2)), oContact = new STRUCT_MASTER.CMT_USER_CONTACT { LoginID = Profile, Email = Email, Phone = Phone } };
+                            htProfiles[Profile] = new StructCRMLib.TRX_PROFILE { First = First, Email = Email, Phone = Phone };
+                        }
+                }
+                oLogger.logMsg("READ_USERS: " + htWalletUsers.Count + " users", LogItemSeverity.logSeverityInfo);
+            }
+            catch (Exception ex)
+            {
+                oLogger.logMsg("READ_USERS: " + ex.Message, LogItemSeverity.logSeverityError);
+            }
         }
 
         /// <summary>
@@ -62,6 +99,11 @@ namespace NxService
         {
             int Profile = Convert.ToInt32(e.oTrans.ReferBy);
             STRUCT_MASTER.CMT_USER_ACCOUNT_INFO oAccount = oWallet.GET_USER_ACCOUNT_BY_TAG(Profile, "BALANCE");
+            if (string.IsNullOrEmpty(oAccount.Account))
+            {
+                oLogger.logMsg("CREDIT_IB_COMMISSION: no BALANCE account of " + Profile + " for " + e.oTrans.Remarks + " " + e.oTrans.Amt, LogItemSeverity.logSeverityError);
+                return;
+            }
             Ret_STRING oRet = oWallet.MAKE_WALLET_CREDIT(Profile, oAccount.Account, e.oTrans.Amt);
             oLogger.logMsg("CREDIT_IB_COMMISSION: " + e.oTrans.Remarks + " " + e.oTrans.Amt + " to " + oAccount.Account + " ref " + oRet.Result, LogItemSeverity.logSeverityInfo);
         }
@@ -71,6 +113,11 @@ namespace NxService
             if (args.Length != 1)
             {
                 Console.Error.WriteLine("usage: NxService.exe <ini>");
+                Environment.Exit(2);
+            }
+            if (!File.Exists(args[0]))
+            {
+                Console.Error.WriteLine("NxService: no INI file at " + args[0]);
                 Environment.Exit(2);
             }
             new NxService(args[0]);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Xunit;
 
 namespace NxTests
@@ -18,6 +19,16 @@ namespace NxTests
                 S.oSupportTicket, S.oUserKYC, S.oVerification, S.oWallet, S.oCommissionAFL, S.oCommissionIB }, Assert.NotNull);
             // [API SESSION] sizes the session tokens
             Assert.Equal(35, S.oAuthentication.GENERATE_USER_SESSION(7).Session.Length);
+        }
+
+        [Fact]
+        public void StartRefusesAMissingIni()
+        {
+            Process oProc = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(NxService.NxService).Assembly.Location + "\" /no/such.ini") { UseShellExecute = false, RedirectStandardError = true });
+            string sErr = oProc.StandardError.ReadToEnd();
+            oProc.WaitForExit();
+            Assert.Equal(2, oProc.ExitCode);
+            Assert.Equal("NxService: no INI file at /no/such.ini", sErr.Trim());
         }
     }
 }
