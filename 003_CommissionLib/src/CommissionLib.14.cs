@@ -648,6 +648,7 @@ namespace CommissionLib
 
                 DateTime dtFrom = Convert.ToDateTime(oFilter.dtFrom);
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
+                dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
                 // Only the first row of the overall table is read.
                 string strQry = "select Commission from [tbl_IB_Adm_Earn_Ovl] with (nolock) ";
@@ -666,7 +667,7 @@ namespace CommissionLib
                 }
 
                 //-------- counter 
-                strQry = "Select count(*) from tbl_IB_Adm_Daily_Earn with (nolock) where [Timestamp] > @dtFrom and [Timestamp] <= @dtTo";
+                strQry = "Select count(*) from tbl_IB_Adm_Daily_Earn with (nolock) where [Timestamp] >= @dtFrom and [Timestamp] <= @dtTo";
 
                 using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
                 {
@@ -685,9 +686,7 @@ namespace CommissionLib
                 // Daily commission
                 strQry = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [Timestamp] desc) RowNr, Commission, FromCount, [Timestamp] from tbl_IB_Adm_Daily_Earn ";
                 strQry += " with (nolock) ";
-                // The end bound here is strict (<), while the count query above uses <=. A row
-                // stamped exactly at dtTo is counted but not listed.
-                strQry += "  where [Timestamp] > @dtFrom and [Timestamp] < @dtTo ";
+                strQry += "  where [Timestamp] >= @dtFrom and [Timestamp] <= @dtTo ";
                 strQry = strQry + " ) t WHERE RowNr BETWEEN " + oFilter.Initial.ToString() + " AND " + oFilter.MaxCount.ToString();
 
                 using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))

@@ -458,6 +458,8 @@ namespace CommissionLib
                     // set from the identity returned by the insert.
                     if (isDefalt == 1)
                         DefID = Convert.ToInt32(result);
+                    // The trade worker and the package mapping read the plans from ht_Commission.
+                    foreach (IBNx_COMISSION_ADD_GET oComm in GET_IBNx_COMMISSION_PLAN(new TRX_IN_PARAM { Reserve1 = "0" })) ht_Commission[oComm.CommissionId] = oComm;
 
                     // Result is true whether a row was inserted or updated, and the message text
                     // is the same for both.
@@ -582,6 +584,7 @@ namespace CommissionLib
                     {
                         cmd.Parameters.Add("@CommisisonId", CommID);
                         cmd.ExecuteNonQuery();
+                        ht_Commission.Remove(CommID);
 
                         DelPlanRet.Result = true;
                         DelPlanRet.MSG_USER = "Commisison Deleted successfully ";
@@ -646,6 +649,7 @@ namespace CommissionLib
                         Ret.MSG_USER = "Set Default updated successfully ";
                         // DefID is set only after the UPDATE has run without throwing.
                         DefID = commId;
+                        foreach (IBNx_COMISSION_ADD_GET oComm in GET_IBNx_COMMISSION_PLAN(new TRX_IN_PARAM { Reserve1 = "0" })) ht_Commission[oComm.CommissionId] = oComm;
                     }
                 }
                 else

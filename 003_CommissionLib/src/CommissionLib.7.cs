@@ -30,14 +30,14 @@ namespace CommissionLib
                     InitializeDB();
 
                 DateTime dtFrom = Convert.ToDateTime(oFilter.dtFrom);
-                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 1);
+                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 0);
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
                 int ReferBy = Convert.ToInt32(oFilter.Value);
 
                 string query = "select oEarn.Commission, oRefer.TotalBusiness, oRefer.TotalLots, oRefer.TotalRefer  from tbl_IB_Earn oEarn with (nolock), tbl_IBReferal oRefer with (nolock) ";
-                query += " where  oEarn.[Profile] = oRefer.ReferredBy and oEarn.[Profile] = @Profile ";
+                query += " where  oEarn.[Profile] = oRefer.MasterId and oEarn.[Profile] = @Profile ";
 
                 using (SqlCommand cmdF = new SqlCommand(query, oConnection))
                 {
@@ -60,7 +60,7 @@ namespace CommissionLib
                 }
 
                 string queryCount = "Select count(*) from tbl_IB_SubIB_Earn oCommObj with (nolock), tbl_Users oUser with (nolock)  where oUser.ProfileId = oCommObj.Profile and oCommObj.Referral = @Profile and ";
-                queryCount += " oCommObj.[Timestamp] > @dtFrom and oCommObj.[Timestamp] < @dtTo ";
+                queryCount += " oCommObj.[Timestamp] >= @dtFrom and oCommObj.[Timestamp] <= @dtTo ";
 
                 using (SqlCommand cmdQCount = new SqlCommand(queryCount, oConnection))
                 {
@@ -83,7 +83,7 @@ namespace CommissionLib
 
                 string query1 = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oCommObj.[Timestamp] desc) RowNr, oCommObj.Commission, oCommObj.Lot, oCommObj.[Level], oUser.[First], oUser.Email, ";
                 query1 += " oCommObj.[Timestamp], oUser.[ProfileId] from tbl_IB_SubIB_Earn oCommObj with (nolock), tbl_Users oUser with (nolock)  where oUser.ProfileId = oCommObj.Profile and oCommObj.Referral = @Profile and ";
-                query1 += " oCommObj.[Timestamp] > @dtFrom and oCommObj.[Timestamp] < @dtTo ";
+                query1 += " oCommObj.[Timestamp] >= @dtFrom and oCommObj.[Timestamp] <= @dtTo ";
 
                 query1 += " ) t WHERE RowNr BETWEEN @Initial AND @MaxCount ";
 
@@ -146,7 +146,7 @@ namespace CommissionLib
             try
             {
                 DateTime dtFrom = Convert.ToDateTime(oFilter.dtFrom);
-                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 1);
+                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 0);
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
@@ -164,7 +164,7 @@ namespace CommissionLib
                 }
 
                 string query = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [Timestamp] desc) RowNr, Commission, Lot, Account, [Timestamp], Level from tbl_IB_SubIB_Comm where Profile = @Profile and ";
-                query += "  [Referral] = @ReferBy and [Timestamp] > @dtFrom and [Timestamp] < @dtTo ";
+                query += "  [Referral] = @ReferBy and [Timestamp] >= @dtFrom and [Timestamp] <= @dtTo ";
 
                 query += " ) t WHERE RowNr BETWEEN @Initial AND @MaxCount ";
 
@@ -845,6 +845,9 @@ namespace CommissionLib
 
                         oRetResult.Result = true;
                         oRetResult.MSG_USER = "Commission plan updated for the profile ";
+                        // The trade worker reads the profile's plan from ht_Profile_IB_Info.
+                        if (ht_Profile_IB_Info.Contains(lMasterId))
+                            ((IB_PROFILE_INFO)ht_Profile_IB_Info[lMasterId]).CommID = commId;
 
                         oLogMsg.logMsg("UPDATE_REFERAL_COMM_PLAN: " + oRetResult.MSG_USER, StructNxLib.LogItemSeverity.Information);
 

@@ -47,8 +47,13 @@ namespace CommissionTests
             Assert.True(oIB.UPDATE_IBNx_COMMISSION_PLAN_SET_DEF(new TRX_IN_PARAM { Reserve1 = "1" }).Result);
 
             Assert.Equal("Commisison Id Not Valid ", oIB.DEL_IBNx_COMMISSION_PLAN(new TRX_IN_PARAM { Reserve1 = "999" }).MSG_USER);
+            var oMap = new IB_PKG_COMM_ADD { PkgID = 302, CommID = nId };
+            Assert.True(oIB.ADD_ADM_DEF_PKG_COMM(oMap).Result);
             Assert.True(oIB.DEL_IBNx_COMMISSION_PLAN(new TRX_IN_PARAM { Reserve1 = nId.ToString() }).Result);
             Assert.Equal(0, Convert.ToInt32(fx.Scalar("SELECT count(*) FROM tbl_IBCommission_Plan WHERE CommissionId = @p0", nId)));
+            // a package mapped to the deleted plan no longer shows its name
+            Assert.Null(oIB.GET_ADM_DEF_PLG_COMM(new TRX_IN_PARAM()).Single(x => x.PkgID == 302).Comm);
+            Assert.True(oIB.DEL_ADM_DEF_PKG_COMM(oMap).Result);
         }
 
         private static List<IBNx_LVL_COMM_INFO> Tiers(params double[] Comm)

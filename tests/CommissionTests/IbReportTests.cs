@@ -59,6 +59,8 @@ namespace CommissionTests
         {
             TRX_IB_EARN_ALL_v2 oByRefer = oIB.GET_CLIENT_IB_COMM(June("340"));
             Assert.Contains(oByRefer.Commission, new[] { 7.5, 2.25 });
+            // the IB's own totals (its referral row), not its client's
+            Assert.Equal(new[] { 50.5, 1.25, 1 }, new[] { oByRefer.T_Business, oByRefer.T_Lots, oByRefer.T_Referred });
             Assert.Equal(1, oByRefer.Count);
             TRX_IB_EARN_BY_REFER oRow = Assert.Single(oByRefer.lstEarn);
             Assert.Equal(341L, oRow.Profile);
@@ -82,6 +84,25 @@ namespace CommissionTests
             TRX_IB_SUBIB_EARN_ALL oSub = oIB.GET_CNLT_IB_SUBIB_COMM(new IBNx_SUBID_FILTER_INFO { CommID = 77 });
             Assert.Equal(77, oSub.CommID);
             Assert.Equal(341, Assert.Single(oSub.lstEarn_SubIB).Referal.UserID);
+        }
+
+        /// <summary>Commission is stamped at midnight: a range includes its first and its last day.</summary>
+        [Fact]
+        public void DayRanges_IncludeTheCommissionOfTheirFirstAndLastDay()
+        {
+            FILTER_INFO oDay = June("340");
+            oDay.dtFrom = oDay.dtTo = "2024-06-10";
+            TRX_IB_EARN_ALL_v2 oByRefer = oIB.GET_CLIENT_IB_COMM(oDay);
+            Assert.Equal(1, oByRefer.Count);
+            Assert.Equal(7.5, Assert.Single(oByRefer.lstEarn).Comm);
+
+            oDay = June("340", "341");
+            oDay.dtFrom = oDay.dtTo = "2024-07-01";
+            Assert.Equal(1.0, Assert.Single(oIB.GET_CLIENT_ACCOUNT_BY_IB_COMM(oDay).lstAccount).Comm);
+
+            TRX_IB_ADM_EARN_ALL oDaily = oIB.GET_ADM_IB_COMM_BY_RANGE(new FILTER_INFO { dtFrom = "2024-06-10", dtTo = "2024-06-11", Initial = 1, MaxCount = 10 });
+            Assert.Equal(2, oDaily.Count);
+            Assert.Equal(new[] { 2.25, 7.5 }, oDaily.lstEarn.Select(x => x.Comm));
         }
 
         [Fact]

@@ -13,8 +13,8 @@ namespace CommissionTests
     /// <summary>
     /// The IB workers the program starts (CommissionLib in IB mode, INITIALIZE_IB_COMM called by
     /// NxService): deals in the MT5 stand-in become multi-level commission, statistics, referral
-    /// business and a wallet credit of the referrer. Chain 300 &lt;- 301 &lt;- 302 and the top-level
-    /// trader 303 are seeded in Seeds/ib.sql.
+    /// business and a wallet credit of the referrer. Chain 300 &lt;- 301 &lt;- 302, the top-level
+    /// trader 303 and the chain 305 &lt;- 306 are seeded in Seeds/ib.sql.
     /// </summary>
     [Collection("service")]
     public class IbWorkerTests
@@ -47,6 +47,14 @@ namespace CommissionTests
                 fx.Service.oWallet.INITIAL_WALLET_PR(new Hashtable { { 300, new CMT_USER_INFO { LoginID = 300, First = "Ian", oContact = new CMT_USER_CONTACT { Email = "ian@ib.test" } } } });
                 oIB.ADD_PROFILE_REFER_ACCOUNT(302, 5302);
                 oIB.ADD_PROFILE_REFER_ACCOUNT(303, 5303);
+                // a plan added while the program runs, re-pointed at sharing plan 302, and 306 moved onto it
+                var oPlan = new IBNx_COMISSION_ADD_GET { oCommmission = new IBNx_COMISSION { Commission = "IB-P2", Broker_ShareID = 301, Broker_Share = 8 } };
+                oIB.ADD_IBNx_COMMISSION_PLAN(oPlan);
+                oPlan.CommissionId = Convert.ToInt32(fx.Scalar("SELECT CommissionId FROM tbl_IBCommission_Plan WHERE CommissionName = 'IB-P2'"));
+                oPlan.oCommmission.Broker_ShareID = 302;
+                oIB.ADD_IBNx_COMMISSION_PLAN(oPlan);
+                oIB.UPDATE_REFERAL_COMM_PLAN(new TRX_IN_PARAM { Reserve1 = "306", Reserve2 = oPlan.CommissionId.ToString() });
+                oIB.ADD_PROFILE_REFER_ACCOUNT(306, 5306);
 
                 DateTime dtCursor = Convert.ToDateTime(fx.Scalar("SELECT StatTm FROM tbl_Stat_CalcTm"));
                 DateTime dtTrade = dtCursor.AddHours(3).AddMinutes(30);
@@ -56,6 +64,7 @@ namespace CommissionTests
                 File.WriteAllText(Path.Combine(fx.Mt5Dir, "deals.txt"),
                     "5302 " + dtTrade.ToString("yyyy-MM-dd HH:mm:ss") + " TRADE EURUSD BUY 4000 10\n" +
                     "5303 " + dtTrade.ToString("yyyy-MM-dd HH:mm:ss") + " TRADE GBPUSD SELL 2000 -5\n" +
+                    "5306 " + dtTrade.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + " TRADE EURUSD BUY 4000 10\n" +
                     "5302 " + sOld + " TRADE EURUSD SELL 2500 7\n" +
                     "5303 " + sOld + " TRADE EURUSD SELL 2500 7\n");
                 oIB.INITIALIZE_USR_STAT();
@@ -103,6 +112,25 @@ namespace CommissionTests
                 Assert.DoesNotContain(lstEvt, e => e.MasterID == 303);
             }
             Assert.True(Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) > dtDeal);
+        }
+
+        /// <summary>
+        /// The plan added and changed in Trade() while the program runs is named in the package mapping,
+        /// and 306's 0.4 lot of the next day is paid through its sharing plan 302: 10 per lot to 305.
+        /// </summary>
+        [Fact]
+        public void RunTimePlan_IsNamedInThePackageMappingAndPaysTheReferralMovedOntoIt()
+        {
+            DateTime dtDay = Trade().AddDays(1).AddMinutes(30).Date;
+            CommissionLib.CommissionLib oIB = fx.Service.oCommissionIB;
+            var oMap = new IB_PKG_COMM_ADD { PkgID = 306, CommID = Convert.ToInt32(Val("SELECT CommissionId FROM tbl_IBCommission_Plan WHERE CommissionName = 'IB-P2'")) };
+            Assert.True(oIB.ADD_ADM_DEF_PKG_COMM(oMap).Result);
+            Assert.Equal("IB-P2", oIB.GET_ADM_DEF_PLG_COMM(new TRX_IN_PARAM()).Single(x => x.PkgID == 306).Comm);
+            Assert.True(oIB.DEL_ADM_DEF_PKG_COMM(oMap).Result);
+
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val("SELECT count(*) FROM tbl_IB_Earn WHERE [Profile] = 305")) == 1, 90));
+            Assert.Equal(4.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 305"), 6);
+            Assert.Equal(4.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 306 AND [Referral] = 305 AND [Level] = 1 AND [Timestamp] = @p0", dtDay), 6);
         }
 
         [Fact]

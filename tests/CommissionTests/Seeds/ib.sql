@@ -5,18 +5,22 @@ INSERT INTO tbl_IBCommission_Plan (CommissionName, TradeBreak, Broker_Share_ID, 
 -- sharing plan 301: a chain of two pays 5 per lot to level 1; a chain of three pays 5 and 2.5 per lot
 INSERT INTO tbl_IBSharing_Lvl (SharingID, LevelIndex, SharingSource, Leve1, Leve2, Leve3, Leve4, Leve5, Leve6, Leve7, Leve8, Leve9, Leve10) VALUES (301, 1, 1, '5,0,0', '', '', '', '', '', '', '', '', '');
 INSERT INTO tbl_IBSharing_Lvl (SharingID, LevelIndex, SharingSource, Leve1, Leve2, Leve3, Leve4, Leve5, Leve6, Leve7, Leve8, Leve9, Leve10) VALUES (301, 2, 1, '5,0,0', '2.5,0,0', '', '', '', '', '', '', '', '');
+-- sharing plan 302 (for a plan added at run time): a chain of two pays 10 per lot to level 1
+INSERT INTO tbl_IBSharing_Lvl (SharingID, LevelIndex, SharingSource, Leve1, Leve2, Leve3, Leve4, Leve5, Leve6, Leve7, Leve8, Leve9, Leve10) VALUES (302, 1, 1, '10,0,0', '', '', '', '', '', '', '', '', '');
 
--- referral rows: 300 <- 301 <- 302 and 303 (traders 302, 303); 320 <- 321 <- 322 (tree views); 330, 331 (maintenance); 340 <- 341 (reports)
+-- referral rows: 300 <- 301 <- 302, 303 and 305 <- 306 (traders 302, 303, 306); 320 <- 321 <- 322 (tree views); 330, 331 (maintenance); 340 <- 341 (reports)
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (300, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (301, 300, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (302, 301, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (303, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (305, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (306, 305, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (320, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (321, 320, 1, 1, 10.5, 2.25, 1, 4.5, 0.75, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (322, 321, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (330, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (331, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
-INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (340, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (340, 0, 1, 1, 50.5, 1.25, 1, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (341, 340, 1, 1, 100, 1.5, 0, 100, 1.5, 0, 0, 0, 0, 0);
 
 INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (321, 'Ivo', 'One', 'ivo@ib.test', '321', 'RC321', '2024-01-02 00:00:00');
@@ -28,11 +32,12 @@ INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedO
 INSERT INTO tbl_User_Account_Lmt (LoginId, Account, Currency, Status, Balance, Pending, Status_PerTrans_Recv, Lmt_PerTrans_Recv, Lmt_Daily_Recv, Curr_Daily_Recv, Lmt_Overall_Recv, Curr_Overall_Recv, Status_PerTrans_Send, Lmt_PerTrans_Send, Lmt_Daily_Send, Curr_Daily_Send, Lmt_Overall_Send, Curr_Overall_Send, Status_PerTrans_Dept, Lmt_PerTrans_Dept, Lmt_Daily_Dept, Curr_Daily_Dept, Lmt_Overall_Dept, Curr_Overall_Dept, Status_PerTrans_WDraw, Lmt_PerTrans_WDraw, Lmt_Daily_WDraw, Curr_Daily_WDraw, Lmt_Overall_WDraw, Curr_Overall_WDraw, CreatedOn, UpdatedOn, Fee_Dept, Fee_WDraw, Fee_Send, Fee_Recv, Process_Dept, Process_WDraw, Process_Send, Process_Recv, Debit, Credit, Tag)
 VALUES (300, '3000000300', 'USD', 1, 0, 0, 1, 1000000, 1000000, 0, 1000000, 0, 1, 1000000, 1000000, 0, 1000000, 0, 1, 1000000, 1000000, 0, 1000000, 0, 1, 1000000, 1000000, 0, 1000000, 0, '2024-01-01 00:00:00', '2024-01-01 00:00:00', 0, 0, 0, 0, 1, 1, 1, 1, 1, 1, 'BALANCE');
 
--- June 2024 commission of IB 340 from client 341, for the reports
+-- June 2024 commission of IB 340 from client 341 (and an account entry stamped at midnight of 1 July), for the reports
 INSERT INTO tbl_IB_Earn ([Profile], [Commission], [Timestamp], [FromCount], [Status]) VALUES (340, 7.5, '2024-06-10 00:00:00', 2, 1);
 INSERT INTO tbl_IB_Earn ([Profile], [Commission], [Timestamp], [FromCount], [Status]) VALUES (340, 2.25, '2024-06-30 10:00:00', 1, 1);
 INSERT INTO tbl_IB_SubIB_Earn ([EarNID], [Profile], [Referral], [Commission], [Timestamp], [Level], [Lot], [Status]) VALUES (77, 341, 340, 7.5, '2024-06-10 00:00:00', 1, 1.5, 1);
 INSERT INTO tbl_IB_SubIB_Comm ([Account], [Profile], [Referral], [Commission], [Timestamp], [Level], [Lot]) VALUES (5341, 341, 340, 7.5, '2024-06-10 12:00:00', 1, 1.5);
+INSERT INTO tbl_IB_SubIB_Comm ([Account], [Profile], [Referral], [Commission], [Timestamp], [Level], [Lot]) VALUES (5341, 341, 340, 1.0, '2024-07-01 00:00:00', 1, 0.2);
 INSERT INTO tbl_IB_Adm_Daily_Earn ([Commission], [Timestamp], [FromCount]) VALUES (7.5, '2024-06-10 00:00:00', 2);
 INSERT INTO tbl_IB_Adm_Daily_Earn ([Commission], [Timestamp], [FromCount]) VALUES (2.25, '2024-06-11 00:00:00', 1);
 
