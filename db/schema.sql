@@ -1088,3 +1088,13 @@ INSERT INTO [dbo].[tbl_Settings_Misc] ([ResetURL], [Fee_Source]) VALUES ('', 0);
 INSERT INTO [dbo].[tbl_Mail_SMTP] ([DealerId], [Server], [Port], [PartnerId], [UserName], [Password], [EnableSSL], [Timeout]) VALUES (1001, '127.0.0.1', 2525, 1001, 'noreply@nx.test', '', 0, 10000);
 INSERT INTO [dbo].[tbl_Curr_Source] ([CurrSourceID], [Type], [PriorityIdx], [URL], [Base], [LastScan], [Status]) VALUES (1, 1, 1, 'http://127.0.0.1:8480/openrate', 'USD', '2026-01-01 00:00:00', 1);
 INSERT INTO [dbo].[tbl_Curr_Source] ([CurrSourceID], [Type], [PriorityIdx], [URL], [Base], [LastScan], [Status]) VALUES (2, 2, 2, 'http://127.0.0.1:8480/exchrate/', 'USD', '2026-01-01 00:00:00', 1);
+
+-- Mail templates of dealer 1001, one per MailType the code sends, with the tokens its caller fills.
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'OTP_EMAIL', 'OTP [#OTP]', 'Dear [#User_Name], your OTP is [#OTP].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'LOGIN_CREDENTIALS', 'Your login credentials', 'Dear [#User_Name], log in with [#Email] and password [#Pass].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'WLT_ACCOUNT', 'Wallet [#ACCOUNT] opened', 'Dear [#User_Name], your [#CURRENCY] wallet account [#ACCOUNT] was opened on [#TIME].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'WLT_CASHCARD_CREATE', 'Cash card [#REFERENCE]', 'Dear [#User_Name], a cash card of [#AMOUNT] [#CURRENCY] was issued from [#WLT_ACCOUNT] on [#TIME].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'WLT_CASHCARD_REDEEM', 'Cash card [#REFERENCE] redeemed', 'Dear [#User_Name], [#AMOUNT] [#CURRENCY] was credited to [#WLT_CREDIT_ACCOUNT] on [#TIME].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'AFL_SIGNUP', 'Signup code [#Code]', 'Dear [#User_Name], your signup code is [#Code].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'AFL_RESET_URL', 'Reset token [#Token]', 'Dear [#User_Name], your password reset token is [#Token].', '', '');
+INSERT INTO [dbo].[tbl_Mail_Template] ([DealerId], [MailType], [MailSubject], [MailBody], [MailCc], [MailBcc]) VALUES (1001, 'AFL_RESET_PWD', 'New password [#Pass]', 'Dear [#User_Name], your new password is [#Pass].', '', '');

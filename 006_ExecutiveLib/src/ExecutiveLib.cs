@@ -17,6 +17,7 @@ namespace ExecutiveLib
         SqlConnection oConnection = null;
         LoggerNxLib.LoggerNxLib oLogMsg = null;
         GenerateRefLib.GenerateRefLib oGenerateObj = null;
+        MailerNxLib.MailerNxLib oMailerObj = null;
 
         Queue quLogs = new System.Collections.Queue();
 
@@ -63,6 +64,7 @@ namespace ExecutiveLib
                     InitializeDB();
 
                     oGenerateObj = new GenerateRefLib.GenerateRefLib(oLoggerINI, oDBConfig," GenerateRefExec.log");
+                    oMailerObj = new MailerNxLib.MailerNxLib(oLoggerINI, oDBConfig, "MailerExec.log");
 
                     StructNxLib.GENERATE_REF_CFG oGenCfg = new StructNxLib.GENERATE_REF_CFG();
                     oGenCfg.oStatus = StructNxLib.ENABLE_DISABLE.ENABLE;
@@ -185,6 +187,17 @@ namespace ExecutiveLib
                 }
             }
             return new string(chars).ToLower();
+        }
+
+        // mails a new executive the generated password, by the LOGIN_CREDENTIALS template VerificationAPI uses
+        private void MAIL_EXEC_PWD(StructNxLib.EXECUTIVE_INFO oExec, string GenPwd)
+        {
+            MAILER_PARAM oMailerParam = new MAILER_PARAM();
+            oMailerParam.lstTo = new List<String> { oExec.Email };
+            oMailerParam.htTemplate = new Hashtable { { "[#User_Name]", oExec.Name }, { "[#Email]", oExec.Email }, { "[#Pass]", GenPwd } };
+            oMailerParam.MailType = "LOGIN_CREDENTIALS";
+            oMailerParam.Dealer = 1001;
+            oMailerObj.MAKE_EMAIL(oMailerParam);
         }
 
 
@@ -854,6 +867,7 @@ namespace ExecutiveLib
                             oRet.Result = true;
                             oRet.MSG_USER = "Exective added successfully ";
                             oLogMsg.logMsg("ADD_EXECUTVE: " + oRet.MSG_USER, LogItemSeverity.ERROR);
+                            MAIL_EXEC_PWD(oExec, GenPwd);
 
 
                             StructNxLib.EXEC_INFO_SNAP oExecSnap = new EXEC_INFO_SNAP();
@@ -1121,6 +1135,7 @@ namespace ExecutiveLib
                             oRet.Result = nExecID;
                             oRet.MSG_USER = "Exective added successfully ";
                             oLogMsg.logMsg("ADD_EXECUTVE: " + oRet.MSG_USER, LogItemSeverity.ERROR);
+                            MAIL_EXEC_PWD(oExec, GenPwd);
 
 
                             StructNxLib.EXEC_INFO_SNAP oExecSnap = new EXEC_INFO_SNAP();

@@ -235,14 +235,14 @@ namespace LoggerNxLib
                         using (SqlCommand command = new SqlCommand(query, oConnection))
                         {
                             command.Parameters.Add("@Timestamp", oLog.dtTime);
-                            command.Parameters.Add("@Logs", oLog.Log);
+                            command.Parameters.Add("@Logs", oLog.Log ?? "");
                             command.Parameters.Add("@LogSeverity", ((int)oLog.oSeverity));
 
-                            command.Parameters.Add("@Reserve1", oLog.oFields.Reserve1);
-                            command.Parameters.Add("@Reserve2", oLog.oFields.Reserve2);
-                            command.Parameters.Add("@Reserve3", oLog.oFields.Reserve3);
-                            command.Parameters.Add("@Reserve4", oLog.oFields.Reserve4);
-                            command.Parameters.Add("@Reserve5", oLog.oFields.Reserve5);
+                            command.Parameters.Add("@Reserve1", oLog.oFields.Reserve1 ?? "");
+                            command.Parameters.Add("@Reserve2", oLog.oFields.Reserve2 ?? "");
+                            command.Parameters.Add("@Reserve3", oLog.oFields.Reserve3 ?? "");
+                            command.Parameters.Add("@Reserve4", oLog.oFields.Reserve4 ?? "");
+                            command.Parameters.Add("@Reserve5", oLog.oFields.Reserve5 ?? "");
                         
                             command.ExecuteNonQuery();
                         }
@@ -283,7 +283,7 @@ namespace LoggerNxLib
                         using (SqlCommand command = new SqlCommand(query, oConnection))
                         {
                             command.Parameters.Add("@Timestamp", oLog.dtTime);
-                            command.Parameters.Add("@Logs", oLog.Log);
+                            command.Parameters.Add("@Logs", oLog.Log ?? "");
                             command.Parameters.Add("@LogSeverity", ((int)oLog.oSeverity));
                             command.Parameters.Add("@User", (oLog.User));
                             command.Parameters.Add("@LogSource", ((int)oLog.Source));

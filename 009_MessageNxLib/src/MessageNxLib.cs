@@ -131,8 +131,8 @@ namespace MessageNxLib
 
                     using (SqlCommand command = new SqlCommand(query, oConnection))
                     {
-                        command.Parameters.Add("@Message", (string)oMessage.MessageText);
-                        command.Parameters.Add("@Image", (string)oMessage.MessageImage);
+                        command.Parameters.Add("@Message", (string)oMessage.MessageText ?? "");
+                        command.Parameters.Add("@Image", (string)oMessage.MessageImage ?? "");
                         command.Parameters.Add("@Type", (int)oMessage.oMsg);
                         command.Parameters.Add("@DisplayType", (int)oMessage.oDisplayType);
                         command.Parameters.Add("@ClientRead", (int)oMessage.ClientRead);
@@ -156,8 +156,8 @@ namespace MessageNxLib
 
                     using (SqlCommand command = new SqlCommand(query, oConnection))
                     {
-                        command.Parameters.Add("@Message", (string)oMessage.MessageText);
-                        command.Parameters.Add("@Image", (string)oMessage.MessageImage);
+                        command.Parameters.Add("@Message", (string)oMessage.MessageText ?? "");
+                        command.Parameters.Add("@Image", (string)oMessage.MessageImage ?? "");
                         command.Parameters.Add("@MsgId", (int)oMessage.MsgId);
 
                         command.ExecuteNonQuery();

@@ -146,7 +146,7 @@ namespace SupportTicketNxLib
                             oCommand1.Parameters.Add("@Name", SqlDbType.NVarChar).Value = uSupportTkt.uTkt_Message.uName;
                             oCommand1.Parameters.Add("@SourceId", SqlDbType.Int).Value = TKTNx_SOURCE;
                             oCommand1.Parameters.Add("@Message", SqlDbType.NVarChar).Value = uSupportTkt.uTkt_Message.uMessage;
-                            oCommand1.Parameters.Add("@Attachment", SqlDbType.NVarChar).Value = uSupportTkt.uTkt_Message.uAttachment;
+                            oCommand1.Parameters.Add("@Attachment", SqlDbType.NVarChar).Value = uSupportTkt.uTkt_Message.uAttachment ?? "";
                             oCommand1.Parameters.Add("@CreatedOn", SqlDbType.DateTime).Value = Timestamp;
                             oCommand1.Parameters.Add("@Status", SqlDbType.Int).Value = (int)uSupportTkt.uTkt_Message.uStatus;
 
@@ -288,7 +288,7 @@ namespace SupportTicketNxLib
                 using (SqlCommand oCommand = new SqlCommand(sqlParam, oConnection))
                 {
                     oCommand.Parameters.Add("@Message", SqlDbType.NVarChar).Value = oTktMsg.uMessage;
-                    oCommand.Parameters.Add("@Attachment", SqlDbType.NVarChar).Value = oTktMsg.uAttachment;
+                    oCommand.Parameters.Add("@Attachment", SqlDbType.NVarChar).Value = oTktMsg.uAttachment ?? "";
                     oCommand.Parameters.Add("@Status", SqlDbType.Int).Value = (int)oTktMsg.uStatus;
 
                     // The insert and the update take different parameter sets, so this branch must

@@ -121,8 +121,8 @@ namespace UserKYCAPI
                   _oCommand.Parameters.AddWithValue("@Details", oKYC_DOC.Details);
                   _oCommand.Parameters.AddWithValue("@CreatedOn", oTime);
                   _oCommand.Parameters.AddWithValue("@UpdatedOn", oTime);
-                  _oCommand.Parameters.AddWithValue("@Details2", oKYC_DOC.Details2);
-                  _oCommand.Parameters.AddWithValue("@Details3", oKYC_DOC.Details3);
+                  _oCommand.Parameters.AddWithValue("@Details2", oKYC_DOC.Details2 ?? "");
+                  _oCommand.Parameters.AddWithValue("@Details3", oKYC_DOC.Details3 ?? "");
                   _oCommand.ExecuteNonQuery();
                   oResult.Result = true;
                   oResult.MSG_USER = "Your document been uploaded successfully ";
@@ -276,15 +276,15 @@ namespace UserKYCAPI
                _oCommand.Parameters.AddWithValue("@AnnualIncome", iAnnual);
                _oCommand.Parameters.AddWithValue("@ExpYrs", iExpyrs);
                _oCommand.Parameters.AddWithValue("@NetWorth", sWorth);
-               _oCommand.Parameters.AddWithValue("@NomineeName", oPersonalObj.NominationName);
-               _oCommand.Parameters.AddWithValue("@NomineeEmail", oPersonalObj.NominationEmail);
-               _oCommand.Parameters.AddWithValue("@NomineePan", oPersonalObj.NominationPan);
-               _oCommand.Parameters.AddWithValue("@NomineeAdhar", oPersonalObj.NominationAdhar);
+               _oCommand.Parameters.AddWithValue("@NomineeName", oPersonalObj.NominationName ?? "");
+               _oCommand.Parameters.AddWithValue("@NomineeEmail", oPersonalObj.NominationEmail ?? "");
+               _oCommand.Parameters.AddWithValue("@NomineePan", oPersonalObj.NominationPan ?? "");
+               _oCommand.Parameters.AddWithValue("@NomineeAdhar", oPersonalObj.NominationAdhar ?? "");
                _oCommand.Parameters.AddWithValue("@CreatedOn", oTime);
                _oCommand.Parameters.AddWithValue("@UpdatedOn", oTime);
                _oCommand.Parameters.AddWithValue("@Profile", oPersonalObj.ProfileId);
                _oCommand.Parameters.AddWithValue("@NomineeRelationID", oPersonalObj.NomineeRelationId);
-               _oCommand.Parameters.AddWithValue("@NomineeDOB", oPersonalObj.NomineeDOB);
+               _oCommand.Parameters.AddWithValue("@NomineeDOB", oPersonalObj.NomineeDOB ?? "");
                // The reader returned here is not disposed. With MultipleActiveResultSets enabled
                // in the connection string, the later commands on the same connection can still run
                // while it is open.
@@ -491,10 +491,10 @@ namespace UserKYCAPI
                _oCommand.Parameters.AddWithValue("@IFSC", oUserBank.IFSC);
                _oCommand.Parameters.AddWithValue("@Status", iStatus);
                _oCommand.Parameters.AddWithValue("@BankAccountNo", oUserBank.AccountNo);
-               _oCommand.Parameters.AddWithValue("@Reserve1", oUserBank.Reserve1);
-               _oCommand.Parameters.AddWithValue("@Reserve2", oUserBank.Reserve2);
-               _oCommand.Parameters.AddWithValue("@Reserve3", oUserBank.Reserve3);
-               _oCommand.Parameters.AddWithValue("@Reserve4", oUserBank.Reserve4);
+               _oCommand.Parameters.AddWithValue("@Reserve1", oUserBank.Reserve1 ?? "");
+               _oCommand.Parameters.AddWithValue("@Reserve2", oUserBank.Reserve2 ?? "");
+               _oCommand.Parameters.AddWithValue("@Reserve3", oUserBank.Reserve3 ?? "");
+               _oCommand.Parameters.AddWithValue("@Reserve4", oUserBank.Reserve4 ?? "");
                _oCommand.ExecuteNonQuery();
                oResult.Result = true;
                oResult.MSG_USER = "Bank added/modified successfully ";

@@ -400,10 +400,10 @@ namespace VerificationAPI
                     int status = (int)oOTPStatus;
                     int otp_type = oType;
                     oLogMsg.logMsg("SEND_EMAIL: " + status.ToString() + "," + oGenerateOTP.ProfileId.ToString() + "," + oType.ToString(), LogItemSeverity.INFO);
-                    if (oOTPStatus != TDK_OTP_STATUS.VERIFIED)
+                    if (oOTPStatus != TDK_OTP_STATUS.VERIFIED || oGenerateOTP.Source != TDK_OTP_SOURCE.SIGNUP)
                     {
                         //update entry
-                        String strSQL_i = "Update tbl_OTPs set [Code] = @Code, [CreatedOn] = @CreatedOn " +
+                        String strSQL_i = "Update tbl_OTPs set [Code] = @Code, [CreatedOn] = @CreatedOn, [Status] = @Status " +
                                                 " where [ProfileId] = @ProfileId and [OTP_Type] = @OTP_Type and [OTP_Source] = @OTP_Source  ";
 
                         using (SqlCommand cmd = new SqlCommand(strSQL_i, oConnection))
@@ -411,6 +411,7 @@ namespace VerificationAPI
                             cmd.Parameters.Add("@ProfileId", oGenerateOTP.ProfileId);
                             cmd.Parameters.Add("@OTP_Type", oType);
                             cmd.Parameters.Add("@CreatedOn", dtTime);
+                            cmd.Parameters.Add("@Status", oStatus);
                             cmd.Parameters.Add("@OTP_Source", (Int32)oGenerateOTP.Source);
                             cmd.Parameters.Add("@Code", RANDOM_OTP);
                             cmd.ExecuteNonQuery();
@@ -530,10 +531,10 @@ namespace VerificationAPI
                 }
                 else
                 {
-                    if (oOTPStatus != TDK_OTP_STATUS.VERIFIED)
+                    if (oOTPStatus != TDK_OTP_STATUS.VERIFIED || oGenerateOTP.Source != TDK_OTP_SOURCE.SIGNUP)
                     {
                         //update entry
-                        String strSQL_i = "Update tbl_OTPs set [Code] = @Code, [CreatedOn] = @CreatedOn " +
+                        String strSQL_i = "Update tbl_OTPs set [Code] = @Code, [CreatedOn] = @CreatedOn, [Status] = @Status " +
                                                 " where [ProfileId] = @ProfileId and [OTP_Type] = @OTP_Type and [OTP_Source] = @OTP_Source";
 
                         using (SqlCommand cmd = new SqlCommand(strSQL_i, oConnection))
@@ -542,6 +543,7 @@ namespace VerificationAPI
                             cmd.Parameters.Add("@OTP_Type", oType);
                             cmd.Parameters.Add("@OTP_Source", oSource);
                             cmd.Parameters.Add("@CreatedOn", dtTime);
+                            cmd.Parameters.Add("@Status", oStatus);
                             cmd.Parameters.Add("@Code", RANDOM_OTP);
                             cmd.ExecuteNonQuery();
                             oRet.Result = RANDOM_OTP;

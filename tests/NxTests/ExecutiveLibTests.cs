@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using StructNxLib;
 using Xunit;
 
@@ -31,6 +33,13 @@ namespace NxTests
                 lstPermit = nMaster == 0 ? new List<EXEC_PERMITs>() : new List<EXEC_PERMITs> { new EXEC_PERMITs { MasterID = nMaster, SubMasters = new List<int> { nSub } } } };
         }
 
+        /// <summary>The password in the one login mail the SMTP stand-in received for an address.</summary>
+        string MailedPassword(string sAddress)
+        {
+            string sMail = Directory.GetFiles(fx.MailDir, "*.eml").Select(File.ReadAllText).Single(s => s.Contains("X-Rcpt-To: " + sAddress + "\r\n"));
+            return Regex.Match(sMail, "log in with " + sAddress + " and password (\\S+)\\.").Groups[1].Value;
+        }
+
         [Fact]
         public void MastersExecutiveLoginAndPermitReads()
         {
@@ -51,7 +60,7 @@ namespace NxTests
             var oDup = oExec.ADD_EXECUTVE_RET(oInfo);
             Assert.Equal(-1, oDup.Result);
             Assert.Equal("Executive with email already exists ", oDup.MSG_USER);
-            string sPwd = (string)fx.Scalar("SELECT [Password] FROM tbl_EC_Exec WHERE ExecID = @p0", nId);
+            string sPwd = MailedPassword("eve@core.test");
             Assert.Matches("^[cosmwaletng@213564]{8}$", sPwd);
             Assert.Equal("Eve", oExec.GET_EXEC_INFO_BY_ID(nId).Name);
             Assert.True(oExec.VALIDATE_EXEC_EXIST(nId));
@@ -88,6 +97,7 @@ namespace NxTests
 
             Assert.True(oExec.ADD_EXECUTVE(Executive("Pam", "pam@core.test", EXEC_ROLE_TYPE.PRIME_ADMIN)).Result);
             int nPrime = Convert.ToInt32(fx.Scalar("SELECT ExecID FROM tbl_EC_Exec WHERE Email = 'pam@core.test'"));
+            Assert.Equal(nPrime, oExec.LOGIN_EXECUTIVE(new LOGIN_INFO { Email = "pam@core.test", Password = MailedPassword("pam@core.test") }).Result);
             Assert.Equal(nPrime, oExec.GET_ADMIN_ID());
             // the role defaults became her permits, and she is her own creator
             var oPam = oExec.GET_EXECUTIVE_v2(0, nPrime).Single(e => e.ExecID == nPrime);

@@ -40,7 +40,7 @@ namespace NxTests
             oLog.logMsg("coredb first", LogItemSeverity.ERROR, LogType.DATABASE);
             oLog.logMsg("coredb second", 7, LogSource.Admin, LogItemSeverity.WARNING, LogType.DATABASE);
             oLog.logMsg("coredb file only", LogItemSeverity.ERROR, LogType.logFile);
-            oLog.logMsgDB("coredb fields", LogItemSeverity.INFO, new LogDB_Field { Reserve1 = "a", Reserve2 = "b", Reserve3 = "c", Reserve4 = "d", Reserve5 = "e" });
+            oLog.logMsgDB("coredb fields", LogItemSeverity.INFO, new LogDB_Field { Reserve5 = "e" });
             Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(fx.Scalar("SELECT count(*) FROM tbl_Log_Master WHERE [Logs] LIKE 'coredb%'")) == 2
                 && Convert.ToInt32(fx.Scalar("SELECT count(*) FROM tbl_Log_Master_ByID WHERE Reserve5 = 'e' AND [Logs] = 'coredb fields'")) == 1));
             Assert.Equal(7L, Convert.ToInt64(fx.Scalar("SELECT [User] FROM tbl_Log_Master WHERE [Logs] = 'coredb second' AND [LogSource] = 1")));

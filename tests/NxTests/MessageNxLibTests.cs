@@ -13,7 +13,7 @@ namespace NxTests
 
         static MXGNx_INFO Message(int nProfile, string sText)
         {
-            return new MXGNx_INFO { MsgId = 0, Profile = nProfile, oMsg = MXGNx_TYPE.INFORMATION, MessageText = sText, MessageImage = "", oDisplayType = MXGNx_DISPLAY_TYPE.POP,
+            return new MXGNx_INFO { MsgId = 0, Profile = nProfile, oMsg = MXGNx_TYPE.INFORMATION, MessageText = sText, oDisplayType = MXGNx_DISPLAY_TYPE.POP,
                 ClientRead = ENABLE_DISABLE.ENABLE, Expiry = new TIMESTAMP_INFO { Tm_Str = "2027-01-01 00:00:00" } };
         }
 

@@ -17,13 +17,13 @@ namespace NxTests
             var oTkt = fx.Service.oSupportTicket;
             var oRet = oTkt.MAKE_SUPPORT_TICKET(new TKTNx_RAISE_TKT {
                 uTkt_Master = new TKTNx_MASTER { uMasterId = 117, uSubject = "Login", uName = "Ann", uType = TKTNx_TICKET_TYPE.SUPPORT, uStatus = TKTNx_TICKET_STATUS.OPEN, uPriority = TKTNx_TICKET_PRIORITY.MINOR, uDepartment = TKTNx_EXEC_DEPARTMENT.TECHNICAL },
-                uTkt_Message = new TKTNx_MESSAGE { uName = "Ann", uMessage = "help", uAttachment = "", uSource = TKTNx_SOURCE.CLIENT, uStatus = TKTNx_MSG_STATUS.UNREAD } });
+                uTkt_Message = new TKTNx_MESSAGE { uName = "Ann", uMessage = "help", uSource = TKTNx_SOURCE.CLIENT, uStatus = TKTNx_MSG_STATUS.UNREAD } });
             int nTicket = oRet.Result;
             Assert.True(nTicket > 0);
             Assert.Equal("Ticket #" + nTicket + " generated sucessfully ", oRet.MSG_USER);
 
             System.Threading.Thread.Sleep(20);
-            Assert.Equal("Ticket is replied succesfully ", oTkt.MAKE_SUPPORT_MESSAGE(new TKTNx_MESSAGE { sTicket = nTicket, uName = "Agent", uMessage = "ok", uAttachment = "", uSource = TKTNx_SOURCE.AGENT }).MSG_USER);
+            Assert.Equal("Ticket is replied succesfully ", oTkt.MAKE_SUPPORT_MESSAGE(new TKTNx_MESSAGE { sTicket = nTicket, uName = "Agent", uMessage = "ok", uSource = TKTNx_SOURCE.AGENT }).MSG_USER);
             int nReply = System.Convert.ToInt32(fx.Scalar("SELECT MessageId FROM tbl_Ticket_Info WHERE TicketId = @p0 AND [Message] = 'ok'", nTicket));
             Assert.True(oTkt.MAKE_SUPPORT_MESSAGE(new TKTNx_MESSAGE { sMessageId = nReply, uMessage = "ok, fixed", uAttachment = "log.txt" }).Result);
 
@@ -32,7 +32,7 @@ namespace NxTests
             Assert.Equal(nTicket, oOpen.lstTicket.Single().sTicket);
             var oMessages = oTkt.GET_CLNT_TKT_MESSAGE(nTicket).lstTicket;
             Assert.Equal(new[] { "ok, fixed", "help" }, oMessages.Select(m => m.uMessage));
-            Assert.Equal("log.txt", oMessages[0].uAttachment);
+            Assert.Equal(new[] { "log.txt", "" }, oMessages.Select(m => m.uAttachment));
 
             var oStaff = oTkt.GET_ADM_TKT(new TKTNx_PARAM { Reserve1 = "0", Reserve2 = "1", Reserve3 = "20" });
             Assert.Equal(TKTNx_READ_UNREAD.UNREAD, oStaff.lstTicket.Single(t => t.sTicket == nTicket).oChatStatus);

@@ -17,7 +17,7 @@ namespace NxTests
         public void DocumentsPersonalInfoBankAndStage()
         {
             var oKyc = fx.Service.oUserKYC;
-            Func<string, KYC_DOC> fnDoc = sPath => new KYC_DOC { Path = sPath, Details = "ABCDE1234F", Details2 = "", Details3 = "", oStage = KYC_STAGE.PAN_CARD,
+            Func<string, KYC_DOC> fnDoc = sPath => new KYC_DOC { Path = sPath, Details = "ABCDE1234F", oStage = KYC_STAGE.PAN_CARD,
                 oKYC_DOC = new KYC_DOC_INFO { ProfileId = 101, oKYC_Type = KYC_DOC_TYPE.PAN_CARD, oStatus = KYC_STATUS.REJECT } };
             Assert.Equal("Your document been uploaded successfully ", oKyc.UPLOAD_KYC_DOC(fnDoc("/kyc/101/pan.png")).MSG_USER);
             Assert.Equal((int)KYC_STAGE.PAN_CARD, Stage());
@@ -37,14 +37,16 @@ namespace NxTests
             Assert.Equal("Your Personal info been saved sucecssfully ", oKyc.ADD_SIGNUP_PERSONAL(oPersonal).MSG_USER);
             Assert.Equal(8, Stage());
             oPersonal.NominationName = "Cy";
+            oPersonal.NominationPan = oPersonal.NominationAdhar = null;
             Assert.True(oKyc.ADD_SIGNUP_PERSONAL(oPersonal).Result);
             var oBack = oKyc.GET_USER_PERSONAL_INFO(new KYC_GET_STAGE { ProfileId = 101 });
             Assert.Equal("Cy", oBack.NominationName);
+            Assert.Equal("", oBack.NominationPan);
             Assert.Equal("1990-01-31", oBack.NomineeDOB);
             Assert.Equal(6, oBack.ExpID);
             Assert.Equal(1, Convert.ToInt32(fx.Scalar("SELECT count(*) FROM tbl_User_Personal WHERE Profile = 101")));
 
-            var oBank = new KYC_BANK_INFO { ProfileId = 101, BankName = "SBI", AccountName = "Kay", IFSC = "SBIN0001", AccountNo = "123", Reserve1 = "", Reserve2 = "", Reserve3 = "", Reserve4 = "" };
+            var oBank = new KYC_BANK_INFO { ProfileId = 101, BankName = "SBI", AccountName = "Kay", IFSC = "SBIN0001", AccountNo = "123" };
             Assert.Equal("Bank added/modified successfully ", oKyc.ADD_USER_BANK(oBank).MSG_USER);
             Assert.Equal(4, Stage());
             oBank.AccountNo = "456";

@@ -49,8 +49,22 @@ namespace NxTests
             var oActive = oVerify.UPDATE_USER_VERIFY_v2("", 102);
             Assert.True(oActive.Result);
             Assert.Equal(2, Convert.ToInt32(fx.Scalar("SELECT Status_Login FROM tbl_Users WHERE ProfileID = 102")));
-            Assert.True(ServiceFixture.WaitFor(() => MailsTo("ann@core.test").Any(s => s.Contains("Subject: Welcome Ann p@ss"))));
+            Assert.True(ServiceFixture.WaitFor(() => MailsTo("ann@core.test").Any(s => s.Contains("Dear Ann, log in with ann@core.test and password p@ss."))));
             Assert.Equal(2, MailsTo("ann@core.test").Length);
+        }
+
+        [Fact]
+        public void LoginOtpIsIssuedAndVerifiedAgain()
+        {
+            foreach (var oType in new[] { TDK_OTP_TYPE.EMAIL, TDK_OTP_TYPE.PHONE })
+                for (int i = 0; i < 2; i++)
+                {
+                    var oGen = new TDK_GENERATE_OTP { ProfileId = 101, Type = oType, Source = TDK_OTP_SOURCE.LOGIN };
+                    var oCheck = new TDK_OTP_ADD { ProfileId = 101, oOTP_Type = oType, oSource = TDK_OTP_SOURCE.LOGIN };
+                    oCheck.Code = (oType == TDK_OTP_TYPE.EMAIL ? oVerify.SEND_OTP_BY_EMAIL(oGen) : oVerify.SEND_OTP_BY_PHONE(oGen)).Result;
+                    Assert.Equal(1, OtpStatus(101, oType, TDK_OTP_SOURCE.LOGIN));
+                    Assert.True((oType == TDK_OTP_TYPE.EMAIL ? oVerify.VERIFY_EMAIL_OTP(oCheck) : oVerify.VERIFY_PHONE_OTP(oCheck)).Result);
+                }
         }
 
         [Fact]

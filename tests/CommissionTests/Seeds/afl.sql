@@ -44,7 +44,3 @@ INSERT INTO tbl_AFL_Earn_Ovl (Profile, Commission, Comment) VALUES (355, 7.5, 's
 INSERT INTO tbl_AFL_Lvl_Sub_Comm ([Timestamp], Profile, Referral, Source, Commission, [Level], [Value]) VALUES ('2024-05-02 10:00:00', 354, 352, 1, 2.5, 1, 50.5);
 -- a pending withdrawal of 357, whose refund the wallet refuses
 INSERT INTO tbl_WLT_WDraw (ProfileID, Amt, CB_BL, Comment, [Timestamp], Status) VALUES (357, 40, 1, 'seed', '2024-05-03 10:00:00', 1);
-INSERT INTO tbl_Mail_Template (DealerId, MailType, MailSubject, MailBody, MailCc, MailBcc) VALUES
-  (1001, 'AFL_SIGNUP', 'Signup code [#Code]', 'Hello [#User_Name]', '', ''),
-  (1001, 'AFL_RESET_URL', 'Reset token [#Token]', 'Hello [#User_Name]', '', ''),
-  (1001, 'AFL_RESET_PWD', 'New password [#Pass]', 'Hello [#User_Name]', '', '');

@@ -1,6 +1,4 @@
--- Core libraries (profiles 100-199): users read by KYC, OTP, activation and the message centre's lookup, and the two mail templates VerificationAPI sends.
+-- Core libraries (profiles 100-199): users read by KYC, OTP, activation and the message centre's lookup.
 INSERT INTO tbl_Users ([ProfileID], [First], [Name], [Email], [Password], [Status_Login], [Stage]) VALUES (101, 'Kay', 'Kay', 'kay@core.test', 'k@1', 1, 0);
 INSERT INTO tbl_Users ([ProfileID], [First], [Name], [Email], [Password], [Status_Login], [Stage]) VALUES (102, 'Ann', 'Ann', 'ann@core.test', 'p@ss', 1, 0);
 INSERT INTO tbl_Users ([ProfileID], [First], [Name], [Email], [Password], [Status_Login], [Stage]) VALUES (104, 'Mo', 'Mo', 'mo@core.test', 'm@1', 1, 0);
-INSERT INTO tbl_Mail_Template (DealerId, MailType, MailSubject, MailBody, MailCc, MailBcc) VALUES (1001, 'OTP_EMAIL', 'OTP [#OTP]', 'Dear [#User_Name], your code is [#OTP]', '', '');
-INSERT INTO tbl_Mail_Template (DealerId, MailType, MailSubject, MailBody, MailCc, MailBcc) VALUES (1001, 'LOGIN_CREDENTIALS', 'Welcome [#User_Name] [#Pass]', 'Login [#Email] with [#Pass]', '', '');
