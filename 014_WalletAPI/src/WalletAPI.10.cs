@@ -261,7 +261,7 @@ namespace WalletAPI
                                 CMT_PARAM_USER_TRANS D_Param = new CMT_PARAM_USER_TRANS();
                                 D_Param.Accouunt = oReq.SenderID;
                                 D_Param.Amount = D_Trans.Amount;
-                                D_Param.Status = CMT_STATUS.TRANS_STATUS_AWAITED;
+                                D_Param.Status = D_Trans.Status;
                                 D_Param.Profile = Profile.Profile;
                                 D_Param.Trans_Type = CMT_DEBIT_CREDIT.CREDIT;
                                 D_Param.Fee = D_Trans.Fee;
@@ -352,7 +352,7 @@ namespace WalletAPI
                                 CMT_PARAM_USER_TRANS D_Param = new CMT_PARAM_USER_TRANS();
                                 D_Param.Accouunt = oReq.SenderID;
                                 D_Param.Amount = D_Trans.Amount;
-                                D_Param.Status = CMT_STATUS.TRANS_STATUS_AWAITED;
+                                D_Param.Status = D_Trans.Status;
                                 D_Param.Profile = Profile.Profile;
                                 D_Param.Trans_Type = CMT_DEBIT_CREDIT.DEBIT ;
                                 D_Param.Fee = D_Trans.Fee;
@@ -474,7 +474,7 @@ namespace WalletAPI
                                                 CMT_PARAM_USER_TRANS D_Debit_Param = new CMT_PARAM_USER_TRANS();
                                                 D_Debit_Param.Accouunt = oReq.SenderID;
                                                 D_Debit_Param.Amount = D_User_Debit_Trans.Amount;
-                                                D_Debit_Param.Status = CMT_STATUS.TRANS_STATUS_AWAITED;
+                                                D_Debit_Param.Status = D_User_Debit_Trans.Status;
                                                 D_Debit_Param.Profile = Profile.Profile;
                                                 D_Debit_Param.Trans_Type = CMT_DEBIT_CREDIT.DEBIT;
                                                 D_Debit_Param.Fee = D_User_Debit_Trans.Fee;
@@ -536,7 +536,7 @@ namespace WalletAPI
                                                         CMT_PARAM_USER_TRANS D_Credit_Param = new CMT_PARAM_USER_TRANS();
                                                         D_Credit_Param.Accouunt = Recv_Acct.Account;
                                                         D_Credit_Param.Amount = D_User_Credit_Trans.Amount;
-                                                        D_Credit_Param.Status = CMT_STATUS.TRANS_STATUS_AWAITED;
+                                                        D_Credit_Param.Status = D_User_Credit_Trans.Status;
                                                         D_Credit_Param.Profile = Recv_Acct.Profile;
                                                         D_Credit_Param.Trans_Type = CMT_DEBIT_CREDIT.CREDIT;
                                                         D_Credit_Param.Fee = D_User_Credit_Trans.Fee;

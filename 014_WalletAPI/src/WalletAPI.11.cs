@@ -314,7 +314,7 @@ namespace WalletAPI
                 oDateTo = new DateTime(oDateTo.Year, oDateTo.Month, oDateTo.Day, 23, 59, 59);
                 double _OpenBal = 0;
                 double _OpenPen = 0;
-                string SQL = "Select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] > @dtTime  and [Account] = @Account order by [Timestamp] asc ";
+                string SQL = "Select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] < @dtTime  and [Account] = @Account order by [Timestamp] desc ";
                 using (SqlCommand cmd = new SqlCommand(SQL, oConnection))
                 {
                     cmd.Parameters.Add("@LoginId", oFilter.Profile);
@@ -483,10 +483,10 @@ namespace WalletAPI
                 if (oParam == null) return s;
                 if (oConnection.State != System.Data.ConnectionState.Open) InitializeDB();
                 string sAccount = oParam.Field1;
-                DateTime oDateFrom = Convert.ToDateTime(oParam.Field2).AddDays(-1);
-                oDateFrom = new DateTime(oDateFrom.Year, oDateFrom.Month, oDateFrom.Day, 23, 55, 0);
+                DateTime oDateFrom = Convert.ToDateTime(oParam.Field2);
+                oDateFrom = new DateTime(oDateFrom.Year, oDateFrom.Month, oDateFrom.Day, 0, 0, 0);
                 DateTime oDateTo = Convert.ToDateTime(oParam.Field3);
-                string SQL = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] >= @dtTime  and [Account] = @Account ";
+                string SQL = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] < @dtTime  and [Account] = @Account ";
                 SQL += " order by [Timestamp] desc ";
                 using (SqlCommand cmd = new SqlCommand(SQL, oConnection))
                 {

@@ -25,9 +25,9 @@ namespace WalletAPI
                 if (oConnection.State != System.Data.ConnectionState.Open) InitializeDB();
                 string sFName = ""; string sMail = ""; string sDt = "";
                 // Only the first row is read and the rows are ordered newest first, so sDt is the
-                // creation time of the user's latest limit row. A user with no limit row yields no
-                // row, and the name and mail stay empty.
-                string sSql = "Select oUser.[First],oUser.[Email],oLmt.[CreatedOn] from tbl_Users oUser with (nolock), tbl_User_Account_Lmt oLmt with (nolock) where oLmt.LoginId = oUser.[ProfileID] and oUser.[ProfileID] = @ProfileID order by oLmt.[CreatedOn] desc";
+                // creation time of the user's latest limit row. A user with no limit row still
+                // yields the name and mail, and sDt stays empty.
+                string sSql = "Select oUser.[First],oUser.[Email],oLmt.[CreatedOn] from tbl_Users oUser with (nolock) left join tbl_User_Account_Lmt oLmt with (nolock) on oLmt.LoginId = oUser.[ProfileID] where oUser.[ProfileID] = @ProfileID order by oLmt.[CreatedOn] desc";
                 using (SqlCommand oCmd = new SqlCommand(sSql, oConnection))
                 {
                     oCmd.Parameters.Add("@ProfileID", oAccountReq.Profile);
@@ -35,13 +35,13 @@ namespace WalletAPI
                     {
                         if (oRdr.Read())
                         {
-                            // Only the first column is checked for null. The email and date
-                            // columns are converted without a check.
+                            // The email column is converted without a null check. The date is
+                            // null when the user has no limit row yet.
                             if (!oRdr.IsDBNull(0))
                             {
                                 sFName = Convert.ToString(oRdr.GetValue(0));
                                 sMail = Convert.ToString(oRdr.GetValue(1));
-                                sDt = Convert.ToDateTime(oRdr.GetValue(2)).ToString("yyyy-MM-dd HH:mm:ss");
+                                if (!oRdr.IsDBNull(2)) sDt = Convert.ToDateTime(oRdr.GetValue(2)).ToString("yyyy-MM-dd HH:mm:ss");
                             }
                         }
                     }

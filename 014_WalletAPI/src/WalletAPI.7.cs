@@ -285,6 +285,7 @@ namespace WalletAPI
                                     {
                                         // Ordinal 0 is RowNr and 13 is CreatedOn.
                                         CMT_USER_OUT_TRANS UserITC = new CMT_USER_OUT_TRANS();
+                                        UserITC.TransID = Convert.ToInt32(reader.GetValue(1));
                                         UserITC.Profile = Convert.ToInt32(reader.GetValue(2));
                                         UserITC.LedgerID = Convert.ToInt64(reader.GetValue(3));
                                         UserITC.oTransType = (CMT_DEBIT_CREDIT)Convert.ToInt32(reader.GetValue(4));

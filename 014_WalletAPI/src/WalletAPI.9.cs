@@ -196,10 +196,10 @@ namespace WalletAPI
                 String Email = "";
                 String time = "";
 
-                // Rows are ordered by CreatedOn descending, so the name, email and time come from
-                // the profile's most recently created limit row. A profile with no such row leaves
-                // all three empty, and the mail then goes to an empty address.
-                string Query_1 = "Select oUser.[First],oUser.[Email],oLmt.[CreatedOn] from tbl_Users oUser with (nolock), tbl_User_Account_Lmt oLmt with (nolock) where oLmt.LoginId = oUser.[ProfileID] and oUser.[ProfileID] = @ProfileID order by oLmt.[CreatedOn] desc";
+                // Rows are ordered by CreatedOn descending, so the time comes from the profile's
+                // most recently created limit row. A profile with no such row (its first account)
+                // still gives the name and email, and the time stays empty.
+                string Query_1 = "Select oUser.[First],oUser.[Email],oLmt.[CreatedOn] from tbl_Users oUser with (nolock) left join tbl_User_Account_Lmt oLmt with (nolock) on oLmt.LoginId = oUser.[ProfileID] where oUser.[ProfileID] = @ProfileID order by oLmt.[CreatedOn] desc";
                 using (SqlCommand oCmd = new SqlCommand(Query_1, oConnection))
                 {
                     oCmd.Parameters.Add("@ProfileID", oAccountReq.Profile);
@@ -215,7 +215,7 @@ namespace WalletAPI
                                 // This time is the latest existing account's creation time,
                                 // formatted as "yyyy-MM-dd HH:mm:ss", for example "2020-01-31
                                 // 14:05:09". It is not the time of the account being opened here.
-                                time = Convert.ToDateTime(oReader.GetValue(2)).ToString("yyyy-MM-dd HH:mm:ss");
+                                if (!oReader.IsDBNull(2)) time = Convert.ToDateTime(oReader.GetValue(2)).ToString("yyyy-MM-dd HH:mm:ss");
                             }
                         }
                     }
@@ -464,14 +464,14 @@ namespace WalletAPI
         /// <summary>
         /// Resolves a recipient given either an email or an account number. For an email, the first
         /// account whose Currency matches exactly is chosen, otherwise the first listed account. An
-        /// unknown email still returns the upper-cased email with empty account fields.
+        /// unknown email or account number returns an empty Account, which callers refuse.
         /// </summary>
         STRUCT_MASTER.CMT_RECEIPT_ACCOUNT GET_ACCOUNT_BY_EMAIL_ID(string Value, string Currency)
         {
-            STRUCT_MASTER.CMT_RECEIPT_ACCOUNT oReturn = new STRUCT_MASTER.CMT_RECEIPT_ACCOUNT();
+            STRUCT_MASTER.CMT_RECEIPT_ACCOUNT oReturn = new STRUCT_MASTER.CMT_RECEIPT_ACCOUNT { Account = "" };
             try
             {
-                STRUCT_MASTER.CMT_USER_ACCOUNT_INFO oAccount = new STRUCT_MASTER.CMT_USER_ACCOUNT_INFO();
+                STRUCT_MASTER.CMT_USER_ACCOUNT_INFO oAccount = new STRUCT_MASTER.CMT_USER_ACCOUNT_INFO { Account = "" };
                 // The value is upper-cased before both branches, so an account-number lookup also
                 // uses the upper-cased text.
                 Value = Value.ToUpper();

@@ -27,7 +27,7 @@ namespace WalletAPI
                 DateTime dtOpen                 = Convert.ToDateTime(oParam.Field2);
                 DateTime dtClose                = Convert.ToDateTime(oParam.Field3);
 
-                string sSql = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] >= @dtTime ";
+                string sSql = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] < @dtTime ";
                 sSql += " and [Account] = @Account ";
                 sSql += " order by [Timestamp] desc ";
 
@@ -100,7 +100,7 @@ namespace WalletAPI
                 double Balance                  = 0;
                 double Pendng                   = 0;
 
-                string sql_LastSnap = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] > @dtTime ";
+                string sql_LastSnap = "select top 1 Balance, Pending from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] < @dtTime ";
                 sql_LastSnap += " and [Account] = @Account ";
                 sql_LastSnap += "order by [Timestamp] desc ";
 
@@ -211,7 +211,7 @@ namespace WalletAPI
 
 
 
-                string sql_Select  = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] desc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn] from tbl_UserLedger " +
+                string sql_Select  = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] asc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn] from tbl_UserLedger " +
                                      " with (nolock) " +
                                      " where [LoginId] = @LoginId and [Account] = @Account and [CreatedOn] > @dtFrom and [CreatedOn] <= @dtTo";
 

@@ -113,7 +113,7 @@ namespace WalletAPI
         }
         /// <summary>
         /// Same setup as the first constructor, but the upload runs on the calling thread using the
-        /// given Flag, and no statistics thread is started. Here exceptions are written to the
+        /// given Flag before the statistics thread is started. Here exceptions are written to the
         /// console rather than swallowed silently.
         /// </summary>
         public WalletAPI(StructNxLib.LoggerNxINI oLoggerINI, StructNxLib.DBConfigNxINI oDBConfig, string LogName, int Flag)
@@ -162,6 +162,10 @@ namespace WalletAPI
                     }
                 }
                 PROCESS_UPLOAD(Flag);
+
+                ThreadStart myStatDel = new ThreadStart(() => { PROCESS_STAT(); });
+                Thread myStat = new Thread(myStatDel.Invoke);
+                myStat.Start();
             }
             catch (Exception ex)
             {

@@ -228,6 +228,7 @@ namespace WalletAPI
                         // from it.
                         UpdateCom.Parameters.Add("@status", Status);
                         UpdateCom.ExecuteNonQuery();
+                        REFRESH_USER_RISK(iProfile);
 
                         oReturn.Result = true;
                         oReturn.MSG_USER = "USER RISK STATUS Updated successfully ";
@@ -367,6 +368,7 @@ namespace WalletAPI
                         oReturn.MSG_USER = "USER RISK LIMIT updated successfully.";
                     }
                 }
+                REFRESH_USER_RISK(oADMLmt.Profile);
             }
             catch (Exception err)
             {
@@ -374,6 +376,24 @@ namespace WalletAPI
                 oReturn.MSG_USER = "Failed to USER RISK LIMIT";
             }
             return oReturn;
+        }
+
+        /// <summary>
+        /// Copies a profile's stored limits and statuses into its cached rows, which
+        /// VALIDATE_TRANS_LIMIT reads. The running usage, held only in the cache, is kept.
+        /// </summary>
+        void REFRESH_USER_RISK(int Profile)
+        {
+            foreach (CMT_USER_RISK_LMT oRsk in GET_USER_RISK_BY_CURR(new CMT_ADM_PARAM_FILTER { Profile = Profile, Key = "", Currency = "" }))
+            {
+                if (!ht_User_Account_Rsk.Contains(oRsk.AccountID)) continue;
+                CMT_USER_RISK_LMT oCached = (CMT_USER_RISK_LMT)ht_User_Account_Rsk[oRsk.AccountID];
+                oCached.Risk_Status = oRsk.Risk_Status;
+                oCached.oRecv.Lmt_Stat = oRsk.oRecv.Lmt_Stat;
+                oCached.oSend.Lmt_Stat = oRsk.oSend.Lmt_Stat;
+                oCached.oDeposit.Lmt_Stat = oRsk.oDeposit.Lmt_Stat;
+                oCached.oWithdraw.Lmt_Stat = oRsk.oWithdraw.Lmt_Stat;
+            }
         }
     }
 }

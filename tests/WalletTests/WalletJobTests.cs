@@ -20,7 +20,7 @@ namespace WalletTests
     [Collection("service")]
     public class WalletJobTests
     {
-        static readonly string[] Names = { "Ann", "Bob", "Cid", "Dee", "Eve", "Fay", "Gus", "Hal", "Ida", "Jon", "Kim", "Lea", "Max", "Ned", "Oli", "Pam", "Quin", "Ray", "Sue", "Tom", "Uma" };
+        static readonly string[] Names = { "Ann", "Bob", "Cid", "Dee", "Eve", "Fay", "Gus", "Hal", "Ida", "Jon", "Kim", "Lea", "Max", "Ned", "Oli", "Pam", "Quin", "Ray", "Sue", "Tom", "Uma", "Vic", "Wes" };
         static readonly string Today = DateTime.UtcNow.ToString("yyyy-MM-dd");
         static readonly object oInit = new object();
         static bool bInit;
@@ -37,7 +37,7 @@ namespace WalletTests
                 // The upload thread has loaded the packages once the default one is known.
                 Assert.True(ServiceFixture.WaitFor(() => W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 201, Currency = "USD", Tag = "BALANCE" }).MSG_USER != "Invalid Package"));
                 Hashtable htUsers = new Hashtable();
-                for (int i = 201; i <= 221; i++)
+                for (int i = 201; i <= 223; i++)
                     htUsers.Add(i, User(i));
                 W.INITIAL_WALLET_PR(htUsers);
                 bInit = true;
@@ -139,29 +139,56 @@ namespace WalletTests
             oRisk = W.GET_USER_RISK_BY_CURR(new CMT_ADM_PARAM_FILTER { Profile = 212, Currency = "USD" }).Single();
             Assert.Equal(ENABLE_DISABLE.ENABLE, oRisk.oRecv.Lmt_Stat.Status);
             Assert.Equal(60, oRisk.oRecv.Lmt_Stat.Lmt_Daily);
+            // The new limit takes effect at once: Ann (1000) cannot send 55.
+            Assert.StartsWith("Receipt Transaction Limit Reached", Trans(CMT_TRANS_TYPE.SEND, "201001", "212001", 55).MSG);
             Assert.True(W.UPDATE_USER_RISK_STATUS(new CMT_PARAM_USER_STATUS { Profile = 212, Status = ENABLE_DISABLE.DISABLE }).Result);
             Assert.Equal(ENABLE_DISABLE.DISABLE, W.GET_USER_RISK_BY_CURR(new CMT_ADM_PARAM_FILTER { Profile = 212, Currency = "" }).Single().Risk_Status);
         }
 
         [Fact]
+        public void FirstAccountIsMailedToTheProfile()
+        {
+            // Vic and Wes have no account yet; the opened-account mail reaches their e-mail.
+            Func<CMT_ACCOUNT_INFO, string, bool> Mailed = (oOpen, sTo) => oOpen.isOpened && ServiceFixture.WaitFor(() => Directory.GetFiles(F.MailDir, "*.eml").Select(File.ReadAllText).Any(m => m.Contains("X-Rcpt-To: " + sTo) && m.Contains("Subject: Wallet " + oOpen.AccountNo)));
+            Assert.True(Mailed(W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 222, PkgID = 0, Currency = "USD", Tag = "BALANCE" }), "vic@w.test"));
+            int iPkg = W.GET_ADM_ACCOUNT_TYPE(new CMT_ADM_ACT_TYPE_INFO { Currency = "USD" }).Single().AccountTypeId;
+            Assert.True(Mailed(W.OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 223, PkgID = iPkg, Currency = "USD" }), "wes@w.test"));
+        }
+
+        [Fact]
+        public void CommissionWalletKeepsItsStatistics()
+        {
+            // The wallet CommissionLib builds (4-argument constructor) drains its own statistics queue.
+            CMT_TRANS_REQ oReq = new CMT_TRANS_REQ { Type = CMT_TRANS_TYPE.DEPOSIT, SenderID = "224001", ReceiptID = "", Remarks = "", Amount = 25 };
+            Assert.True(ServiceFixture.WaitFor(() => F.Service.oCommissionAFL.MAKE_WALLET_TRANS_INSTANT(oReq).TransRef != ""));
+            Assert.True(ServiceFixture.WaitFor(() => Db("select count(*) from Stat_WLT_Usr_Dept where Account = '224001' and Deposit = 25") == 1));
+        }
+
+        [Fact]
         public void InstantDepositWithdrawalAndTransfer()
         {
+            // The package is AUTO, so each transaction moves Balance at once: Dee 500 +100 -30 -60.
             CMT_TRANS_RESP oDep = Trans(CMT_TRANS_TYPE.DEPOSIT, "204001", "", 100);
             Assert.NotEqual("", oDep.TransRef);
             Assert.Equal(2, Db("select Debit_Credit from tbl_UserLedger where LedgerId = @p0 and TransType = 3 and Amount = 100", oDep.LedgerID));
+            Assert.Equal(600, Acc("204001").Balance);
             Assert.Equal(1, Db("select Debit_Credit from tbl_UserLedger where LedgerId = @p0", Trans(CMT_TRANS_TYPE.WITHDRAW, "204001", "", 30).LedgerID));
+            Assert.Equal(570, Acc("204001").Balance);
             CMT_TRANS_RESP oSend = Trans(CMT_TRANS_TYPE.SEND, "204001", "eve@w.test", 60);
             Assert.NotEqual("", oSend.TransRef);
             Assert.Equal(1, Db("select count(*) from tbl_Internal_Transfer where LedgerId_Send = @p0 and [Status] = 1", oSend.LedgerID));
-            Assert.Equal(10, Acc("204001").Pending);
-            Assert.Equal(60, Acc("205001").Pending);
-            Assert.Equal(60, Db("select Pending from tbl_User_Account_Lmt where Account = '205001'"));
+            Assert.Equal(new[] { 510.0, 0, 60, 0 }, new[] { Acc("204001").Balance, Acc("204001").Pending, Acc("205001").Balance, Acc("205001").Pending });
+            Assert.Equal(60, Db("select Balance from tbl_User_Account_Lmt where Account = '205001'"));
 
             // What the receiver got counts against its daily receive limit (100).
             CMT_TRANS_RESP oOver = Trans(CMT_TRANS_TYPE.SEND, "204001", "205001", 60);
             Assert.Equal("", oOver.TransRef);
             Assert.StartsWith("Receipt Daily Limit Reached", oOver.MSG);
-            Assert.Equal("Not enough balance to make transfer", Trans(CMT_TRANS_TYPE.SEND, "205001", "204001", 10).MSG);
+            // After a withdrawal of 500 Dee has 10: a send of 30 is refused, as is one to an unknown e-mail.
+            Trans(CMT_TRANS_TYPE.WITHDRAW, "204001", "", 500);
+            Assert.Equal("Not enough balance to make transfer", Trans(CMT_TRANS_TYPE.SEND, "204001", "eve@w.test", 30).MSG);
+            Assert.Equal("Invalid Receipt Account", Trans(CMT_TRANS_TYPE.SEND, "204001", "nobody@w.test", 5).MSG);
+            Assert.Equal(new[] { 10.0, 60 }, new[] { Acc("204001").Balance, Acc("205001").Balance });
         }
 
         [Fact]
@@ -202,7 +229,7 @@ namespace WalletTests
             Assert.True(ServiceFixture.WaitFor(() => (oResp = Trans(CMT_TRANS_TYPE.SEND, "206001", "207001", 10)).TransRef != "", 60), oResp?.MSG);
             Assert.Equal(3.6725, oRates.GET_SYMBOL_PRICE("USDAED"));
             Assert.Equal(36.725, Db("select Amount from tbl_UserLedger where Account = '207001' and Debit_Credit = 2"), 6);
-            Assert.Equal(36.725, Acc("207001").Pending, 6);
+            Assert.Equal(36.725, Acc("207001").Balance, 6);
             // Every pair is stored under its own code, BDT (ninth, ~10 s a pair) included.
             Assert.True(ServiceFixture.WaitFor(() => Db("select count(*) from tbl_Curr_Master where SourcePair = 'USDBDT'") > 0, 150));
         }
@@ -228,7 +255,7 @@ namespace WalletTests
 
             Assert.Contains(W.INTIALIZE_WLT_SNAP1(), m => m.Profile == 221 && m.Busi == 40.5 && m.Dept_WDraw == 2);
             Assert.Equal(DateTime.Parse(Today + " 23:56:00"), Convert.ToDateTime(F.Scalar("select [Timestamp] from tbl_WLT_User_Bal_Snap where Account = '221001' and Dept = 40.5")));
-            Assert.Equal(40.5, W.GET_WLT_ACCOUNT_SNAP(new CMT_WLT_PARAM { Field1 = "221001", Field2 = Today, Field3 = Today }).Bal_Open);
+            Assert.Equal(40.5, W.GET_WLT_ACCOUNT_SNAP(new CMT_WLT_PARAM { Field1 = "221001", Field2 = Today, Field3 = Today }).Bal_Close);
         }
 
         [Fact]
@@ -243,9 +270,9 @@ namespace WalletTests
 
             WLT_ADM_MANUAL_DEPT_STATUS oApprove = new WLT_ADM_MANUAL_DEPT_STATUS { PayID = iPay, oStatus = STATUS.APPROVED, TransRef = "UTR213", Amt = 100.25, Remarks = "" };
             Assert.Equal("Transaction status updated ", W.UPDT_WLT_MANUAL_DEP_REQ(oApprove).MSG_USER);
-            Assert.Equal(100.25, Acc("213001").Pending);
+            Assert.Equal(100.25, Acc("213001").Balance);
             Assert.False(W.UPDT_WLT_MANUAL_DEP_REQ(oApprove).Result);
-            Assert.Equal(100.25, Acc("213001").Pending);
+            Assert.Equal(100.25, Acc("213001").Balance);
         }
 
         [Fact]
@@ -257,7 +284,7 @@ namespace WalletTests
             Assert.Equal("Amount does not match the receipt ", W.UPDATE_TRANS_MANUAL_TRANS_RECEIPT(oUpd).MSG_USER);
             oUpd.Amount = 100.5;
             Assert.True(W.UPDATE_TRANS_MANUAL_TRANS_RECEIPT(oUpd).Result);
-            Assert.Equal(100.5, Acc("214001").Pending);
+            Assert.Equal(100.5, Acc("214001").Balance);
 
             WLT_MANUAL_TRANS_All oAll = W.GET_ADM_UPLOAD_TRANS_RECEIPT(new FILTER_INFO { Reserve2 = "", dtFrom = Today, dtTo = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-dd"), Initial = 1, MaxCount = 10 });
             Assert.Equal(1, oAll.Count);
@@ -309,7 +336,7 @@ namespace WalletTests
             CMT_USER_OUT_TRANS oOut = oAll.lstTrans.Single(t => t.LedgerID == 901);
             Assert.Equal(new object[] { 216, CMT_DEBIT_CREDIT.DEBIT, 3, CMT_STATUS.REJECT, "r1", "s1" }, new object[] { oOut.Profile, oOut.oTransType, oOut.Dept_WDraw_ID, oOut.Status, oOut.Reserve1, oOut.Reserve7 });
             Assert.Equal(2, oAll.lstTrans.Count);
-            Assert.True(W.DEL_USER_OUT_TRANS("", Convert.ToInt32(F.Scalar("select TransID from tbl_User_Out_Trans where LedgerID = 901")), 216).Result);
+            Assert.True(W.DEL_USER_OUT_TRANS("", oOut.TransID, 216).Result);
 
             Assert.True(W.ADD_USER_ITC_LEDGER(new CMT_USER_ITC { LedgerFrom = 901, LedgerTo = 902 }).Result);
             Assert.True(W.UPDATE_USER_ITC_LEDGER(new CMT_USER_ITC_STATUS { LedgerFROM = 901, LedgerTO = 902, Status = CMT_STATUS.SUCCESS }).Result);
@@ -329,18 +356,28 @@ namespace WalletTests
         }
 
         [Fact]
-        public void UserStatementWithRunningBalance()
+        public void UserStatementWithRunningAndOpeningBalances()
         {
+            // Tom's daily closes: 3 two days ago, 10 yesterday, and today's (110) already written.
+            DateTime dtClose = DateTime.UtcNow.Date.AddMinutes(23 * 60 + 56);
+            F.Exec("INSERT INTO tbl_WLT_User_Bal_Snap ([Profile], [Account], [Timestamp], [Balance], [Pending]) VALUES (220, '220001', @p0, 3, 0), (220, '220001', @p1, 10, 0), (220, '220001', @p2, 110, 0)", dtClose.AddDays(-2), dtClose.AddDays(-1), dtClose);
             Trans(CMT_TRANS_TYPE.DEPOSIT, "220001", "", 100);
-            Trans(CMT_TRANS_TYPE.WITHDRAW, "220001", "", 40);
+            Trans(CMT_TRANS_TYPE.WITHDRAW, "220001", "", 30);
+            W.MAKE_WALLET_CREDIT(220, "220001", 50);
+            Trans(CMT_TRANS_TYPE.WITHDRAW, "220001", "", 20);
+
+            // Today's statement opens at yesterday's close and runs forward, oldest first.
             CMT_FILTER_LEDGER oFilter = new CMT_FILTER_LEDGER { Profile = 220, Account = "220001", dtFrom = Today, dtTo = Today, Initial = 1, MaxCount = 50, Callback_URL = "cb1" };
             CMT_USER_LEDGER_ALL oAll = W.GET_USER_LEDGER_INSTANT(oFilter);
-            Assert.Equal(2, oAll.Count);
-            Assert.Equal(new[] { 40.0, 100 }, oAll.lstLedger.Select(l => l.Amount).OrderBy(a => a));
-            Assert.Equal(60, oAll.lstLedger.Last().Balance);
+            Assert.Equal(new[] { 4, 10.0, 110 }, new[] { oAll.Count, oAll.OpenBalance, oAll.CloseBalance });
+            Assert.Equal(new[] { 110.0, 80, 130, 110 }, oAll.lstLedger.Select(l => l.Balance));
             string sBody = Gateway("get_usr_legr", () => W.GET_USER_LEDGER(oFilter));
-            Assert.Contains("\"Amount\":40.0", sBody);
-            Assert.Contains("\"Amount\":100.0", sBody);
+            Assert.Contains("\"OpenBalance\":10.0", sBody);
+            Assert.Equal(new[] { "110.0", "80.0", "130.0", "110.0" }, Regex.Matches(sBody, "\"Balance\":([-0-9.]+)").Cast<Match>().Select(m => m.Groups[1].Value));
+
+            CMT_WLT_PARAM oDay = new CMT_WLT_PARAM { Field1 = "220001", Field2 = Today, Field3 = Today };
+            CMT_WLT_ACCOUNT_SNAP oSnap = W.GET_WLT_ACCOUNT_SNAP(oDay), oSnap2 = W.GET_WLT_ACCOUNT_SNAP_v2(oDay);
+            Assert.Equal(new[] { 10.0, 110, 10, 110 }, new[] { oSnap.Bal_Open, oSnap.Bal_Close, oSnap2.Bal_Open, oSnap2.Bal_Close });
         }
 
         [Fact]
