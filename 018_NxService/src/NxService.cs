@@ -46,7 +46,9 @@ namespace NxService
             oSupportTicket = new SupportTicketNxLib.SupportTicketNxLib(oLog, oDB, "SupportTicket.log");
             oUserKYC = new UserKYCAPI.UserKYCAPI(oLog, oDB, "UserKYC.log");
             oVerification = new VerificationAPI.VerificationAPI(oLog, oDB, "Verification.log");
-            oWallet = new WalletAPI.WalletAPI(oLog, oDB, "Wallet.log");
+            // the upload runs on this thread (Flag 1, as the 3-argument wallet), so the users are
+            // handed over once it is done and not while it uses the wallet's connection
+            oWallet = new WalletAPI.WalletAPI(oLog, oDB, "Wallet.log", 1);
             Hashtable htWalletUsers = new Hashtable(), htProfiles = new Hashtable();
             READ_USERS(oDB, htWalletUsers, htProfiles);
             oWallet.INITIAL_WALLET_PR(htWalletUsers);

@@ -22,7 +22,10 @@ namespace WalletTests
         {
             F.Exec("INSERT INTO tbl_Users (ProfileID, First, Last, Email) VALUES (290, 'Rae', 'Po', 'rae@w.test')");
             WalletAPI.WalletAPI W = F.Service.oWallet;
-            Assert.True(ServiceFixture.WaitFor(() => W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 290, Currency = "USD", Tag = "BALANCE" }).isOpened));
+            CMT_ACCOUNT_INFO oOpen = null;
+            // the upload thread has loaded the packages once the default one is known
+            Assert.True(ServiceFixture.WaitFor(() => (oOpen = W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 290, Currency = "USD", Tag = "BALANCE" })).MSG_USER != "Invalid Package"));
+            Assert.True(oOpen.isOpened, oOpen.MSG_USER);
             string sAccount = (string)F.Scalar("SELECT Account FROM tbl_User_Account_Lmt WHERE LoginId = 290 AND Tag = 'BALANCE'");
 
             NxService.NxService S2 = new NxService.NxService(Path.Combine(F.WorkDir, "NxService.ini"));
