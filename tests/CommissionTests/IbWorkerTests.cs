@@ -1,10 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NxTests;
-using STRUCT_MASTER;
 using StructCRMLib;
 using Xunit;
 
@@ -30,8 +28,8 @@ namespace CommissionTests
         }
 
         /// <summary>
-        /// Once for the class, as a caller of the running program would: load the referrer's
-        /// wallet account into the program's wallet, register the MT5 accounts of 302 and 303,
+        /// Once for the class, as a caller of the running program would (the start has handed the
+        /// wallet the referrer 300 of tbl_Users with its account): register the MT5 accounts of 302 and 303,
         /// start the history import and give the stand-in the accounts and deals. The trade worker's
         /// cursor starts at the schema's StatTm and moves one hour a second, so the deal is put a few
         /// windows ahead of it; a second deal of each account, 59 days back, is only in the import's range.
@@ -44,7 +42,6 @@ namespace CommissionTests
                     return dtDeal;
                 CommissionLib.CommissionLib oIB = fx.Service.oCommissionIB;
                 oIB.Evt_WLT_Trans += (o, e) => { lock (lstEvt) lstEvt.Add(e.oTrans); };
-                fx.Service.oWallet.INITIAL_WALLET_PR(new Hashtable { { 300, new CMT_USER_INFO { LoginID = 300, First = "Ian", oContact = new CMT_USER_CONTACT { Email = "ian@ib.test" } } } });
                 oIB.ADD_PROFILE_REFER_ACCOUNT(302, 5302);
                 oIB.ADD_PROFILE_REFER_ACCOUNT(303, 5303);
                 // a plan added while the program runs, re-pointed at sharing plan 302, and 306 moved onto it
