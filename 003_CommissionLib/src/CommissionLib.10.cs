@@ -255,8 +255,8 @@ namespace CommissionLib
                 if (oPrmComm == null) return _ret;
                 if (oConnection.State != ConnectionState.Open) InitializeDB();
                 DateTime tm = Convert.ToDateTime(oPrmComm.oTm.Tm_Str);
-                double OvlComm = 0;
-                string strQ = "select [Commission] from tbl_AFL_Lvl_Prm_Comm with (nolock) where [Profile] = @Profile ";
+                double OvlComm = 0, OvlValue = 0;
+                string strQ = "select [Commission], [Value] from tbl_AFL_Lvl_Prm_Comm with (nolock) where [Profile] = @Profile ";
                 using (SqlCommand cmdSel = new SqlCommand(strQ, oConnection))
                 {
                     cmdSel.Parameters.Add("@Profile", oPrmComm.Profile);
@@ -265,18 +265,20 @@ namespace CommissionLib
                         if (oReader.Read())
                         {
                             if (!oReader.IsDBNull(0)) OvlComm = Convert.ToDouble(oReader.GetValue(0));
+                            if (!oReader.IsDBNull(1)) OvlValue = Convert.ToDouble(oReader.GetValue(1));
                         }
                     }
                 }
                 strQ = "Insert into tbl_AFL_Lvl_Prm_Comm ([Profile], [Commission], [Timestamp], [Value] ) values (@Profile, @Comm, @Tm, @Value) ";
-                if (OvlComm > 0) strQ = "Update tbl_AFL_Lvl_Prm_Comm set [Commission] = @Comm, [Timestamp] = @Tm where [Profile] = @Profile ";
+                if (OvlComm > 0) strQ = "Update tbl_AFL_Lvl_Prm_Comm set [Commission] = @Comm, [Value] = @Value, [Timestamp] = @Tm where [Profile] = @Profile ";
                 OvlComm = OvlComm + oPrmComm.Comm;
+                OvlValue = OvlValue + oPrmComm.Value;
                 using (SqlCommand cmdUpd = new SqlCommand(strQ, oConnection))
                 {
                     cmdUpd.Parameters.Add("@Profile", oPrmComm.Profile);
                     cmdUpd.Parameters.Add("@Tm", tm);
                     cmdUpd.Parameters.Add("@Comm", OvlComm);
-                    cmdUpd.Parameters.Add("@Value", oPrmComm.Value);
+                    cmdUpd.Parameters.Add("@Value", OvlValue);
                     cmdUpd.ExecuteNonQuery();
                     _ret.Result = true;
                 }
@@ -579,7 +581,7 @@ namespace CommissionLib
                     if (count > 0)
                     {
                         // A new password is set on the profile and mailed to its owner.
-                        string sPwd = oGenerateRef.GET_REF_SH_UNIQ();
+                        string sPwd = oGenerateRef.GENERATE_USR_PWD(8);
                         strQ = "Update tbl_Users set [Password] = @Pass where Phone = @Phone ";
                         using (SqlCommand cmdUpd = new SqlCommand(strQ, oConnection))
                         {

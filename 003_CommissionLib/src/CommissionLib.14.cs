@@ -493,16 +493,20 @@ namespace CommissionLib
                                         oCBInfo.Max = Convert.ToInt32(oRead.GetValue(4));
                                         oCBInfo.dtTm = balDate;
 
+                                        // The highest threshold below the snapshot minimum sets
+                                        // the rate. Hashtable does not enumerate in order, so
+                                        // every entry is examined; each snapshot row yields at
+                                        // most one earning.
+                                        double bkAmt = 0, bkPer = 0;
                                         foreach (DictionaryEntry oBkLvl in htBCkLvl)
                                         {
-                                            double bkAmt = (double)oBkLvl.Key;
-                                            double bkPer = (double)oBkLvl.Value;
-
-                                            // The first table entry whose threshold exceeds the
-                                            // snapshot minimum sets the rate. The break stops the
-                                            // loop there, so each snapshot row yields at most one
-                                            // earning.
-                                            if (oCBInfo.Min < bkAmt)
+                                            if ((double)oBkLvl.Key < oCBInfo.Min && (double)oBkLvl.Key > bkAmt)
+                                            {
+                                                bkAmt = (double)oBkLvl.Key;
+                                                bkPer = (double)oBkLvl.Value;
+                                            }
+                                        }
+                                            if (bkAmt > 0)
                                             {
                                                 // The table values are percentages, hence the
                                                 // division by 100. For example, a Min of 10000 at
@@ -529,11 +533,7 @@ namespace CommissionLib
                                                     // database happens wherever quAFL_DB is consumed.
                                                     quAFL_DB.Enqueue(oQry);
                                                 }
-
-                                                break;
                                             }
-
-                                        }
 
                                     }
                                 }

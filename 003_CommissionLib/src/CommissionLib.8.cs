@@ -542,6 +542,7 @@ namespace CommissionLib
                         {
                             if (!dt.IsDBNull(0))
                             {
+                                oReturn.HoldingID = HoldingID;
                                 oReturn.oHolding.Holding = Convert.ToString(dt.GetValue(0));
                                 oReturn.oHolding.Locking = Convert.ToInt32(dt.GetValue(2));
                                 string str = Convert.ToString(dt.GetValue(1));

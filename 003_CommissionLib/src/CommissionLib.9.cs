@@ -233,11 +233,12 @@ namespace CommissionLib
                 {
                     double dEarn = 0;
 
-                    string sCMD2 = "Select [Commission] from tbl_AFL_Adm_Earn_Daily with (nolock) where [Timestamp] = @Timestamp";
+                    string sCMD2 = "Select [Commission] from tbl_AFL_Adm_Earn_Daily with (nolock) where [Timestamp] = @Timestamp and [Source] = @Source";
 
                     using (SqlCommand oGet = new SqlCommand(sCMD2, oConnection))
                     {
                         oGet.Parameters.Add("@Timestamp", dtTm);
+                        oGet.Parameters.Add("@Source", oComm.Src);
                         using (SqlDataReader dr = oGet.ExecuteReader())
                         {
                             if (dr.Read())
@@ -251,9 +252,8 @@ namespace CommissionLib
                     }
 
                     string sCMD21 = "Insert into tbl_AFL_Adm_Earn_Daily([Commission], [Timestamp], [Source], [Comment]) values( @Commission, @Timestamp, @Source, @Comment) ";
-                    // The update path changes only Commission. Source and Comment are set only
-                    // when the row is first inserted.
-                    if (dEarn > 0) sCMD21 = "Update tbl_AFL_Adm_Earn_Daily set [Commission] = @Commission where [Timestamp] = @Timestamp ";
+                    // Rows are kept per day and source; the update path changes only Commission.
+                    if (dEarn > 0) sCMD21 = "Update tbl_AFL_Adm_Earn_Daily set [Commission] = @Commission where [Timestamp] = @Timestamp and [Source] = @Source ";
 
                     // The new commission is added to the stored daily earnings total.
                     dEarn += oComm.Comm;
@@ -262,7 +262,7 @@ namespace CommissionLib
                     {
                         oIns.Parameters.Add("@Commission", dEarn);
                         oIns.Parameters.Add("@Source", oComm.Src);
-                        oIns.Parameters.Add("@Comment", oComm.Comm);
+                        oIns.Parameters.Add("@Comment", "");
                         oIns.Parameters.Add("@Timestamp", dtTm);
                         oIns.ExecuteNonQuery();
                     }

@@ -478,23 +478,24 @@ namespace CommissionLib
                                             // or a minimum of zero or less earn nothing.
                                             if (Bal > 0)
                                             {
-                                                // Because of the break below, only the first entry
-                                                // the Hashtable yields is ever examined, whether or
-                                                // not Bal is under it. Hashtable does not enumerate
-                                                // in insertion order, so which tier comes first
-                                                // depends on hashing, not on the order of the Add
-                                                // calls.
+                                                // The tier is the lowest threshold above Bal. Hashtable
+                                                // does not enumerate in order, so every entry is examined.
+                                                double Bonus = 0, Perc = 0;
                                                 foreach(DictionaryEntry item in ht)
                                                 {
-                                                    double Bonus = Convert.ToDouble(item.Key);
-                                                    double Holding_Bonus = 0;
-                                                    if (Bal < Bonus)
+                                                    double Tier = Convert.ToDouble(item.Key);
+                                                    if (Bal < Tier && (Bonus == 0 || Tier < Bonus))
                                                     {
-                                                        double Perc = (double)item.Value;
+                                                        Bonus = Tier;
+                                                        Perc = (double)item.Value;
+                                                    }
+                                                }
+                                                if (Bonus > 0)
+                                                {
                                                         // Worked example: a minimum balance of 10000 under a
                                                         // tier of 40 gives 10000 * 40 / 100 = 4000.00. The
                                                         // bonus is rounded to 2 decimals.
-                                                        Holding_Bonus = Math.Round(Bal * Perc / 100, 2);
+                                                        double Holding_Bonus = Math.Round(Bal * Perc / 100, 2);
 
                                                         StructCRMLib.AFL_USER_EARN oEarn = new StructCRMLib.AFL_USER_EARN();
 
@@ -506,8 +507,6 @@ namespace CommissionLib
                                                         oEarn.oTm = GET_TIMESTAMP(dtTo);
                                                         oEarn.Comm = Holding_Bonus;
                                                         quAFL_DB.Enqueue(new StructCRMLib.ADL_DB_CFG { Type = StructCRMLib.AFL_DB_TYPE.COMMISSION_AFFILIATE, Data = oEarn });
-                                                    }
-                                                    break;
                                                 }
                                             }
                                         }
@@ -569,30 +568,32 @@ namespace CommissionLib
                             oCmd.Parameters.Add("@dtFrm", dtFrm);
                             using (SqlDataReader oReader = oCmd.ExecuteReader())
                             {
-                                // Only the first row returned by the query is turned into a
-                                // cashback entry.
-                                if (oReader.Read())
+                                // Every snapshot row is turned into a cashback entry.
+                                while (oReader.Read())
                                 {
                                         double Min = Convert.ToDouble(oReader.GetValue(0));
                                         double Max = Convert.ToDouble(oReader.GetValue(1));
                                         double Bal = Convert.ToDouble(oReader.GetValue(2));
                                         int Profile = Convert.ToInt32(oReader.GetValue(3));
 
+                                    // The tier is the highest threshold below Max. Hashtable does
+                                    // not enumerate in order, so every entry is examined.
+                                    double Bonus = 0, Perc = 0;
                                     foreach (DictionaryEntry item in ht)
                                     {
-                                        double Bonus = Convert.ToDouble(item.Key);
-                                        // The first tier the Hashtable yields whose threshold is
-                                        // below Max pays, and the break stops any further tiers.
-                                        // Which tier that is depends on Hashtable order, not on
-                                        // the size of the threshold.
-                                        if (Bonus < Max)
+                                        double Tier = Convert.ToDouble(item.Key);
+                                        if (Tier < Max && Tier > Bonus)
                                         {
-                                            double Perc = (double)item.Value;
-                                            // The amount is taken from the tier threshold, not
-                                            // from the user's balance. For example, tier 20001 at
-                                            // 0.12 gives 20001 * 0.12 / 100 = 24.0012, which
-                                            // rounds to 24.00.
-                                            double AddVal = Math.Round(Bonus * Perc / 100, 2);
+                                            Bonus = Tier;
+                                            Perc = (double)item.Value;
+                                        }
+                                    }
+                                    if (Bonus > 0)
+                                    {
+                                            // The amount is taken from the balance the tier was
+                                            // chosen by. For example, a Max of 30000 in tier 20001
+                                            // at 0.12 gives 30000 * 0.12 / 100 = 36.00.
+                                            double AddVal = Math.Round(Max * Perc / 100, 2);
 
                                             StructCRMLib.AFL_USER_EARN oEarn = new StructCRMLib.AFL_USER_EARN();
                                             oEarn.Profile = Profile;
@@ -601,8 +602,6 @@ namespace CommissionLib
                                             oEarn.oTm = oTm_Trx;
                                             oEarn.Comm = AddVal;
                                             quAFL_DB.Enqueue(new StructCRMLib.ADL_DB_CFG { Type = StructCRMLib.AFL_DB_TYPE.COMMISSION_AFFILIATE, Data = oEarn });
-                                            break;
-                                        }
                                     }
                                 }
                             }

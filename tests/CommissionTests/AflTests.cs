@@ -64,40 +64,50 @@ namespace CommissionTests
         [Fact]
         public void EarningWorkersRecordCashBackAndHoldingBonusOnceAndShareThemUpTheTree()
         {
-            // daily worker -> cash-back 24 of 2026-01-01; monthly worker -> holding bonus 15000; both to 352, shared to 351
+            // each user is paid in the tier of its own balance (Seeds/afl.sql): 352 cash-back 36 and holding bonus 12000,
+            // 358 cash-back 240 and holding bonus 300000; 352's are shared to 351
             Assert.True(ServiceFixture.WaitFor(() => LevelPaid(351, 352, 1) > 0 && LevelPaid(351, 352, 2) > 0, 90));
             Thread.Sleep(11000);   // one more pass of the daily worker: its mark has moved on, nothing is paid twice
             DateTime dtDay = new DateTime(2026, 1, 1, 23, 59, 59);
-            Assert.Equal(24.0, Num("SELECT Commission FROM tbl_AFL_Earn_Daily WHERE Profile = 352 AND Source = 1 AND [Timestamp] = @p0", dtDay));
-            Assert.Equal(15000.0, Num("SELECT Commission FROM tbl_AFL_Earn_Daily WHERE Profile = 352 AND Source = 2 AND [Timestamp] = @p0", dtDay));
+            string sEarned = "SELECT Commission FROM tbl_AFL_Earn_Daily WHERE Profile = @p0 AND Source = @p1 AND [Timestamp] = @p2";
+            Assert.Equal(36.0, Num(sEarned, 352, 1, dtDay));
+            Assert.Equal(12000.0, Num(sEarned, 352, 2, dtDay));
+            Assert.Equal(240.0, Num(sEarned, 358, 1, dtDay));
+            Assert.Equal(300000.0, Num(sEarned, 358, 2, dtDay));
             Assert.Equal(1.0, Num("SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 351 AND [From] = 352 AND Source = 1"));
             Assert.True(Convert.ToDateTime(fx.Scalar("SELECT StatDaily FROM tbl_Stat_CalcTm")) > new DateTime(2026, 1, 2, 0, 0, 0));
-            // 10% of the cash-back is shared, 5% of it to level 1; the holding bonus (FEE) is passed on whole, 2% to level 1
-            Assert.Equal(0.12, LevelPaid(351, 352, 1));
-            Assert.Equal(300.0, LevelPaid(351, 352, 2));
+            // 10% of the cash-back (3.6) is shared, 5% of it to level 1; the holding bonus (FEE) is passed on whole, 2% to level 1
+            Assert.Equal(0.18, LevelPaid(351, 352, 1));
+            Assert.Equal(240.0, LevelPaid(351, 352, 2));
 
             AFL_USER_STAT oStat = oAfl.GET_AFL_USER_COMM(new TRX_IN_PARAM { Reserve1 = "352" });
-            Assert.Equal(15024.0, oStat.OvlEarn);
-            Assert.Equal(24.0, oStat.TodayCB);
-            Assert.Equal(15000.0, oStat.TodayHD);
+            Assert.Equal(12036.0, oStat.OvlEarn);
+            Assert.Equal(36.0, oStat.TodayCB);
+            Assert.Equal(12000.0, oStat.TodayHD);
             Assert.Equal("2026-01-01", oStat.oStat.Tm_Str.Substring(0, 10));
 
             // the referrer's reports read the fractional level income back as it was paid
             AFL_CLT_FILTER oFilter = Filter(351, "2025-12-31", "2026-01-01");
             AFL_REFR_PRM_LVL_SRC_COMM_ALL oLvlSrc = oAfl.GET_AFL_LVL_SRC_COMM(oFilter);
             Assert.Equal(2, oLvlSrc.Count);
-            Assert.Equal(300.12, oLvlSrc.OvlComm, 6);
-            Assert.Equal(new[] { 0.12, 300.0 }, oLvlSrc.lstStar.Select(o => o.Comm).OrderBy(d => d));
-            Assert.Contains(2.4, oLvlSrc.lstStar.Select(o => o.Value));
+            Assert.Equal(240.18, oLvlSrc.OvlComm, 6);
+            Assert.Equal(new[] { 0.18, 240.0 }, oLvlSrc.lstStar.Select(o => o.Comm).OrderBy(d => d));
+            Assert.Contains(3.6, oLvlSrc.lstStar.Select(o => o.Value));
             AFL_REFR_PRM_SRC_COMM_ALL oSrc = oAfl.GET_AFL_SRC_COMM(oFilter);
-            Assert.Equal(new[] { 0.12, 300.0 }, oSrc.lstStar.Select(o => o.Comm).OrderBy(d => d));
-            Assert.Contains(2.4, oSrc.lstStar.Select(o => o.Value));
+            Assert.Equal(new[] { 0.18, 240.0 }, oSrc.lstStar.Select(o => o.Comm).OrderBy(d => d));
+            Assert.Contains(3.6, oSrc.lstStar.Select(o => o.Value));
             AFL_REFR_PRM_LVL_COMM_ALL oLvl = oAfl.GET_AFL_LVL_COMM(oFilter);
-            Assert.Equal(new[] { 0.12, 300.0 }, oLvl.lstStar.Select(o => o.Comm).OrderBy(d => d));
-            Assert.Contains(2.4, oLvl.lstStar.Select(o => o.Value));
-            Assert.Equal(300.12, oAfl.GET_AFL_PRM_COMM(new TRX_IN_PARAM { Reserve1 = "351" }).oPrm.Comm, 6);
+            Assert.Equal(new[] { 0.18, 240.0 }, oLvl.lstStar.Select(o => o.Comm).OrderBy(d => d));
+            Assert.Contains(3.6, oLvl.lstStar.Select(o => o.Value));
+            // the profile's running totals add both the commission and the value of each share
+            AFL_REFR_PRM_COMM oPrm = oAfl.GET_AFL_PRM_COMM(new TRX_IN_PARAM { Reserve1 = "351" }).oPrm;
+            Assert.Equal(240.18, oPrm.Comm, 6);
+            Assert.Equal(12003.6, oPrm.Value, 6);
             AFL_ADM_COMMISSION_DAILY oAdm = oAfl.GET_ADM_AFL_DAILY_COMM(new AFL_ADM_COMM_TYPE { oSrc = 2, dtFrom = "2025-12-31", dtTo = "2026-01-01", Initial = 1, MaxCount = 10 });
-            Assert.Equal(new[] { 0.12, 300.0 }, oAdm.lstComm.Select(o => o.Comm).OrderBy(d => d));
+            Assert.Equal(new[] { 0.18, 240.0 }, oAdm.lstComm.Select(o => o.Comm).OrderBy(d => d));
+            // the admin's daily earnings keep the day's cash-back and holding bonus apart
+            oAdm = oAfl.GET_ADM_AFL_DAILY_COMM(new AFL_ADM_COMM_TYPE { oSrc = 1, dtFrom = "2025-12-31", dtTo = "2026-01-01", Initial = 1, MaxCount = 10 });
+            Assert.Equal(new[] { "1:276", "2:312000" }, oAdm.lstComm.Select(o => o.Src + ":" + o.Comm).OrderBy(s => s));
         }
 
         [Fact]
@@ -112,7 +122,12 @@ namespace CommissionTests
             Assert.Equal(AFL_COMMISSION_SOURCE.CASHBACK, Assert.Single(oAfl.GET_CLNT_OVL_SRC_EARNING(new TRX_IN_PARAM { Reserve1 = "354" })).oSource);
             AFL_USER_EARN_ALL oOvl = oAfl.GET_CLNT_OVL_EARNING(new TRX_IN_PARAM { Reserve1 = "354" });
             Assert.Equal(25.0, oOvl.Comm);
-            Assert.Equal(25.0, oOvl.Todays);
+            Assert.Equal(0.0, oOvl.Todays);
+            // today's earning is the sum of today's rows of every source
+            string sToday = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+            oAfl.ADD_AFL_EARN(new AFL_USER_EARN { Profile = 354, Comm = 4.5, oSource = AFL_COMMISSION_SOURCE.CASHBACK, Comment = "x", oTm = Tm(sToday) });
+            oAfl.ADD_AFL_EARN(new AFL_USER_EARN { Profile = 354, Comm = 1.5, oSource = AFL_COMMISSION_SOURCE.MONTHLY_EQUITY_BONUS, Comment = "x", oTm = Tm(sToday) });
+            Assert.Equal(6.0, oAfl.GET_CLNT_OVL_EARNING(new TRX_IN_PARAM { Reserve1 = "354" }).Todays);
             // an overall earning with no daily row earned nothing today
             AFL_USER_EARN_ALL oNoDaily = oAfl.GET_CLNT_OVL_EARNING(new TRX_IN_PARAM { Reserve1 = "355" });
             Assert.Equal(7.5, oNoDaily.Comm);
@@ -168,11 +183,11 @@ namespace CommissionTests
             fx.Exec("INSERT INTO tbl_WLT_User_Bal_Snap_T ([Timestamp], Account, Balance, Min_Bal, Max_Bal) VALUES ('2026-01-03 00:00:00', 'AFL353', 300000, 300000, 300000)");
             oAfl.BACKFILL_CALC_CB_LVL();
             Assert.True(ServiceFixture.WaitFor(() => LevelPaid(351, nProfile, 1) > 0 && LevelPaid(351, 353, 1) > 0, 60));
-            // 300000 at 0.20% = 600; 10% shared = 60; 5% of it to level 1
-            Assert.Equal(600.0, Num("SELECT Commission FROM tbl_AFL_Earn_Daily WHERE Profile = @p0 AND Source = 1", nProfile));
-            Assert.Equal(3.0, LevelPaid(351, nProfile, 1));
+            // 300000 is in tier 100001 at 0.16% = 480; 10% shared = 48; 5% of it to level 1
+            Assert.Equal(480.0, Num("SELECT Commission FROM tbl_AFL_Earn_Daily WHERE Profile = @p0 AND Source = 1", nProfile));
+            Assert.Equal(2.4, LevelPaid(351, nProfile, 1));
             AFL_USER_STAT oStat = oAfl.GET_AFL_USER_COMM(new TRX_IN_PARAM { Reserve1 = "353" });
-            Assert.Equal(600.0, oStat.TodayCB);
+            Assert.Equal(480.0, oStat.TodayCB);
             Assert.Equal(0.0, oStat.TodayHD);
             Assert.Equal("2026-01-03", oStat.oStat.Tm_Str.Substring(0, 10));
         }
@@ -201,6 +216,7 @@ namespace CommissionTests
             Assert.Equal("Password reset successfully ", oReset.MSG_USER);
             string sPwd = Convert.ToString(fx.Scalar("SELECT Password FROM tbl_Users WHERE ProfileID = 398"));
             Assert.NotEqual("new398", sPwd);
+            Assert.NotEqual(sToken, sPwd);
             Assert.True(ServiceFixture.WaitFor(() => Subjects("gus@afl.test").Contains("New password " + sPwd)));
             Assert.Equal(398, oAfl.VALIDATE_AFL_USER_INTE(new AFL_USER_LOGIN { Email_Phone = "398398", Password = sPwd }).Result);
             Assert.Equal("Your profile does not exists", oAfl.RESET_AGL_SET_USER_PWD(new AFL_USER_RESET_PWD { Email_Phone = "000" }).MSG_USER);
@@ -290,7 +306,9 @@ namespace CommissionTests
             Assert.Equal("Holding package configured ", oAfl.ADD_AFL_HOLDING_RATE(new AFL_HOLDING_ADD { oHolding = oHold }).MSG_USER);
             Assert.Equal("0,1000,2.5,50,30@", fx.Scalar("SELECT RangeCfg FROM tbl_AFL_Holding WHERE Holding = 'H1'"));
             AFL_HOLDING_GET oGet = Assert.Single(oAfl.GET_ADM_AFL_HOLDING_RATE(new TRX_IN_PARAM { Reserve1 = "" }), o => o.oHolding.Holding == "H1");
-            Assert.Equal(2.5, oAfl.GET_AFL_HOLDING_RATE(new TRX_IN_PARAM { Reserve1 = oGet.HoldingID.ToString() }).oHolding.lstRange[0].Interest);
+            AFL_HOLDING_GET oRead = oAfl.GET_AFL_HOLDING_RATE(new TRX_IN_PARAM { Reserve1 = oGet.HoldingID.ToString() });
+            Assert.Equal(oGet.HoldingID, oRead.HoldingID);
+            Assert.Equal(2.5, oRead.oHolding.lstRange[0].Interest);
             Assert.Equal("Holding package deleted successfully ", oAfl.DEL_AFL_HOLDING_RATE(new TRX_IN_PARAM { Reserve1 = oGet.HoldingID.ToString() }).MSG_USER);
         }
 

@@ -170,7 +170,7 @@ namespace CommissionTests
 
         /// <summary>
         /// The affiliate sharing engine (in affiliate mode), fed by the backfill of balance snapshots:
-        /// 344 and 348 earn 500 cash-back each, 10% of it is shared through a one-level plan although
+        /// 344 and 348 earn 400 cash-back each (250000 in tier 100001 at 0.16%), 10% of it is shared through a one-level plan although
         /// their chains (-> 347 -> 346) are two levels deep.
         /// </summary>
         [Fact]
@@ -181,12 +181,12 @@ namespace CommissionTests
                 fx.Exec("INSERT INTO tbl_WLT_User_Bal_Snap_T ([Timestamp], Account, Balance, Min_Bal, Max_Bal) VALUES (@p0, @p1, 250000, 250000, 250000)", dtSnap, sAccount);
             fx.Service.oCommissionAFL.BACKFILL_CALC_CB_LVL();
 
-            string sPaid = "SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 347 AND [From] IN (344, 348) AND [Level] = 1 AND Commission = 2.5 AND [Timestamp] = @p0";
+            string sPaid = "SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 347 AND [From] IN (344, 348) AND [Level] = 1 AND Commission = 2 AND [Timestamp] = @p0";
             Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val(sPaid, dtSnap)) == 2, 90));
             Assert.Equal(0, Convert.ToInt32(Val("SELECT count(*) FROM tbl_AFL_Lvl_Prm_Src_Lvl_Comm WHERE Profile = 346")));
             // both level payments of the same time add up in the admin's daily level income
-            Assert.True(ServiceFixture.WaitFor(() => Convert.ToDouble(Val("SELECT [Value] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap) ?? 0.0) == 100, 20));
-            Assert.Equal(5.0, (double)Val("SELECT [Commission] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap), 6);
+            Assert.True(ServiceFixture.WaitFor(() => Convert.ToDouble(Val("SELECT [Value] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap) ?? 0.0) == 80, 20));
+            Assert.Equal(4.0, (double)Val("SELECT [Commission] FROM tbl_AFL_Adm_Lvl_Daily WHERE [Timestamp] = @p0", dtSnap), 6);
         }
     }
 }
