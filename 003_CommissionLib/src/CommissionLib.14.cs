@@ -493,19 +493,10 @@ namespace CommissionLib
                                         oCBInfo.Max = Convert.ToInt32(oRead.GetValue(4));
                                         oCBInfo.dtTm = balDate;
 
-                                        // The highest threshold below the snapshot minimum sets
-                                        // the rate. Hashtable does not enumerate in order, so
-                                        // every entry is examined; each snapshot row yields at
-                                        // most one earning.
-                                        double bkAmt = 0, bkPer = 0;
-                                        foreach (DictionaryEntry oBkLvl in htBCkLvl)
-                                        {
-                                            if ((double)oBkLvl.Key < oCBInfo.Min && (double)oBkLvl.Key > bkAmt)
-                                            {
-                                                bkAmt = (double)oBkLvl.Key;
-                                                bkPer = (double)oBkLvl.Value;
-                                            }
-                                        }
+                                        // The tier of the snapshot minimum sets the rate; each
+                                        // snapshot row yields at most one earning.
+                                        double bkPer;
+                                        double bkAmt = GET_TIER_BELOW(htBCkLvl, oCBInfo.Min, out bkPer);
                                             if (bkAmt > 0)
                                             {
                                                 // The table values are percentages, hence the

@@ -541,6 +541,27 @@ namespace CommissionLib
 
         #region PROCESS_CALC_DAILY_CB
 
+        /// <summary>
+        /// The tier of a balance in a table of lower thresholds (threshold -> rate) is the highest
+        /// threshold below it. Hashtable does not enumerate in order, so every entry is examined.
+        /// Returns 0, with a rate of 0, when no threshold is below the balance.
+        /// </summary>
+        static double GET_TIER_BELOW(Hashtable ht, double Bal, out double Perc)
+        {
+            double Tier = 0;
+            Perc = 0;
+            foreach (DictionaryEntry item in ht)
+            {
+                double Threshold = Convert.ToDouble(item.Key);
+                if (Threshold < Bal && Threshold > Tier)
+                {
+                    Tier = Threshold;
+                    Perc = (double)item.Value;
+                }
+            }
+            return Tier;
+        }
+
         void PROCESS_CALC_DAILY_CB()
         {
             Hashtable ht = new Hashtable();
@@ -576,18 +597,8 @@ namespace CommissionLib
                                         double Bal = Convert.ToDouble(oReader.GetValue(2));
                                         int Profile = Convert.ToInt32(oReader.GetValue(3));
 
-                                    // The tier is the highest threshold below Max. Hashtable does
-                                    // not enumerate in order, so every entry is examined.
-                                    double Bonus = 0, Perc = 0;
-                                    foreach (DictionaryEntry item in ht)
-                                    {
-                                        double Tier = Convert.ToDouble(item.Key);
-                                        if (Tier < Max && Tier > Bonus)
-                                        {
-                                            Bonus = Tier;
-                                            Perc = (double)item.Value;
-                                        }
-                                    }
+                                    double Perc;
+                                    double Bonus = GET_TIER_BELOW(ht, Max, out Perc);
                                     if (Bonus > 0)
                                     {
                                             // The amount is taken from the balance the tier was
