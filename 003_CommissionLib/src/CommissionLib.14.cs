@@ -558,7 +558,7 @@ namespace CommissionLib
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
 
                 string strQry =
-                   " SELECT count(*) from tbl_IB_Earn with (nolock)  where [Timestamp] > @dtFrom and  [Timestamp] <= @dtTo  ";
+                   " SELECT count(*) from tbl_IB_Earn with (nolock)  where [Timestamp] >= @dtFrom and  [Timestamp] <= @dtTo  ";
 
                 using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
                 {
@@ -577,7 +577,7 @@ namespace CommissionLib
                 oEarnArry.Tm = GET_TIMESTAMP(dtTo);
 
                 strQry = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [Timestamp] desc) RowNr, [Profile], Commission, FromCount from tbl_IB_Earn with (nolock) ";
-                strQry += "  where [Timestamp] > @dtFrom and  [Timestamp] <= @dtTo ";
+                strQry += "  where [Timestamp] >= @dtFrom and  [Timestamp] <= @dtTo ";
                 strQry = strQry + " ) t WHERE RowNr BETWEEN " + oFilter.Initial.ToString() + " AND " + oFilter.MaxCount.ToString();
 
 

@@ -235,13 +235,13 @@ namespace CommissionLib
                     InitializeDB();
 
                 DateTime dtFrom = Convert.ToDateTime(oFilter.dtFrom);
-                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 1);
+                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 0);
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
                 int refId = Convert.ToInt32(oFilter.Value);
 
-                string queryCount = "select count(*) from tbl_IB_Earn with (nolock) where [Timestamp] > @dtFrom AND [Timestamp] <= @dtTo and [Profile] = @ProfileId ";
+                string queryCount = "select count(*) from tbl_IB_Earn with (nolock) where [Timestamp] >= @dtFrom AND [Timestamp] <= @dtTo and [Profile] = @ProfileId ";
 
                 using (SqlCommand cmdQCount = new SqlCommand(queryCount, oConnection))
                 {
@@ -263,7 +263,7 @@ namespace CommissionLib
 
                 string query = "SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [Timestamp] desc) RowNr, [id], [Commission], [Timestamp], [Status] ";
                 query += " from tbl_IB_Earn with (nolock) where [Profile] = @ProfileId and ";
-                query += " [Timestamp] > @dtFrom and [Timestamp] <= @dtTo ";
+                query += " [Timestamp] >= @dtFrom and [Timestamp] <= @dtTo ";
 
                 query += " ) t WHERE RowNr BETWEEN @Initial AND @MaxCount ";
 
@@ -506,11 +506,11 @@ namespace CommissionLib
                 FILTER_TYPE oType = (FILTER_TYPE)(short)Convert.ToInt32(oFilter.oType);
 
                 DateTime dtFrom = Convert.ToDateTime(oFilter.dtFrom);
-                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 1);
+                dtFrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day, 0, 0, 0);
                 DateTime dtTo = Convert.ToDateTime(oFilter.dtTo);
                 dtTo = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day, 23, 59, 59);
 
-                string queryCount = "SELECT count(*) from tbl_IB_Earn with (nolock) where [Timestamp] > @dtFrom AND [Timestamp] <= @dtTo ";
+                string queryCount = "SELECT count(*) from tbl_IB_Earn with (nolock) where [Timestamp] >= @dtFrom AND [Timestamp] <= @dtTo ";
 
                 using (SqlCommand cmdQCount = new SqlCommand(queryCount, oConnection))
                 {
@@ -541,7 +541,7 @@ namespace CommissionLib
                         query += " and oUser.[First] LIKE '%' + @Value + '%'"; // search using first name column 
                 }
 
-                query += " and oEarn.[Timestamp] > @dtFrom and oEarn.[Timestamp] < @dtTo  ";
+                query += " and oEarn.[Timestamp] >= @dtFrom and oEarn.[Timestamp] <= @dtTo  ";
                 query += " ) t WHERE RowNr BETWEEN @Initial AND @MaxCount ";
 
                 using (SqlCommand cmdQ = new SqlCommand(query, oConnection))

@@ -66,6 +66,8 @@ namespace NxService
         /// <summary>
         /// Reads the users of tbl_Users once, keyed by ProfileID as their readers look them up: for
         /// the wallet as CMT_USER_INFO (e-mail in oContact), for the IB commission as TRX_PROFILE.
+        /// The wallet's KYC status is COMPLETED when the user has KYC documents in tbl_Kyc_Doc and
+        /// all of them are approved, else INPROCESS.
         /// </summary>
         private void READ_USERS(DBConfigNxINI oDB, Hashtable htWalletUsers, Hashtable htProfiles)
         {
@@ -73,15 +75,17 @@ namespace NxService
             {
                 string sConn = new SqlConnectionStringBuilder { DataSource = oDB.DataSource, UserID = oDB.UserID, Password = oDB.Password, InitialCatalog = oDB.InitialCataLog, IntegratedSecurity = false, ConnectTimeout = 30 }.ConnectionString;
                 using (SqlConnection oConn = new SqlConnection(sConn))
-                using (SqlCommand oCmd = new SqlCommand("SELECT ProfileID, First, Last, Email, Phone FROM tbl_Users WHERE ProfileID IS NOT NULL", oConn))
+                using (SqlCommand oCmd = new SqlCommand("SELECT ProfileID, First, Last, Email, Phone, CASE WHEN EXISTS (SELECT 1 FROM tbl_Kyc_Doc oDoc WHERE oDoc.ProfileID = oUser.ProfileID) AND NOT EXISTS (SELECT 1 FROM tbl_Kyc_Doc oDoc WHERE oDoc.ProfileID = oUser.ProfileID AND (oDoc.[Status] IS NULL OR oDoc.[Status] <> @Approve)) THEN 1 ELSE 0 END FROM tbl_Users oUser WHERE ProfileID IS NOT NULL", oConn))
                 {
+                    oCmd.Parameters.AddWithValue("@Approve", (int)KYC_STATUS.Approve);
                     oConn.Open();
                     using (SqlDataReader oRead = oCmd.ExecuteReader())
                         while (oRead.Read())
                         {
                             int Profile = Convert.ToInt32(oRead.GetValue(0));
                             string First = Convert.ToString(oRead.GetValue(1)), Email = Convert.ToString(oRead.GetValue(3)), Phone = Convert.ToString(oRead.GetValue(4));
-                            htWalletUsers[Profile] = new STRUCT_MASTER.CMT_USER_INFO { LoginID = Profile, First = First, Last = Convert.ToString(oRead.GetValue(2)), oContact = new STRUCT_MASTER.CMT_USER_CONTACT { LoginID = Profile, Email = Email, Phone = Phone } };
+                            htWalletUsers[Profile] = new STRUCT_MASTER.CMT_USER_INFO { LoginID = Profile, First = First, Last = Convert.ToString(oRead.GetValue(2)), oContact = new STRUCT_MASTER.CMT_USER_CONTACT { LoginID = Profile, Email = Email, Phone = Phone },
+                                Status_KYC = Convert.ToInt32(oRead.GetValue(5)) == 1 ? STRUCT_MASTER.CMT_STATUS.COMPLETED : STRUCT_MASTER.CMT_STATUS.INPROCESS };
                             htProfiles[Profile] = new StructCRMLib.TRX_PROFILE { First = First, Email = Email, Phone = Phone };
                         }
                 }

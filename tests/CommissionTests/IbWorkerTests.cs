@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using NxTests;
 using StructCRMLib;
+using StructNxLib;
 using Xunit;
 
 namespace CommissionTests
@@ -128,6 +129,27 @@ namespace CommissionTests
             Assert.True(ServiceFixture.WaitFor(() => Convert.ToInt32(Val("SELECT count(*) FROM tbl_IB_Earn WHERE [Profile] = 305")) == 1, 90));
             Assert.Equal(4.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 305"), 6);
             Assert.Equal(4.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 306 AND [Referral] = 305 AND [Level] = 1 AND [Timestamp] = @p0", dtDay), 6);
+        }
+
+        /// <summary>
+        /// The worker stamps its commission at midnight of the deal's day: the client and admin
+        /// reports over that day find it (301's 2.0 and 300's 1.0).
+        /// </summary>
+        [Fact]
+        public void TradeCommission_IsInTheReportsOverItsOwnDay()
+        {
+            string sDay = Trade().AddMinutes(30).Date.ToString("yyyy-MM-dd");
+            Assert.True(ServiceFixture.WaitFor(() => { lock (lstEvt) return lstEvt.Any(e => e.ReferBy == 300); }, 60));
+            CommissionLib.CommissionLib oIB = fx.Service.oCommissionIB;
+            TRX_IB_EARN_ALL oClnt = oIB.GET_CLNT_IB_COMM(new FILTER_INFO { Value = "301", dtFrom = sDay, dtTo = sDay, Initial = 1, MaxCount = 10 });
+            Assert.Equal(1, oClnt.Count);
+            Assert.Equal(2.0, Assert.Single(oClnt.lstEarn).Comm, 6);
+            TRX_IB_EARN_ADM_GET_ALL oAdm = oIB.GET_ADM_IB_COMM(new FILTER_INFO { oType = FILTER_TYPE.NONE, Value = "", dtFrom = sDay, dtTo = sDay, Initial = 1, MaxCount = 10 });
+            Assert.Equal(2, oAdm.Count);
+            Assert.Equal(new[] { 1.0, 2.0 }, oAdm.lstEarn.Select(x => x.oEarn.Comm).OrderBy(x => x));
+            TRX_IB_ADM_PRO_EARN_DAILY_ALL oByProfile = oIB.GET_ADM_IB_PROFILE_COMM_BY_RANGE(new FILTER_INFO { oType = FILTER_TYPE.NONE, dtFrom = sDay, dtTo = sDay + " 23:59:59", Initial = 1, MaxCount = 10 });
+            Assert.Equal(2, oByProfile.Count);
+            Assert.Equal(2, oByProfile.lstEarn.Count);
         }
 
         [Fact]

@@ -15,12 +15,11 @@ namespace WalletTests
     /// <summary>
     /// The wallet jobs (014_WalletAPI, 005_CurrencyAPIRate) through the program's start: the
     /// service's stand-alone wallet, whose caches are filled the way a caller fills them. Each test
-    /// works on its own seeded profiles (Seeds/wallet.sql), so the order of the tests does not matter.
+    /// works on its own seeded profiles (Seeds/wallet.sql), handed to the wallet by the start, so the order of the tests does not matter.
     /// </summary>
     [Collection("service")]
     public class WalletJobTests
     {
-        static readonly string[] Names = { "Ann", "Bob", "Cid", "Dee", "Eve", "Fay", "Gus", "Hal", "Ida", "Jon", "Kim", "Lea", "Max", "Ned", "Oli", "Pam", "Quin", "Ray", "Sue", "Tom", "Uma", "Vic", "Wes" };
         static readonly string Today = DateTime.UtcNow.ToString("yyyy-MM-dd");
         static readonly object oInit = new object();
         static bool bInit;
@@ -36,19 +35,9 @@ namespace WalletTests
                 if (bInit) return;
                 // The upload thread has loaded the packages once the default one is known.
                 Assert.True(ServiceFixture.WaitFor(() => W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 201, Currency = "USD", Tag = "BALANCE" }).MSG_USER != "Invalid Package"));
-                Hashtable htUsers = new Hashtable();
-                for (int i = 201; i <= 223; i++)
-                    htUsers.Add(i, User(i));
-                W.INITIAL_WALLET_PR(htUsers);
                 bInit = true;
             }
         }
-
-        static CMT_USER_INFO User(int id) => new CMT_USER_INFO
-        {
-            LoginID = id, First = Names[id - 201], Last = "", Status_KYC = CMT_STATUS.COMPLETED,
-            oContact = new CMT_USER_CONTACT { LoginID = id, Email = Names[id - 201].ToLower() + "@w.test" }
-        };
 
         /// <summary>Callers send "" rather than null strings (a null is a missing SQL parameter).</summary>
         static T Fill<T>(T o)
@@ -116,7 +105,7 @@ namespace WalletTests
 
             // The new account joins the BALANCE mini statement, credits shown as credits.
             W.MAKE_WALLET_CREDIT(203, sAcc, 7);
-            Assert.Contains(W.GET_ADM_MINI_STATE_BY_TAG(new CMT_WLT_PARAM { Field1 = "BALANCE" }), m => m.Account == sAcc && m.Amt == 7 && m.Ty == CMT_DEBIT_CREDIT.CREDIT && m.Name == "Cid ");
+            Assert.Contains(W.GET_ADM_MINI_STATE_BY_TAG(new CMT_WLT_PARAM { Field1 = "BALANCE" }), m => m.Account == sAcc && m.Amt == 7 && m.Ty == CMT_DEBIT_CREDIT.CREDIT && m.Name == "Cid Ng");
 
             // The default package, by tag, as CommissionLib's signup opens them.
             CMT_OPEN_ACCOUNT oReq = new CMT_OPEN_ACCOUNT { Profile = 202, PkgID = 0, Currency = "USD", Tag = "CREDIT" };
@@ -143,6 +132,23 @@ namespace WalletTests
             Assert.StartsWith("Receipt Transaction Limit Reached", Trans(CMT_TRANS_TYPE.SEND, "201001", "212001", 55).MSG);
             Assert.True(W.UPDATE_USER_RISK_STATUS(new CMT_PARAM_USER_STATUS { Profile = 212, Status = ENABLE_DISABLE.DISABLE }).Result);
             Assert.Equal(ENABLE_DISABLE.DISABLE, W.GET_USER_RISK_BY_CURR(new CMT_ADM_PARAM_FILTER { Profile = 212, Currency = "" }).Single().Risk_Status);
+        }
+
+        /// <summary>
+        /// The start hands over each user's KYC state: 225's documents are all approved, so its
+        /// account takes the package's User limits; 226 has a pending one and takes the UserNon ones.
+        /// </summary>
+        [Fact]
+        public void OpenedAccountTakesTheLimitsOfTheUsersKycState()
+        {
+            int iPkg = W.GET_ADM_ACCOUNT_TYPE(new CMT_ADM_ACT_TYPE_INFO { Currency = "USD" }).Single().AccountTypeId;
+            foreach (var (Profile, Limits) in new[] { (225, new[] { 100000.0, 100000, 100000 }), (226, new[] { 3000.0, 300, 30 }) })
+            {
+                CMT_ACCOUNT_INFO oOpen = W.OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = Profile, PkgID = iPkg, Currency = "USD" });
+                Assert.True(oOpen.isOpened, oOpen.MSG_USER);
+                CMT_ADM_LMT oSend = W.GET_USER_RISK_BY_CURR(new CMT_ADM_PARAM_FILTER { Profile = Profile, Key = "", Currency = "USD" }).Single().oSend.Lmt_Stat;
+                Assert.Equal(Limits, new[] { oSend.Lmt_Overall, oSend.Lmt_Daily, oSend.Lmt_PerTrans });
+            }
         }
 
         [Fact]

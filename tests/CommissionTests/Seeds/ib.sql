@@ -24,6 +24,7 @@ INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBu
 INSERT INTO tbl_IBReferal (MasterId, ReferredBy, CommissionPlan, Status, TotalBusiness, TotalLots, TotalRefer, SelfBusiness, SelfLots, SelfRefer, DirectBusiness, Directlot, DirectRefer, FormId) VALUES (341, 340, 1, 1, 100, 1.5, 0, 100, 1.5, 0, 0, 0, 0, 0);
 
 INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (300, 'Ian', 'Top', 'ian@ib.test', '300', 'RC300', '2024-01-01 00:00:00');
+INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (301, 'Ola', 'Mid', 'ola@ib.test', '301', 'RC301', '2024-01-01 00:00:00');
 INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (321, 'Ivo', 'One', 'ivo@ib.test', '321', 'RC321', '2024-01-02 00:00:00');
 INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (322, 'Ida', 'Two', 'ida@ib.test', '322', 'RC322', '2024-01-03 00:00:00');
 INSERT INTO tbl_Users (ProfileID, First, Last, Email, Phone, ReferCode, CreatedOn) VALUES (340, 'Rex', 'Ib', 'rex@ib.test', '340', 'RC340', '2024-01-04 00:00:00');
