@@ -527,6 +527,7 @@ namespace CommissionLib
                 }
 
                 List<StructCRMLib.TRX_MANAGER> lstMan = GET_CRM_MANAGER();
+                bool blnWorkers = false;
                 oLogMsg.logMsg("GET_CRM_MANAGER: Manager info " + lstMan.Count.ToString(), StructNxLib.LogItemSeverity.L1);
                 for (int x = 0; x < lstMan.Count; x++)
                 {
@@ -557,9 +558,10 @@ namespace CommissionLib
                         Console.WriteLine("Server time " + dtServerTime.ToString("yyyy-MM-dd HH:mm:ss"));
 
 
-                        // A full set of worker threads is started for every manager that connects.
-                        // With two managers, each worker loop, including PROCESS_STAT, runs twice
-                        // in parallel over the same queues and connection.
+                        // The worker threads share one cursor, one set of queues and one connection,
+                        // so they are started once, when the first manager connects.
+                        if (blnWorkers) continue;
+                        blnWorkers = true;
                         ThreadStart thdProcessTrd = delegate { PROCESS_TRADE_TRANS(); };
                         Thread tdProcessTrd = new Thread(thdProcessTrd);
                         tdProcessTrd.Start();

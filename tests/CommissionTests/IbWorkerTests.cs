@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using NxTests;
 using StructCRMLib;
 using StructNxLib;
@@ -77,16 +80,23 @@ namespace CommissionTests
         }
 
         [Fact]
-        public void StartUp_ConnectsTheSeededManagerAndRunsTheTradeCursor()
+        public void StartUp_ConnectsBothSeededManagersAndRunsTheTradeCursor()
         {
             List<TRX_MANAGER> lstMan = fx.Service.oCommissionIB.GET_CRM_MANAGER();
-            TRX_MANAGER oMan = Assert.Single(lstMan);
+            Assert.Equal(new[] { 1001, 1002 }, lstMan.Select(x => x.ManagerID).OrderBy(x => x));
+            TRX_MANAGER oMan = lstMan.Single(x => x.ManagerID == 1001);
             Assert.Equal(1, oMan.ManagerIndex);
-            Assert.Equal(1001, oMan.ManagerID);
             Assert.Equal("host:443", oMan.Server);
+            // the stand-in numbers the managers in the order they connect; the last one's index is kept
+            Assert.True(ServiceFixture.WaitFor(() => (int)typeof(CommissionLib.CommissionLib).GetField("ManagerIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fx.Service.oCommissionIB) == 2));
 
             DateTime dtStat = Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm"));
+            Stopwatch oWatch = Stopwatch.StartNew();
             Assert.True(ServiceFixture.WaitFor(() => Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) > dtStat, 10));
+            // one trade worker moves the cursor one window a pass and sleeps a second between passes
+            Thread.Sleep(5000);
+            double dblWindows = (Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) - dtStat).TotalMinutes / Convert.ToInt32(Val("SELECT Duration_Min FROM tbl_Stat_CalcTm"));
+            Assert.True(dblWindows <= oWatch.Elapsed.TotalSeconds + 1, dblWindows + " windows in " + oWatch.Elapsed.TotalSeconds + " s");
         }
 
         [Fact]
@@ -99,6 +109,8 @@ namespace CommissionTests
             // 0.4 lot: level 1 (301) at 5 per lot, level 2 (300) at the fractional 2.5 of the plan's second row
             Assert.Equal(2.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 302 AND [Referral] = 301 AND [Level] = 1 AND [Timestamp] = @p0 AND [Lot] = 0.4 AND [Status] = 0", dtDay), 6);
             Assert.Equal(1.0, (double)Val("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 302 AND [Referral] = 300 AND [Level] = 2 AND [Timestamp] = @p0", dtDay), 6);
+            // two managers are connected, and the deal is still paid once
+            Assert.Equal(1, Convert.ToInt32(Val("SELECT count(*) FROM tbl_IB_SubIB_Earn WHERE [Profile] = 302 AND [Referral] = 301 AND [Timestamp] = @p0", dtDay)));
             Assert.Equal(2L, Convert.ToInt64(Val("SELECT count(*) FROM tbl_IB_SubIB_Comm WHERE [Account] = 5302 AND [Profile] = 302")));
             Assert.Equal(2.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 301 AND [FromCount] = 1 AND [Status] = 1"), 6);
             Assert.Equal(1.0, (double)Val("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 300"), 6);
@@ -107,6 +119,7 @@ namespace CommissionTests
             {
                 Assert.Contains(lstEvt, e => e.MasterID == 302 && e.ReferBy == 301 && Math.Abs(e.Amt - 2.0) < 1e-9 && e.Remarks == "IB Commission from 301");
                 Assert.Contains(lstEvt, e => e.MasterID == 302 && e.ReferBy == 300 && Math.Abs(e.Amt - 1.0) < 1e-9);
+                Assert.Single(lstEvt, e => e.MasterID == 302 && e.ReferBy == 301);
                 Assert.DoesNotContain(lstEvt, e => e.MasterID == 303);
             }
             Assert.True(Convert.ToDateTime(Val("SELECT StatTm FROM tbl_Stat_CalcTm")) > dtDeal);

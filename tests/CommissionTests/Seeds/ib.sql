@@ -1,5 +1,6 @@
 -- IB side of CommissionLib (profiles 300-349), read at start-up: the MT5 manager, the IB plan, the referral rows.
 INSERT INTO tbl_Manager (ManagerIndex, ManagerID, Password, ServerConfig, DEMO_LIVE) VALUES (1, 1001, 'x', 'host:443', 0);
+INSERT INTO tbl_Manager (ManagerIndex, ManagerID, Password, ServerConfig, DEMO_LIVE) VALUES (2, 1002, 'y', 'host:444', 0);
 -- plan 1 (the only IB plan): broker share paid through sharing plan 301
 INSERT INTO tbl_IBCommission_Plan (CommissionName, TradeBreak, Broker_Share_ID, Broker_Share, Profit_Share_ID, Profit_Share, Dept_Share_ID, Dept_Share, WDraw_Share_ID, WDraw_Share, CreatedOn, [Default]) VALUES ('IB-P1', 0, 301, 8, 0, 0, 0, 0, 0, 0, '2024-01-01 00:00:00', 1);
 -- sharing plan 301: a chain of two pays 5 per lot to level 1; a chain of three pays 5 and 2.5 per lot
