@@ -73,7 +73,8 @@ namespace AuthenticationAPI
 
                         // Check the live table again, because the copy can be older than the live
                         // table.
-                        if (ht_Session_UserID.Contains(s_stamp.Session))
+                        lock (ht_Session_UserID.SyncRoot)
+                        if (ht_Session_UserID.Contains(s_stamp.Session) && (dtNow - s_stamp.dtLast).TotalMinutes >= ValidSessionDur)
                         {
                             ht_Session_UserID.Remove(s_stamp.Session);
                             oLogMsg.logMsg("VALIDATE_SESSION: Session deleted for user " + s_stamp.Login.ToString(), LogItemSeverity.Important);
@@ -94,6 +95,7 @@ namespace AuthenticationAPI
             {
                 // When the pool is empty, a token is made on the spot, so a login never waits for
                 // the background thread.
+                lock (quToken.SyncRoot)
                 if (quToken.Count > 0)
                     sToken = (string)quToken.Dequeue();
                 else
@@ -162,7 +164,7 @@ namespace AuthenticationAPI
                                 string sToken = GENERATE_TOKEN(SessionLen);
                                 if (!arLst.Contains(sToken))
                                 {
-                                    quToken.Enqueue(sToken);
+                                    lock (quToken.SyncRoot) quToken.Enqueue(sToken);
                                     arLst.Add(sToken);
                                 }
                             }
@@ -170,7 +172,7 @@ namespace AuthenticationAPI
                             {
                                 //Delete the queue and token when the day rolls over
                                 arLst.Clear();
-                                quToken.Clear();
+                                lock (quToken.SyncRoot) quToken.Clear();
 
                                 dt_grbg = new DateTime(dtNow.Year, dtNow.Month, dtNow.Day, 0, 0, 0);
                             }
@@ -241,6 +243,7 @@ namespace AuthenticationAPI
                     s_stamp.Login = UserID;
                     s_stamp.Session = sToken;
 
+                    lock (ht_Session_UserID.SyncRoot)
                     if (!ht_Session_UserID.Contains(sToken))
                         ht_Session_UserID.Add(sToken, s_stamp);
 
@@ -265,6 +268,7 @@ namespace AuthenticationAPI
             ret_ses.isActive = false;
             try
             {
+                lock (ht_Session_UserID.SyncRoot)
                 if (ht_Session_UserID.Contains(Session))
                 {
                     SESSION_STAMP s_stamp = (SESSION_STAMP)ht_Session_UserID[Session];
