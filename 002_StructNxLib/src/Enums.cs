@@ -85,49 +85,49 @@ namespace StructNxLib
 	[DataContract]
 	public enum EN_TYPES_FLAGS
 	{
-		[DataMember]
+		[EnumMember]
 		TYPE_NONE = 0,
 		/// <summary>
 		/// Order type is 'Buy'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_BUY = 1,
 		/// <summary>
 		/// Order type is 'Sell'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_SELL = 2,
 		/// <summary>
 		/// Order type is 'Buy Limit'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_BUY_LIMIT = 4,
 		/// <summary>
 		/// Order type is 'Sell Limit'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_SELL_LIMIT = 8,
 		/// <summary>
 		/// Order type is 'Buy Stop'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_BUY_STOP = 16,
 		/// <summary>
 		/// Order type is 'Sell stop'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_SELL_STOP = 32,
 		/// <summary>
 		/// Order type is 'Buy Stop Limit'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_BUY_STOP_LIMIT = 64,
 		/// <summary>
 		/// Order type is 'Sell Stop Limit'
 		/// </summary>
-		[DataMember]
+		[EnumMember]
 		TYPE_SELL_STOP_LIMIT = 128,
-		[DataMember]
+		[EnumMember]
 		TYPE_ALL = 255,
 	};
 
@@ -138,15 +138,15 @@ namespace StructNxLib
 	[DataContract]
 	public enum EN_TRADE_MODE
 	{
-		[DataMember]
+		[EnumMember]
 		TRADE_DISABLED,
-		[DataMember]
+		[EnumMember]
 		TRADE_LONGONLY = 1,
-		[DataMember]
+		[EnumMember]
 		TRADE_SHORTONLY = 2,
-		[DataMember]
+		[EnumMember]
 		TRADE_CLOSEONLY = 3,
-		[DataMember]
+		[EnumMember]
 		TRADE_FULL = 4
 	};
 	/// <summary>
@@ -478,12 +478,12 @@ namespace StructNxLib
 	[DataContract]
 	public enum LogItemSeverity
 	{
-		[DataMember]logSeverityNone = 5,//None - Nothing shall be logged
-		[DataMember]logSeverityDebug = 0,
-		[DataMember]logSeverityInfo = 1,
-		[DataMember]logSeverityWarning = 2,
-		[DataMember]logSeverityError = 3,
-		[DataMember]logSeverityFatal = 4,
+		[EnumMember]logSeverityNone = 5,//None - Nothing shall be logged
+		[EnumMember]logSeverityDebug = 0,
+		[EnumMember]logSeverityInfo = 1,
+		[EnumMember]logSeverityWarning = 2,
+		[EnumMember]logSeverityError = 3,
+		[EnumMember]logSeverityFatal = 4,
 		[DataMember]ALL = 99,//No severity filter in GET_ADM_LOGS, not a level
 		DEBUG = logSeverityDebug, Debug = logSeverityDebug, LDBG = logSeverityDebug, VERBOSE = logSeverityDebug, L0 = logSeverityDebug,
 		INFO = logSeverityInfo, Info = logSeverityInfo, INFORM = logSeverityInfo, Information = logSeverityInfo, INFORMATION = logSeverityInfo, Informational = logSeverityInfo, LINFO = logSeverityInfo, S_INFO = logSeverityInfo,
@@ -509,9 +509,9 @@ namespace StructNxLib
 	[DataContract]
 	public enum LogType
 	{
-		[DataMember]logFile = 0,
-		[DataMember]logDB = 1,
-		[DataMember]logDB_File = 2,
+		[EnumMember]logFile = 0,
+		[EnumMember]logDB = 1,
+		[EnumMember]logDB_File = 2,
 		DATABASE = logDB,
 		BOTH = logDB_File
 	};
