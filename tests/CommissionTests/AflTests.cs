@@ -172,6 +172,7 @@ namespace CommissionTests
             Assert.True(nProfile > 357);
             Assert.NotEmpty(oResp.ReferCode);
             Assert.Equal(2, Convert.ToInt32(fx.Scalar("SELECT Status FROM tbl_AFL_Signup_Temp WHERE Signupcode = @p0", sCode)));
+            Assert.Equal(" Profile already exists", oAfl.MAKE_AFL_SIGNUP_INITIAL(oSignup).MSG_USER);
             // the refer code and the default plan come from the caches loaded at start-up
             Assert.Equal("351/1/ann@afl.test", fx.Scalar("SELECT CAST(ReferBy AS nvarchar(10)) + '/' + CAST(PkgID AS nvarchar(10)) + '/' + Email FROM tbl_AFL_Users WHERE ProfileID = @p0", nProfile));
             Assert.Equal("351/1", fx.Scalar("SELECT CAST(ReferredBy AS nvarchar(10)) + '/' + CAST(CommissionPlan AS nvarchar(10)) FROM tbl_IBReferal WHERE MasterId = @p0", nProfile));
