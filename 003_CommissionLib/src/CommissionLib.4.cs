@@ -14,16 +14,17 @@ namespace CommissionLib
         /// <summary>
         /// Saves a sharing plan by replacing every stored row for oSharing.CommShareId with one row
         /// per level and per entry of lstShare. The delete and the inserts run as separate commands
-        /// with no transaction, so a failure part-way leaves the earlier statements applied.
+        /// in one transaction, so a failure part-way rolls back the earlier statements.
         /// </summary>
         public Ret_BOOL ADD_IBNx_SHARING_PLAN(IBNx_SHARING_PLAN_ADD oSharingAdd)
         {
             Ret_BOOL oRes = new Ret_BOOL();
+            SqlTransaction oTrans = null;
 
             try
             {
                 // Result stays false only if nothing was deleted or inserted. Any delete or insert
-                // sets it to true, and an exception after that point does not reset it.
+                // sets it to true, and an exception after that point resets it to false.
                 oRes.Result = false;
                 // A null request returns Result false without touching the database. A non-null
                 // request with a null oSharing throws at the first parameter, and the exception is
@@ -57,6 +58,7 @@ namespace CommissionLib
                     }
                 }
 
+                oTrans = oConnection.BeginTransaction();
                 // Existing rows are removed before any insert. Without this step, saving the same
                 // plan twice would leave duplicate rows for each LevelIndex.
                 if (count > 0)
@@ -64,6 +66,7 @@ namespace CommissionLib
                     string sql1 = " DELETE FROM tbl_IBSharing_Lvl  where [SharingID] =@CommShare ";
                     using (SqlCommand cmd = new SqlCommand(sql1, oConnection))
                     {
+                        cmd.Transaction = oTrans;
                         cmd.Parameters.Add("@CommShare", oSharingAdd.oSharing.CommShareId);
 
                         cmd.ExecuteNonQuery();
@@ -116,6 +119,7 @@ namespace CommissionLib
                             sql2 += " values (@CommShare,@Level,@Source,@Level1,@Level2,@Level3,@Level4,@Level5,@Level6,@Level7,@Level8,@Level9,@Level10)";
                             using (SqlCommand cmd = new SqlCommand(sql2, oConnection))
                             {
+                                cmd.Transaction = oTrans;
                                 // Within the row for level j, entry k of lstCommission{j} goes
                                 // into column Leve{k+1}. Entries beyond the tenth (k of 10 or
                                 // more) are never written. A null lstCommission{j} throws here,
@@ -447,8 +451,8 @@ namespace CommissionLib
                                 cmd.Parameters.Add("@Level10", LVL10);
 
 
-                                // Each row is committed on its own. If a later row fails, the rows
-                                // already inserted stay and the earlier delete is not undone.
+                                // All rows are committed together. If a later row fails, the rows
+                                // already inserted and the earlier delete are rolled back.
                                 cmd.ExecuteNonQuery();
                                 oRes.Result = true;
                                 // This message replaces the delete message, so after any insert
@@ -465,16 +469,24 @@ namespace CommissionLib
 
 
 
+                oTrans.Commit();
             }
             catch (Exception ex)
             {
-                // Errors are logged and swallowed. The caller has to check Result, which may
-                // already be true from a step that succeeded before the error.
+                // Errors are logged and swallowed. The caller has to check Result, which is
+                // false whenever the save did not complete.
+                oRes.Result = false;
+                oRes.MSG_USER = "Sharing Plan not saved";
                 oLogMsg.logMsg("ADD_IBNx_SHARING_PLAN(): " + ex.Message, LogItemSeverity.Error);
+                if (oTrans != null)
+                {
+                    try { oTrans.Rollback(); }
+                    catch (Exception exRb) { oLogMsg.logMsg("ADD_IBNx_SHARING_PLAN(): " + exRb.Message, LogItemSeverity.Error); }
+                }
 
 
             }
-            // On an exception, the result object is returned in whatever state it reached.
+            // On an exception, the result object is returned with Result false.
             return oRes;
 
         }

@@ -80,6 +80,14 @@ namespace CommissionTests
             });
             Assert.True(oRet.Result);
             Assert.Equal("Sharing Plan Added Successfully", oRet.MSG_USER);
+            // a save that fails part-way (no level-2 tiers) leaves the stored plan as it was
+            oRet = oIB.ADD_IBNx_SHARING_PLAN(new IBNx_SHARING_PLAN_ADD
+            {
+                oSharing = new IBNx_SHARING_PLAN { CommShareId = oHead.Result, Level = 2, Source = IBNx_COMMISSION_SOURCE_TYPE.TRADE },
+                lstShare = new List<IBNx_SHARING_PLAN_INFO> { new IBNx_SHARING_PLAN_INFO { lstCommission1 = Tiers(7) } }
+            });
+            Assert.False(oRet.Result);
+            Assert.Equal("Sharing Plan not saved", oRet.MSG_USER);
 
             IBNx_SHARING_PLAN_GET oGet = oIB.GET_IBNx_SHARING_PLAN(new TRX_IN_PARAM { Reserve1 = oHead.Result.ToString() });
             Assert.Equal(oHead.Result.ToString(), oGet.oSharing.CommShare);
