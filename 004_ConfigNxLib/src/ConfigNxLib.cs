@@ -38,7 +38,7 @@ namespace ConfigNxLib
                 oMT_I_E = new MT_IMPORT_EXPORT();
                 oSOCK_CONFIG_INI = new SOCK_CONFIG_INI();
                 oSessionINI = new SessionINI();
-                IniFile iniFile = new IniFile(ConfigName);
+                IniFile iniFile = new IniFile(Path.GetFullPath(ConfigName));
                 Contents = Contents + "Log Configuration \n";
                 string val = iniFile.IniReadValue("Log Configuration", "MaxLogFileLen");
                 if (val.CompareTo("DEFAULT") != 0)
