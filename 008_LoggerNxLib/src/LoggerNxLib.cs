@@ -30,6 +30,8 @@ namespace LoggerNxLib
 
         Queue quLogs = new Queue();
         Queue quLogFields = new Queue();
+        private readonly object dbLock = new object();
+        private readonly object fileLock = new object();
 
 
         /// <summary>
@@ -81,6 +83,7 @@ namespace LoggerNxLib
                     };
 
                     Thread oThreadDB = new Thread(StartDB);
+                    oThreadDB.IsBackground = true;
                     oThreadDB.Start();
 
                     ThreadStart StartDB_ID = () =>
@@ -89,6 +92,7 @@ namespace LoggerNxLib
                     };
 
                     Thread oThreadDB_ID = new Thread(StartDB_ID);
+                    oThreadDB_ID.IsBackground = true;
                     oThreadDB_ID.Start();
                 }
                 catch (Exception ex)
@@ -139,6 +143,7 @@ namespace LoggerNxLib
                         command.Parameters.AddWithValue("@Filter", "%" + oParamObj.Filter + "%");
 
 
+                    lock (dbLock)
                     using (SqlDataReader returnReader = command.ExecuteReader())
                     {
                         if (returnReader.Read())
@@ -174,6 +179,7 @@ namespace LoggerNxLib
                         command1.Parameters.AddWithValue("@Filter", "%" + oParamObj.Filter + "%");
 
 
+                    lock (dbLock)
                     using (SqlDataReader returnReader = command1.ExecuteReader())
                     {
                         while (returnReader.Read())
@@ -227,11 +233,14 @@ namespace LoggerNxLib
                 {
                     while (quLogFields.Count > 0)
                     {
-                        LogDB_BYID oLog = (LogDB_BYID)quLogFields.Dequeue();
+                        LogDB_BYID oLog;
+                        lock (quLogFields)
+                            oLog = (LogDB_BYID)quLogFields.Dequeue();
 
 
                         string query = @"Insert into tbl_Log_Master_ByID ([Timestamp], [Logs], [LogSeverity], Reserve1, Reserve2, Reserve3, Reserve4, Reserve5) values (@Timestamp, @Logs, @LogSeverity, ";
                         query += " @Reserve1, @Reserve2, @Reserve3, @Reserve4, @Reserve5)";
+                        lock (dbLock)
                         using (SqlCommand command = new SqlCommand(query, oConnection))
                         {
                             command.Parameters.Add("@Timestamp", oLog.dtTime);
@@ -276,10 +285,26 @@ namespace LoggerNxLib
                     // after the 500 ms pause.
                     while (quLogs.Count > 0)
                     {
-                        LogDB oLog = (LogDB)quLogs.Dequeue();
+                        bool bOpen;
+                        lock (dbLock)
+                        {
+                            if (oConnection == null || oConnection.State != ConnectionState.Open)
+                            {
+                                if (oConnection != null) oConnection.Dispose();
+                                InitializeDB();
+                            }
+                            bOpen = oConnection != null && oConnection.State == ConnectionState.Open;
+                        }
+                        if (!bOpen)
+                            break;
+
+                        LogDB oLog;
+                        lock (quLogs)
+                            oLog = (LogDB)quLogs.Dequeue();
 
                         
                         string query = @"Insert into tbl_Log_Master ([Timestamp], [Logs], [LogSeverity], [User], [LogSource]) values (@Timestamp, @Logs, @LogSeverity, @User, @LogSource)";
+                        lock (dbLock)
                         using (SqlCommand command = new SqlCommand(query, oConnection))
                         {
                             command.Parameters.Add("@Timestamp", oLog.dtTime);
@@ -380,10 +405,13 @@ namespace LoggerNxLib
                     return;
 
                 string sPrefix = GetLogType(oSeverity);
-                stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
-                // Flushing after every line lets other readers see entries at once, since the file
-                // is shared for reading.
-                stWriter.Flush();
+                lock (fileLock)
+                {
+                    stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
+                    // Flushing after every line lets other readers see entries at once, since the file
+                    // is shared for reading.
+                    stWriter.Flush();
+                }
 
                 //Queue for processing into Database 
                 if (oLogType == LogType.DATABASE)
@@ -394,7 +422,8 @@ namespace LoggerNxLib
                     logInfo.oSeverity = oSeverity;
                     logInfo.Source = Source;
                     logInfo.User = User;
-                    quLogs.Enqueue(logInfo);
+                    lock (quLogs)
+                        quLogs.Enqueue(logInfo);
                 }
             }
             catch (Exception ex)
@@ -415,8 +444,11 @@ namespace LoggerNxLib
                 if (stWriter == null || oSeverity > oLogSeverity)
                     return;
                 string sPrefix = GetLogType(oSeverity);
-                stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
-                stWriter.Flush();
+                lock (fileLock)
+                {
+                    stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
+                    stWriter.Flush();
+                }
 
                 //Queue for processing into Database 
                 LogDB_BYID logDocInfo = new LogDB_BYID();
@@ -425,7 +457,8 @@ namespace LoggerNxLib
                 logDocInfo.oSeverity = oSeverity;
                 logDocInfo.oFields = oField;
                 // Exceptions are swallowed so that logging never throws to the caller.
-                quLogFields.Enqueue(logDocInfo);
+                lock (quLogFields)
+                    quLogFields.Enqueue(logDocInfo);
 
             }
             catch (Exception ex)
@@ -444,8 +477,11 @@ namespace LoggerNxLib
                     return;
 
                 string sPrefix = GetLogType(oSeverity);
-                stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
-                stWriter.Flush();
+                lock (fileLock)
+                {
+                    stWriter.WriteLine(dtTime.ToString() + " : " + sPrefix + " " + Msg);
+                    stWriter.Flush();
+                }
 
                 //Queue for processing into Database 
                 if (oLogType == LogType.DATABASE)
@@ -456,7 +492,8 @@ namespace LoggerNxLib
                     logInfo.oSeverity = oSeverity;
                     logInfo.Source = LogSource.UNKNOWN;
                     logInfo.User = 0;
-                    quLogs.Enqueue(logInfo);
+                    lock (quLogs)
+                        quLogs.Enqueue(logInfo);
                 }
             }
             catch (Exception ex)
@@ -474,8 +511,11 @@ namespace LoggerNxLib
             if (stWriter == null || oSeverity > oLogSeverity)
                 return;
             string sPrefix = GetLogType(oSeverity);
-            stWriter.WriteLine(DateTime.Now.ToString() + " : " + sPrefix + " " + Msg);
-            stWriter.Flush();
+            lock (fileLock)
+            {
+                stWriter.WriteLine(DateTime.Now.ToString() + " : " + sPrefix + " " + Msg);
+                stWriter.Flush();
+            }
         }
 
         /// <summary>
