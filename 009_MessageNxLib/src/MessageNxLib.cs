@@ -451,10 +451,9 @@ namespace MessageNxLib
             }
             catch (Exception ex)
             {
-                // Any exception here still reports success to the caller. The error reaches only
-                // the log.
-                ret.Result = true;
-                ret.MSG_USER = "User status updated ";
+                // Any exception here reports failure to the caller, and the error is logged.
+                ret.Result = false;
+                ret.MSG_USER = "Failed to update user status ";
                 oLogMsg.logMsg("UPDATE_USER_READ " + ex.Message.ToString(), LogItemSeverity.LERROR);
             }
             return ret;
