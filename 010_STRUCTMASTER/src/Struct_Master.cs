@@ -88,7 +88,7 @@ namespace STRUCT_MASTER
         [DataMember]
         public bool             isOK;
         [DataMember]
-        public bool      Key;
+        public string      Key;
         [DataMember]
         public string           Resp;
         /// <summary>
