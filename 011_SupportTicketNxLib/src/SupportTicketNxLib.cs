@@ -176,6 +176,9 @@ namespace SupportTicketNxLib
             oReturnObj.Count = 0;
             try
             {
+                if (oConnection.State != ConnectionState.Open)
+                    InitializeDB();
+
                 //Total Support Ticket Count
                 string query1 = "Select count(*) from tbl_Ticket with (nolock)  where ProfileId = @ProfileId and Status = @Status";
                 using (SqlCommand oCommand1 = new SqlCommand(query1, oConnection))
