@@ -122,6 +122,7 @@ namespace VerificationAPI
             catch (Exception e)
             {
                 oLogMsg.logMsg("GET_OTP " + e.Message.ToString(), LogItemSeverity.ERROR);
+                throw;
             }
             return Code_Reg;
         }
@@ -630,10 +631,11 @@ namespace VerificationAPI
                 oLogMsg.logMsg("VERIFY_PHONE_OTP: " + oVerifyOTP.ProfileId.ToString() + "," + oType.ToString(), LogItemSeverity.INFO);
                 //Generate
                 Int32 Count = 0;
-                String strSQL_Count = "Select count(*) from tbl_OTPs with (nolock) where ProfileId = @ProfileId and OTP_Type = @OTP_Type and Code = @Code ";
+                String strSQL_Count = "Select count(*) from tbl_OTPs with (nolock) where ProfileId = @ProfileId and OTP_Type = @OTP_Type and Code = @Code and OTP_Source = @OTP_Source ";
                 using (SqlCommand cmd = new SqlCommand(strSQL_Count, oConnection))
                 {
                     cmd.Parameters.Add("@ProfileId", oVerifyOTP.ProfileId);
+                    cmd.Parameters.Add("@OTP_Source", (Int32)oVerifyOTP.oSource);
                     cmd.Parameters.Add("@OTP_Type", (Int32)oVerifyOTP.oOTP_Type);
                     cmd.Parameters.Add("@Code", oVerifyOTP.Code);
                     using (SqlDataReader dr = cmd.ExecuteReader())
@@ -652,10 +654,11 @@ namespace VerificationAPI
                 {
                     //verified
                     Int32 oStatus = (Int32)TDK_OTP_STATUS.VERIFIED;
-                    String strSQL_i = "Update tbl_OTPs set [Status] = @Status where ProfileId = @ProfileId and OTP_Type = @OTP_Type";
+                    String strSQL_i = "Update tbl_OTPs set [Status] = @Status where ProfileId = @ProfileId and OTP_Type = @OTP_Type and OTP_Source = @OTP_Source";
                     using (SqlCommand cmd = new SqlCommand(strSQL_i, oConnection))
                     {
                         cmd.Parameters.Add("@ProfileId", oVerifyOTP.ProfileId);
+                        cmd.Parameters.Add("@OTP_Source", (Int32)oVerifyOTP.oSource);
                         cmd.Parameters.Add("@OTP_Type", (Int32)oVerifyOTP.oOTP_Type);
                         cmd.Parameters.Add("@Status", oStatus);
                         cmd.ExecuteNonQuery();
@@ -1025,15 +1028,15 @@ namespace VerificationAPI
                     if (CheckStatus == 1)
                     {
                         Int32 oStatus = (Int32)2;
-                        String strSQL_i = "Update tbl_2FA_OTPs set [Status] = @Status where ProfileId = @ProfileId and Code = @Code";
+                        String strSQL_i = "Update tbl_2FA_OTPs set [Status] = @Status where ProfileId = @ProfileId and Code = @Code and Status = 1";
                         using (SqlCommand cmd = new SqlCommand(strSQL_i, oConnection))
                         {
                             cmd.Parameters.Add("@ProfileId", oValidateOTP.ProfileId);
                             cmd.Parameters.Add("@Code", oValidateOTP.Code);
                             cmd.Parameters.Add("@Status", oStatus);
-                            cmd.ExecuteNonQuery();
-                            Ret.Result = true;
-                            Ret.MSG_USER = "Your 2FA verified successfully";
+                            int iUpdated = cmd.ExecuteNonQuery();
+                            Ret.Result = iUpdated > 0;
+                            Ret.MSG_USER = iUpdated > 0 ? "Your 2FA verified successfully" : "OTP already verified generate new OTP after 3 mins";
                         }
                     }
                     else {

@@ -78,6 +78,8 @@ namespace NxTests
             var oCheck = new TDK_OTP_ADD { ProfileId = 103, oOTP_Type = TDK_OTP_TYPE.PHONE, oSource = TDK_OTP_SOURCE.SIGNUP, Code = "000000" };
             Assert.Equal("Invalid Phone OTP, please check again.", oVerify.VERIFY_PHONE_OTP(oCheck).MSG_USER);
             oCheck.Code = oResend.Result;
+            // the signup code does not verify a login
+            Assert.False(oVerify.VERIFY_PHONE_OTP(new TDK_OTP_ADD { ProfileId = 103, oOTP_Type = TDK_OTP_TYPE.PHONE, oSource = TDK_OTP_SOURCE.LOGIN, Code = oResend.Result }).Result);
             Assert.Equal("Your SMS been verified", oVerify.VERIFY_PHONE_OTP(oCheck).MSG_USER);
             Assert.Equal(TDK_OTP_STATUS.VERIFIED, oVerify.GET_PROFILE_OTP_VERIFY_STATUS(103).oPhone_Verify);
         }
