@@ -153,17 +153,16 @@ namespace WalletAPI
                     {
                         string Pair = Sub + Base;
                         Rate = oCurrencyWLT.GET_SYMBOL_PRICE(Pair);
-                        Rate = Math.Round(1.0 / Rate,3);
+                        Rate = 1.0 / Rate;
                     }
                     else
                     {
                         string Pair = "USD" + Base;
                         string Pair1 = "USD" + Sub;
-                        double Base_USD = Math.Round(1.0 /oCurrencyWLT.GET_SYMBOL_PRICE(Pair),3);
+                        double Base_USD = 1.0 /oCurrencyWLT.GET_SYMBOL_PRICE(Pair);
                         double USD_Sub = oCurrencyWLT.GET_SYMBOL_PRICE(Pair1);
 
                         Rate = Base_USD * USD_Sub;
-                        Rate = Math.Round(Rate, 3);
                     }
                 }
                 
@@ -497,7 +496,9 @@ namespace WalletAPI
                                                     D_User_Credit_Trans.Fee = 0;
                                                     if (oReq.Fee_Source_Dest == 2)
                                                     {
-                                                        double T_Val = oReq.Amount * Fee_Def.Fee_Recv / 100.0;
+                                                        double T_Val = 0;
+                                                        if (oReq.Fee_Type == 0) T_Val = oReq.Amount * Fee_Def.Fee_Recv / 100.0;
+                                                        if (oReq.Fee_Type == 1) T_Val = Fee_Def.Fee_Recv;
 
                                                         D_User_Credit_Trans.Fee = Math.Round(T_Val, 2);
                                                         D_User_Credit_Trans.Amount = oReq.Amount - D_User_Credit_Trans.Fee;

@@ -235,6 +235,9 @@ namespace WalletTests
             Assert.Equal(3.6725, oRates.GET_SYMBOL_PRICE("USDAED"));
             Assert.Equal(36.725, Db("select Amount from tbl_UserLedger where Account = '207001' and Debit_Credit = 2"), 6);
             Assert.Equal(36.725, Acc("207001").Balance, 6);
+            // back to USD at the unrounded inverse rate: 10 / 3.6725
+            Assert.NotEqual("", Trans(CMT_TRANS_TYPE.SEND, "207001", "206001", 10).TransRef);
+            Assert.Equal(90 + 10 / 3.6725, Acc("206001").Balance, 6);
             // Every pair is stored under its own code, BDT (ninth, ~10 s a pair) included.
             Assert.True(ServiceFixture.WaitFor(() => Db("select count(*) from tbl_Curr_Master where SourcePair = 'USDBDT'") > 0, 150));
         }
