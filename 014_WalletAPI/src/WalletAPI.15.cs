@@ -178,11 +178,12 @@ namespace WalletAPI
                 if (oConnection.State != ConnectionState.Open) InitializeDB();
 
                 int nCur = 0;
+                int nCurStatus = 0;
                 Int64 nUserID = 0;
                 double dAmount = 0;
                 DateTime dtTime = System.DateTime.Now.ToUniversalTime();
 
-                string sCopy = "Select PayID, Amount, [UserID], [Timestamp] from tbl_Trans_Manual_Recpt with (nolock) where [PayID] =@PayID";
+                string sCopy = "Select PayID, Amount, [UserID], [Timestamp], [Status] from tbl_Trans_Manual_Recpt with (nolock) where [PayID] =@PayID";
                 using (SqlCommand oComm2 = new SqlCommand(sCopy, oConnection))
                 {
                     oComm2.Parameters.Add("@PayID", SqlDbType.Int).Value = oUpdate.PayID;
@@ -195,6 +196,7 @@ namespace WalletAPI
                             dAmount = Convert.ToDouble(oRead.GetValue(1));
                             nUserID = Convert.ToInt64(oRead.GetValue(2));
                             dtTime = Convert.ToDateTime(oRead.GetValue(3));
+                            if (!oRead.IsDBNull(4)) nCurStatus = Convert.ToInt32(oRead.GetValue(4));
                         }
                     }
                 }
@@ -206,7 +208,12 @@ namespace WalletAPI
 
                     if (oUpdate.Status == StructNxLib.STATUS.APPROVED)
                     {
-                        if (Convert.ToDouble(oUpdate.Amount) != dAmount)
+                        if (nCurStatus == (int)StructNxLib.STATUS.APPROVED)
+                        {
+                            oRet.MSG_USER = "Receipt is already approved ";
+                            oLogMsg.logMsg("UPDATE_TRANS_MANUAL_TRANS_RECEIPT " + oRet.MSG_USER.ToString() + " #" + oUpdate.PayID.ToString(), StructNxLib.LogItemSeverity.ERROR);
+                        }
+                        else if (Convert.ToDouble(oUpdate.Amount) != dAmount)
                         {
                             oRet.MSG_USER = "Amount does not match the receipt ";
                             oLogMsg.logMsg("UPDATE_TRANS_MANUAL_TRANS_RECEIPT " + oRet.MSG_USER.ToString() + " #" + oUpdate.PayID.ToString(), StructNxLib.LogItemSeverity.ERROR);

@@ -293,6 +293,8 @@ namespace WalletTests
             oUpd.Amount = 100.5;
             Assert.True(W.UPDATE_TRANS_MANUAL_TRANS_RECEIPT(oUpd).Result);
             Assert.Equal(100.5, Acc("214001").Balance);
+            Assert.Equal("Receipt is already approved ", W.UPDATE_TRANS_MANUAL_TRANS_RECEIPT(oUpd).MSG_USER);
+            Assert.Equal(100.5, Acc("214001").Balance);
 
             WLT_MANUAL_TRANS_All oAll = W.GET_ADM_UPLOAD_TRANS_RECEIPT(new FILTER_INFO { Reserve2 = "", dtFrom = Today, dtTo = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-dd"), Initial = 1, MaxCount = 10 });
             Assert.Equal(1, oAll.Count);
