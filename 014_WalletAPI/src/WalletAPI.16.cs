@@ -338,10 +338,10 @@ namespace WalletAPI
                             }   // end of if...
                         }   // end of using...
                     }   // end of using...
-                    // Each day's window runs from after 00:01 up to and including 23:56 of that
-                    // date. For example, first ledger row 2020-03-05 09:10 gives a window from
-                    // 2020-03-05 00:01 to 23:56.
-                    DateTime dt = new DateTime(dtStart.Year, dtStart.Month, dtStart.Day, 0, 1, 0); ;
+                    // Each day's window runs from 00:00 of that date up to, but not including,
+                    // 00:00 of the next date. For example, first ledger row 2020-03-05 09:10 gives
+                    // a window from 2020-03-05 00:00 to 2020-03-06 00:00.
+                    DateTime dt = new DateTime(dtStart.Year, dtStart.Month, dtStart.Day, 0, 0, 0); ;
                     if (Count > 0)
                     {   // start of if...
                         bool bFirst = true;
@@ -383,7 +383,7 @@ namespace WalletAPI
 
                             // get all transactions b/w dates
                             sqlQuery = "Select [LoginId], [Status], Debit_Credit, Amount, [CreatedOn] from tbl_UserLedger with (nolock) where Account = @Account and ";
-                            sqlQuery += " [CreatedOn] > @dtStart and [CreatedOn] <= @dtEnd ";
+                            sqlQuery += " [CreatedOn] >= @dtStart and [CreatedOn] < @dtEnd ";
                             using (SqlCommand cmdGetSql = new SqlCommand(sqlQuery, oConnection))
                             {   // start of using...
                                 cmdGetSql.Parameters.Add("@Account", SqlDbType.NVarChar, 30);
@@ -391,7 +391,7 @@ namespace WalletAPI
                                 cmdGetSql.Parameters.Add("@dtStart", SqlDbType.DateTime);
                                 cmdGetSql.Parameters["@dtStart"].Value = dt;
                                 cmdGetSql.Parameters.Add("@dtEnd", SqlDbType.DateTime);
-                                cmdGetSql.Parameters["@dtEnd"].Value = dtEnd;
+                                cmdGetSql.Parameters["@dtEnd"].Value = dt.AddDays(1);
                                 using (SqlDataReader readGet = cmdGetSql.ExecuteReader())
                                 {   // start of using...
                                     while (readGet.Read())
@@ -401,7 +401,7 @@ namespace WalletAPI
                                         double wd = Convert.ToDouble(readGet.GetValue(3));
                                         DateTime tm = Convert.ToDateTime(readGet.GetValue(4));
                                         // Movement times are moved to 23:56 of their date so the
-                                        // snapshot time equals the day's window end.
+                                        // snapshot time equals the day's 23:56 snapshot time.
                                         tm = new DateTime(tm.Year, tm.Month, tm.Day, 23, 56, 0);
 
                                         oSnap.DBInst = 0;
@@ -540,8 +540,8 @@ namespace WalletAPI
                                     tm = new DateTime(tm.Year, tm.Month, tm.Day, 23, 56, 0);
 
                                     // DBInst is cleared on every row and set to 1 only when that
-                                    // row caused an insert. This flag decides whether the final
-                                    // insert is still needed.
+                                    // row caused an insert. The final insert below always writes
+                                    // the last date once any row was read.
                                     oSnap.DBInst = 0;
                                     // The first row of the account seeds the balance with its own
                                     // amount, whatever its direction, and sets the first snapshot
@@ -558,14 +558,9 @@ namespace WalletAPI
                                     }   // end of if...
                                     else
                                     {   // start of else...
-                                        if (DC == 1) oSnap.Balance -= wd;
-                                        if (DC == 2) oSnap.Balance += wd;
-                                        if (oSnap.Balance < oSnap.Min_Bal) oSnap.Min_Bal = oSnap.Balance;
-                                        if (oSnap.Balance > oSnap.Max_Bal) oSnap.Max_Bal = oSnap.Balance;
-
-                                        // The insert runs after this row has already been applied,
-                                        // so the stored balance includes the first movement of the
-                                        // new date but carries the previous date's time.
+                                        // The insert runs before this row is applied, so the
+                                        // stored balance covers only the previous date's
+                                        // movements and carries that date's time.
                                         if (oSnap.dtTm != tm)
                                         {   // start of if...
                                             bNo = true;
@@ -576,6 +571,11 @@ namespace WalletAPI
                                             // running across dates.
                                             oSnap.dtTm = tm;
                                         }   // end of if...
+
+                                        if (DC == 1) oSnap.Balance -= wd;
+                                        if (DC == 2) oSnap.Balance += wd;
+                                        if (oSnap.Balance < oSnap.Min_Bal) oSnap.Min_Bal = oSnap.Balance;
+                                        if (oSnap.Balance > oSnap.Max_Bal) oSnap.Max_Bal = oSnap.Balance;
                                     }   // end of else...
 
                                     STRUCT_MASTER.WLT_RET_USER_TRANS oTran1 = new STRUCT_MASTER.WLT_RET_USER_TRANS();
@@ -589,7 +589,7 @@ namespace WalletAPI
                             }   // end of using...
                         }   // end of using...
                         // add user balance to transaction db....
-                        if (oSnap.DBInst == 0)
+                        if (!bFirst)
                         {   // start of if..
                             ADD_DB_WLT_TM_SNAP(oSnap);
                         }   // end of if...

@@ -261,7 +261,10 @@ namespace WalletTests
             Assert.Equal(40.5, Acc("221001").Balance);
             Assert.Equal("", W.MAKE_WALLET_CREDIT(220, "221001", 5).Result);
 
+            // a movement at 23:58 falls in that day's window
+            F.Exec("insert into tbl_UserLedger (LoginId, Account, [Status], Source, TransType, Amount, Fee, Debit_Credit, CreatedOn) values (299, '299001', 1, 1, 1, 7, 0, 2, @p0)", DateTime.Parse(Today).AddMinutes(-2));
             Assert.Contains(W.INTIALIZE_WLT_SNAP1(), m => m.Profile == 221 && m.Busi == 40.5 && m.Dept_WDraw == 2);
+            Assert.Equal(7, Db("select Dept from tbl_WLT_User_Bal_Snap where Account = '299001' and [Timestamp] = @p0", DateTime.Parse(Today).AddDays(-1).AddMinutes(23 * 60 + 56)));
             Assert.Equal(DateTime.Parse(Today + " 23:56:00"), Convert.ToDateTime(F.Scalar("select [Timestamp] from tbl_WLT_User_Bal_Snap where Account = '221001' and Dept = 40.5")));
             Assert.Equal(40.5, W.GET_WLT_ACCOUNT_SNAP(new CMT_WLT_PARAM { Field1 = "221001", Field2 = Today, Field3 = Today }).Bal_Close);
         }
