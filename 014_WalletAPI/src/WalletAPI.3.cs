@@ -22,10 +22,9 @@ namespace WalletAPI
             try
             {
                 if (oAccountType == null) return oRetVal;
-                // This reinitialises unless the connection is Closed, which is the reverse of the
-                // test in UPDATE_ADM_ACCOUNT_DEFAULT (re-init unless Open). Keep that in mind
-                // before making the checks agree.
-                if (oConnection.State != ConnectionState.Closed) InitializeDB();
+                // This reinitialises unless the connection is Open, the same test as in
+                // UPDATE_ADM_ACCOUNT_DEFAULT.
+                if (oConnection.State != ConnectionState.Open) InitializeDB();
 
                 // CreatedOn and UpdatedOn get the same UTC instant. Local time is converted first
                 // so rows stay comparable across servers.
@@ -302,7 +301,7 @@ namespace WalletAPI
             try
             {
                 if (oCurrency == null) return oRetList;
-                if (oConnection.State != ConnectionState.Closed) InitializeDB();
+                if (oConnection.State != ConnectionState.Open) InitializeDB();
                 string outCurrency = oCurrency.Currency;
 
                 string strQy = "Select [AccountTypeId], [AccountType], [Currency], [Lmt_UserNonSend_Overall], [Lmt_UserNonSend_Single], [Lmt_UserNonSend_Daily], [Lmt_UserSend_Overall], [Lmt_UserSend_Single], [Lmt_UserSend_Daily], [Lmt_UserNonRecv_Overall],"; 
@@ -420,7 +419,7 @@ namespace WalletAPI
             try
             {
                 if (oParam == null) return oRetVal;
-                if (oConnection.State != ConnectionState.Closed) InitializeDB();
+                if (oConnection.State != ConnectionState.Open) InitializeDB();
 
                 int intAccountType = oParam.AccountTypeId;
 
