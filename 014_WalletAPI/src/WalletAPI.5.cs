@@ -290,10 +290,10 @@ namespace WalletAPI
                         cmd.Parameters.Add("@amount", (double)oLedgE.Amount);
                         cmd.Parameters.Add("@fee", (double)oLedgE.Fee);
                         cmd.Parameters.Add("@debit_Credit", oLedgE.Trans_Source);
-                        cmd.Parameters.Add("@reference", (string)oLedgE.Reference);
-                        cmd.Parameters.Add("@remarks_Client", (string)oLedgE.Remarks_Client);
-                        cmd.Parameters.Add("@remarks_Admin", (string)oLedgE.Remarks_Admin);
-                        cmd.Parameters.Add("@Remarks_Trans", (string)oLedgE.Remarks_Trans);
+                        cmd.Parameters.Add("@reference", (object)oLedgE.Reference ?? DBNull.Value);
+                        cmd.Parameters.Add("@remarks_Client", (object)oLedgE.Remarks_Client ?? DBNull.Value);
+                        cmd.Parameters.Add("@remarks_Admin", (object)oLedgE.Remarks_Admin ?? DBNull.Value);
+                        cmd.Parameters.Add("@Remarks_Trans", (object)oLedgE.Remarks_Trans ?? DBNull.Value);
                         cmd.Parameters.Add("@createdOn", (DateTime)now);
                         cmd.Parameters.Add("@scheduledOn", (DateTime)now);
                         cmd.Parameters.Add("@ExchRate", (double)ExchRate);
