@@ -46,8 +46,8 @@ namespace WalletAPI
         /// <summary>
         /// Builds the service, loads settings and caches, then starts two background threads. One
         /// runs the upload, which in turn starts the snapshot thread, and the other runs the
-        /// statistics loop. Any exception after the logger is created is swallowed, so the object
-        /// can end up only partly set up.
+        /// statistics loop. Any exception after the logger is created is logged and not rethrown,
+        /// so the object can end up only partly set up.
         /// </summary>
         public WalletAPI(StructNxLib.LoggerNxINI oLoggerINI, StructNxLib.DBConfigNxINI oDBConfig, string LogName)
         {
@@ -71,7 +71,7 @@ namespace WalletAPI
                         AsynchronousProcessing = true,
                     }.ConnectionString;
 
-                    oLogMsg.logMsg("Initialize(): " + connString, StructNxLib.LogItemSeverity.PROCESS);
+                    oLogMsg.logMsg("Initialize(): " + oDBConfig.DataSource + " " + oDBConfig.InitialCataLog, StructNxLib.LogItemSeverity.PROCESS);
                     InitializeDB();
                     oMailerObj = new MailerNxLib.MailerNxLib(oLoggerINI, oDBConfig, "MailerWalletAPI.log");
                     oGenerateObj = new GenerateRefLib.GenerateRefLib(oLoggerINI, oDBConfig, "GenRefWLT.log");
@@ -109,6 +109,7 @@ namespace WalletAPI
             }
             catch (Exception ex)
             {
+                oLogMsg.logMsg("WalletAPI: " + ex.Message.ToString(), StructNxLib.LogItemSeverity.EXCEPTION);
             }
         }
         /// <summary>
@@ -136,7 +137,7 @@ namespace WalletAPI
                         AsynchronousProcessing = true,
                     }.ConnectionString;
 
-                    oLogMsg.logMsg("Initialize(): " + connString, StructNxLib.LogItemSeverity.PROCESS);
+                    oLogMsg.logMsg("Initialize(): " + oDBConfig.DataSource + " " + oDBConfig.InitialCataLog, StructNxLib.LogItemSeverity.PROCESS);
                     InitializeDB();
                     oMailerObj = new MailerNxLib.MailerNxLib(oLoggerINI, oDBConfig, "MailerWalletAPI.log");
                     oGenerateObj = new GenerateRefLib.GenerateRefLib(oLoggerINI, oDBConfig, "GenRefWLT.log");
