@@ -44,6 +44,7 @@ sealed class Result { public string Verb; public List<(string Name, ColType Type
 sealed class Engine
 {
     public readonly object Gate = new();   // one lock per database: statements run one at a time
+    object txOwner;   // the client connection whose transaction is open; others wait until it ends
     readonly SqliteConnection conn;
     readonly sqlite3 db;
     readonly Dictionary<string, Dictionary<string, ColType>> tables = new(StringComparer.OrdinalIgnoreCase);
@@ -70,7 +71,7 @@ sealed class Engine
     public void LoadSchema(string sql) => ExecuteBatch(sql, new List<Param>(), stopOnError: false);
 
     /// <summary>Runs each statement of a batch under the database lock; stops at the first error.</summary>
-    public (List<Result>, SqlError) ExecuteBatch(string sql, List<Param> ps, bool stopOnError = true)
+    public (List<Result>, SqlError) ExecuteBatch(string sql, List<Param> ps, bool stopOnError = true, object client = null)
     {
         var byName = new Dictionary<string, Param>(StringComparer.OrdinalIgnoreCase);
         foreach (var p in ps) byName.TryAdd(p.Name, p);
@@ -78,6 +79,8 @@ sealed class Engine
         var results = new List<Result>();
         SqlError last = null;
         lock (Gate)
+        {
+            while (txOwner != null && txOwner != client) Monitor.Wait(Gate);
             foreach (var st in Rewriter.Split(Rewriter.Tokenize(sql)))
             {
                 try { var r = Statement(st, byName, strings); if (r != null) results.Add(r); }
@@ -88,7 +91,31 @@ sealed class Engine
                     Console.Error.WriteLine("schema: " + last.Message);
                 }
             }
+        }
         return (results, stopOnError ? last : null);
+    }
+
+    /// <summary>Opens a transaction for one client connection; statements of other clients wait until it ends.</summary>
+    public void Begin(object client)
+    {
+        lock (Gate)
+        {
+            while (txOwner != null && txOwner != client) Monitor.Wait(Gate);
+            if (txOwner == null) Run("BEGIN", null, "BEGIN");
+            txOwner = client;
+        }
+    }
+
+    /// <summary>Commits or rolls back the client's open transaction, if it has one.</summary>
+    public void End(object client, bool commit)
+    {
+        lock (Gate)
+        {
+            if (txOwner != client) return;
+            txOwner = null;
+            Monitor.PulseAll(Gate);
+            Run(commit ? "COMMIT" : "ROLLBACK", null, "END");
+        }
     }
 
     Result Statement(List<Tok> st, Dictionary<string, Param> ps, ISet<string> strings)

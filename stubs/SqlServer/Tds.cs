@@ -1,5 +1,5 @@
 // Stand-in for SQL Server (test/dev only): TDS 7.4 server side (PRELOGIN, LOGIN7, SQL batch, RPC sp_executesql,
-// attention) with MARS over SMP (MC-SMP: SYN/ACK/FIN/DATA, per-session sequence numbers and windows).
+// transaction manager begin/commit/rollback, attention) with MARS over SMP (MC-SMP: SYN/ACK/FIN/DATA, per-session sequence numbers and windows).
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
@@ -54,6 +54,7 @@ sealed class TdsConnection
     readonly Dictionary<ushort, Session> sessions = new();
     public int PacketSize = 4096;
     public bool Mars;
+    long transactionId;
 
     public TdsConnection(TcpClient c, Engine e) { client = c; net = c.GetStream(); engine = e; }
 
@@ -77,6 +78,7 @@ sealed class TdsConnection
         {
             plain.Close();
             lock (sessions) foreach (var s in sessions.Values) s.Close();
+            engine.End(this, false);
             client.Close();
         }
     }
@@ -179,12 +181,26 @@ sealed class TdsConnection
                 case 0x01: return Execute(Encoding.Unicode.GetString(d, SkipHeaders(d), d.Length - SkipHeaders(d)), new List<Param>(), false);
                 case 0x03: return Rpc(d);
                 case 0x06: w.Done(0xFD, DoneAttn, 0, 0); return w.ToArray();
+                case 0x0E: return TransactionRequest(d);
                 default: throw new SqlError(50000, $"TDS message type 0x{type:X2} is not supported by the SQL Server stand-in.");
             }
         }
         catch (SqlError e) { w.Error(e.Number, e.Message); }
         catch (Exception e) when (e is not IOException) { w.Error(50000, "SQL Server stand-in: " + e.Message); }
         w.Done(0xFD, DoneError, 0, 0);
+        return w.ToArray();
+    }
+
+    /// <summary>Transaction manager request: 5 begins, 7 commits, 8 rolls back; the reply carries the transaction descriptor.</summary>
+    byte[] TransactionRequest(byte[] d)
+    {
+        var w = new Wr();
+        int request = BinaryPrimitives.ReadUInt16LittleEndian(d.AsSpan(SkipHeaders(d)));
+        long id = transactionId;
+        if (request == 5) { engine.Begin(this); id = ++transactionId; w.Token(0xE3, x => { x.U8(8); x.U8(8); x.I64(id); x.U8(0); }); }
+        else if (request is 7 or 8) { engine.End(this, request == 7); w.Token(0xE3, x => { x.U8(request == 7 ? 9 : 10); x.U8(0); x.U8(8); x.I64(id); }); }
+        else throw new SqlError(50000, $"Transaction manager request {request} is not supported by the SQL Server stand-in.");
+        w.Done(0xFD, 0, 0, 0);
         return w.ToArray();
     }
 
@@ -317,7 +333,7 @@ sealed class TdsConnection
     byte[] Execute(string sql, List<Param> ps, bool rpc, Wr w = null, bool more = false)
     {
         w ??= new Wr();
-        var (results, err) = engine.ExecuteBatch(sql, ps);
+        var (results, err) = engine.ExecuteBatch(sql, ps, client: this);
         int doneTok = rpc ? 0xFF : 0xFD;
         foreach (var r in results)
         {
