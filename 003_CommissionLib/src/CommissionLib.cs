@@ -101,7 +101,7 @@ namespace CommissionLib
 
                     connString = builder.ConnectionString;
 
-                    oLogMsg.logMsg("CommissionLib(): " + connString);
+                    oLogMsg.logMsg("CommissionLib(): " + oDBConfig.DataSource + " " + oDBConfig.InitialCataLog);
 
                     InitializeDB();
 
@@ -204,7 +204,7 @@ namespace CommissionLib
             {
                 // Any failure during setup is only logged. Nothing after the failing step runs,
                 // including starting the worker threads.
-                oLogMsg.logMsg("CommissionLib(): " + connString);
+                oLogMsg.logMsg("CommissionLib(): " + ex.Message.ToString());
             }
         }
 
@@ -672,7 +672,7 @@ namespace CommissionLib
 
                     connString = builder.ConnectionString;
 
-                    oLogMsg.logMsg("CommissionLib(): " + connString);
+                    oLogMsg.logMsg("CommissionLib(): " + oDBConfig.DataSource + " " + oDBConfig.InitialCataLog);
 
                     InitializeDB();
 
@@ -717,7 +717,7 @@ namespace CommissionLib
             }
             catch (Exception ex)
             {
-                oLogMsg.logMsg("CommissionLib(): " + connString);
+                oLogMsg.logMsg("CommissionLib(): " + ex.Message.ToString());
             }
         }
 
