@@ -1,6 +1,6 @@
 // Stand-in for two outside HTTP services. TEST/DEV ONLY.
-//   1. The payment gateway that 014_WalletAPI posts its callbacks to (URL_Fenrivel + "apiGatway/...").
-//   2. The exchange-rate sources that 005_CurrencyAPIRate reads (openexchangerates and
+//   1. The payment gateway that WalletAPI posts its callbacks to (URL_Fenrivel + "apiGatway/...").
+//   2. The exchange-rate sources that CurrencyAPIRate reads (openexchangerates and
 //      exchangerate-api response shapes).
 //
 // Usage: dotnet HttpServices.dll <port> <outdir> <rates-file>

@@ -1,4 +1,4 @@
-// Stand-in for the outgoing SMTP server used by the mailer (016_MailerNxLib). TEST/DEV ONLY.
+// Stand-in for the outgoing SMTP server used by the mailer (MailerNxLib). TEST/DEV ONLY.
 //
 // Usage: dotnet SmtpServer.dll <port> <outdir>
 //

@@ -12,7 +12,7 @@ using Xunit;
 namespace WalletTests
 {
     /// <summary>
-    /// The wallet jobs (014_WalletAPI, 005_CurrencyAPIRate) through the program's start: the
+    /// The wallet jobs (WalletAPI, CurrencyAPIRate) through the program's start: the
     /// service's stand-alone wallet, whose caches are filled the way a caller fills them. Each test
     /// works on its own seeded profiles (Seeds/wallet.sql), handed to the wallet by the start, so the order of the tests does not matter.
     /// </summary>
