@@ -135,7 +135,7 @@ namespace CommissionLib
                     oCmd.Parameters.Add("@Duration_Valid", oRwrd.oCFG.Duration);
                     oCmd.Parameters.Add("@RewardInfo", oRwrd.oCFG.RewardInfo);
                     oCmd.Parameters.Add("@RewardTC", oRwrd.oCFG.TnC);
-                    oCmd.Parameters.Add("@Status", (object)1);
+                    oCmd.Parameters.Add("@Status", 1);
                     oCmd.ExecuteNonQuery();
 
                     ret.Result = true;
@@ -307,7 +307,7 @@ namespace CommissionLib
                         oCmd.Parameters.Add("@Profile", oReward.Profile);
                         oCmd.Parameters.Add("@TrgLog", oReward.TriggerLog);
                         oCmd.Parameters.Add("@Time", oReward.dtVal);
-                        oCmd.Parameters.Add("@Status", (object)1);
+                        oCmd.Parameters.Add("@Status", 1);
                         oCmd.Parameters.Add("@TimeLog", oReward.dtVal);
                         oCmd.ExecuteNonQuery();
 

@@ -461,7 +461,7 @@ namespace CommissionLib
                         {
                             StructCRMLib.AFL_USER_ACCOUNT oAcc = (StructCRMLib.AFL_USER_ACCOUNT)arrAC[Cnt];
 
-                            string strStat = "Select MIN(Min_Bal) from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] > @dtFrm and [Timestamp] <= @dtTo and [Account] = @Account"; ;
+                            string strStat = "Select MIN(Min_Bal) from tbl_WLT_User_Bal_Snap with (nolock) where [Timestamp] > @dtFrm and [Timestamp] <= @dtTo and [Account] = @Account";
                             using (SqlCommand oCmd = new SqlCommand(strStat, oConnection))
                             {
                                 oCmd.Parameters.Add("@dtFrm", dtFrm);

@@ -814,7 +814,7 @@ namespace CurrencyAPIRate
                     // present. A pair not quoted on that source's first pass is never added to the
                     // inner table.
                     if (ht_Source.Contains(rateObj.MasterPair))
-                        ht_Source[rateObj.MasterPair] = rateObj; ;
+                        ht_Source[rateObj.MasterPair] = rateObj;
 
                     ht_Source_Quote[rateObj.SourceID] = ht_Source;
                 }

@@ -953,7 +953,7 @@ namespace GenerateRefLib
                     strRef = (string)quRefSHUNiq.Dequeue();
                 else
                 {
-                    strRef = GENERATE_REF_SH_UQ(); ;
+                    strRef = GENERATE_REF_SH_UQ();
                 }
             }
 

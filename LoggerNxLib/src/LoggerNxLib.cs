@@ -546,7 +546,7 @@ namespace LoggerNxLib
 
             // When maxNumOldFiles is 0, nothing is rotated and new lines are appended to the
             // existing file.
-            if (!File.Exists(sFilePath) || (maxNumOldFiles == (int)0)) //If file does not exist or maxNumOldFiles is 0
+            if (!File.Exists(sFilePath) || (maxNumOldFiles == 0)) //If file does not exist or maxNumOldFiles is 0
             {
                 open();
                 return bRetVal;

@@ -155,7 +155,7 @@ namespace VerificationAPI
                     }
                 }
 
-                Int32 status = (Int32)2;
+                Int32 status = 2;
                 oRet_BOOL.Result = false;
 
                 TDK_VERIFY_OTP_STATUS oOtpVerify = GET_PROFILE_OTP_VERIFY_STATUS(Profile);
@@ -233,7 +233,7 @@ namespace VerificationAPI
                     }
                 }
 
-                Int32 status = (Int32)2;
+                Int32 status = 2;
                 oRet_BOOL.Result = false;
 
                 TDK_VERIFY_OTP_STATUS oOtpVerify = GET_PROFILE_OTP_VERIFY_STATUS(Profile);
@@ -953,7 +953,7 @@ namespace VerificationAPI
             {
                 if (oConnection.State != System.Data.ConnectionState.Open) InitializeDB();
 
-                Int32 oStatus = (Int32)1;
+                Int32 oStatus = 1;
                 DateTime dtTime = DateTime.Now.ToUniversalTime();
                 String key = "ABCDF4290384MFMSMDF";
                 String RANDOM_OTP = GENERATE_2FA_OTP(key);
@@ -1027,7 +1027,7 @@ namespace VerificationAPI
                     }
                     if (CheckStatus == 1)
                     {
-                        Int32 oStatus = (Int32)2;
+                        Int32 oStatus = 2;
                         String strSQL_i = "Update tbl_2FA_OTPs set [Status] = @Status where ProfileId = @ProfileId and Code = @Code and Status = 1";
                         using (SqlCommand cmd = new SqlCommand(strSQL_i, oConnection))
                         {

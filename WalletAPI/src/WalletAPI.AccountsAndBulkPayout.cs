@@ -168,7 +168,7 @@ namespace WalletAPI
                                 if (oStatsData.oTrans.Status == STRUCT_MASTER.CMT_STATUS.SUCCESS || oStatsData.oTrans.Status == STRUCT_MASTER.CMT_STATUS.PENDING)
                                 {
                                     oStatsData.oTrans.Source = (STRUCT_MASTER.CMT_SOURCE)Convert.ToInt32(oReader.GetValue(5));
-                                    oStatsData.oTrans.Trans_type = (STRUCT_MASTER.CMT_TRANS_TYPE)Convert.ToInt32(oReader.GetValue(6)); ;
+                                    oStatsData.oTrans.Trans_type = (STRUCT_MASTER.CMT_TRANS_TYPE)Convert.ToInt32(oReader.GetValue(6));
                                     oStatsData.oTrans.Amount = Convert.ToDouble(oReader.GetValue(7));
                                     oStatsData.oTrans.Fee = Convert.ToDouble(oReader.GetValue(8));
                                     oStatsData.oTrans.Trans_Source = (STRUCT_MASTER.CMT_DEBIT_CREDIT)Convert.ToInt32(oReader.GetValue(9));

@@ -341,7 +341,7 @@ namespace WalletAPI
                     // Each day's window runs from 00:00 of that date up to, but not including,
                     // 00:00 of the next date. For example, first ledger row 2020-03-05 09:10 gives
                     // a window from 2020-03-05 00:00 to 2020-03-06 00:00.
-                    DateTime dt = new DateTime(dtStart.Year, dtStart.Month, dtStart.Day, 0, 0, 0); ;
+                    DateTime dt = new DateTime(dtStart.Year, dtStart.Month, dtStart.Day, 0, 0, 0);
                     if (Count > 0)
                     {   // start of if...
                         bool bFirst = true;

@@ -376,7 +376,7 @@ namespace WalletAPI
                     }
                     if (Count > 0)
                     {
-                        int Status = (int)oITC_Status.Status; ;
+                        int Status = (int)oITC_Status.Status;
                         DateTime now = DateTime.Now.ToUniversalTime();                      
                         string sql = " Update tbl_Internal_Transfer set [Status] = @Status where LedgerId_Send = @LedgerId_Send and LedgerId_Recv = @LedgerId_Recv";
                         using (SqlCommand cmd = new SqlCommand(sql, oConnection))
