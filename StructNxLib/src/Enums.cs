@@ -484,7 +484,7 @@ namespace StructNxLib
 		[EnumMember]logSeverityWarning = 2,
 		[EnumMember]logSeverityError = 3,
 		[EnumMember]logSeverityFatal = 4,
-		[DataMember]ALL = 99,//No severity filter in GET_ADM_LOGS, not a level
+		[EnumMember]ALL = 99,//No severity filter in GET_ADM_LOGS, not a level
 		DEBUG = logSeverityDebug, Debug = logSeverityDebug, LDBG = logSeverityDebug, VERBOSE = logSeverityDebug, L0 = logSeverityDebug,
 		INFO = logSeverityInfo, Info = logSeverityInfo, INFORM = logSeverityInfo, Information = logSeverityInfo, INFORMATION = logSeverityInfo, Informational = logSeverityInfo, LINFO = logSeverityInfo, S_INFO = logSeverityInfo,
 		Important = logSeverityInfo, None = logSeverityInfo, L1 = logSeverityInfo, Low = logSeverityInfo, MAX = logSeverityInfo, MAX_MIN = logSeverityInfo, PROCESS = logSeverityInfo, Value = logSeverityInfo,
@@ -496,10 +496,10 @@ namespace StructNxLib
 	[DataContract]
 	public enum LogSource
 	{
-		[DataMember]None = 0,
-		[DataMember]Client = 0,
-		[DataMember]Admin = 1,
-		[DataMember]Both = 2,
+		[EnumMember]None = 0,
+		[EnumMember]Client = 0,
+		[EnumMember]Admin = 1,
+		[EnumMember]Both = 2,
 		UNKNOWN = None
 	};
 

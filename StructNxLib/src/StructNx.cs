@@ -12,33 +12,33 @@ namespace StructNxLib
         /// request is handled (dealer, reject, requote, confirm, cancel). New actions should keep
         /// to the matching range.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         ACTION_DELAY_TIME = 0,          //--- Задержка ответа брокера
-        [DataMember]
+        [EnumMember]
         ACTION_DELAY_TICK = 1,          //--- Задерджка ответа брокера в тиках
-        [DataMember]
+        [EnumMember]
         ACTION_CLEAR_TP = 2,            //--- Обнулить TP
-        [DataMember]
+        [EnumMember]
         ACTION_CLEAR_SL = 3,            //--- Обнуить SL
-        [DataMember]
+        [EnumMember]
         ACTION_CLEAR_SLTP = 4,          //--- Обнуить SL и TP
-        [DataMember]
+        [EnumMember]
         ACTION_DEALER = 1001,          //--- Создать запрос на котировку диллера
-        [DataMember]
+        [EnumMember]
         ACTION_DEALER_ONLINE = 1002,          //--- Передать клиенту котировку и создать запрос диллера
-        [DataMember]
+        [EnumMember]
         ACTION_REJECT = 1003,          //--- Отклонить сделку
-        [DataMember]
+        [EnumMember]
         ACTION_REQUOTE = 1004,          //--- Сделать переквотировку
-        [DataMember]
+        [EnumMember]
         ACTION_CONFIRM_CLIENT = 1005,          //--- Запросить подтверждение
         /// <summary>
         /// Both confirmation codes are kept. 1005 is the older code and 1006 is the one used on the
         /// client, so neither number can be reused.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         ACTION_CONFIRM_MARKET = 1006,          //--- Запросить подтверждение рыночной цены 1005 = старый код, 1006 = что на клиенте
-        [DataMember]
+        [EnumMember]
         ACTION_CANCEL_ORDER = 1007,          //--- Удалить отложенный ордер
 };
 
@@ -52,105 +52,105 @@ namespace StructNxLib
         /// positions and orders. 5000: symbol data. A new condition should take the next free code
         /// in its group.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         CONDITION_DATETIME = 0,                             //--- Дата начала срабатывания условий
-        [DataMember]
+        [EnumMember]
         CONDITION_SYMBOL = 1,                             //--- Инструмент
-        [DataMember]
+        [EnumMember]
         CONDITION_VOLUME = 2,                             //--- Объем
-        [DataMember]
+        [EnumMember]
         CONDITION_MARKET_DEVIATION = 3,                             //--- Разница со сделкой на рынке в пунктах цены
-        [DataMember]
+        [EnumMember]
         CONDITION_TIME = 4,                             //--- Время начала срабатывания условий
-        [DataMember]
+        [EnumMember]
         CONDITION_WEEKDAY = 5,                             //--- День недели для срабатывания условий
-        [DataMember]
+        [EnumMember]
         CONDITION_COMMENT = 6,                             //--- комментарий ордера Имя  Функционал Описание
-        [DataMember]
+        [EnumMember]
         CONDITION_EXPERT = 7,                             //--- Магическое число, исторически Expert
-        [DataMember]
+        [EnumMember]
         CONDITION_SIGNAL = 8,                             //--- Признак источника сделки
-        [DataMember]
+        [EnumMember]
         CONDITION_DEALER_LOGIN = 9,                             //--- Принадлежность логина определённой группе
-        [DataMember]
+        [EnumMember]
         CONDITION_SOURCE_LOGIN = 10,                            //--- Логин клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_MARKET_DEVIATION_SPR = 11,       //--- Разница в спредах от рыночной сделки в пунктах цены
-        [DataMember]
+        [EnumMember]
         CONDITION_GAP = 12,       //--- Defines that request price has a gap relative to previous bid {greater than specified symbol spread) 
-        [DataMember]
+        [EnumMember]
         CONDITION_PRICE = 13,       //--- Defines that price of new position(considering takefrofit and stoploss) is Profit or Loss
-        [DataMember]
+        [EnumMember]
         CONDITION_VALUE = 14,       //--- тип актива 
-        [DataMember]
+        [EnumMember]
         CONDITION_LOGIN = 1000,                        //--- Логин клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_GROUP = 1001,                        //--- Группа клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_COUNTRY = 1002,                        //--- Страна клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_CITY = 1003,                        //--- Город пользователя
-        [DataMember]
+        [EnumMember]
         CONDITION_COLOR = 1004,                        //--- Блокировка счета пользователя
-        [DataMember]
+        [EnumMember]
         CONDITION_LEVERAGE = 1005,                        //--- Кредитное плечо пользователя
-        [DataMember]
+        [EnumMember]
         CONDITION_COMMENT_CLIENT = 1006,                        //--- Комментарий пользователя
-        [DataMember]
+        [EnumMember]
         CONDITION_ZIPCODE = 1007,                        //--- Почтовый индекс пользователя 
-        [DataMember]
+        [EnumMember]
         CONDITION_STATUS = 1008,                        //--- Статус пользователя
-        [DataMember]
+        [EnumMember]
         CONDITION_MARGIN = 2000,                        //--- Залоговый баланс
-        [DataMember]
+        [EnumMember]
         CONDITION_MARGIN_LEVEL = 2001,                        //--- Уровень маржи
-        [DataMember]
+        [EnumMember]
         CONDITION_MARGIN_FREE = 2002,                        //--- Свободная маржа
-        [DataMember]
+        [EnumMember]
         CONDITION_EQUITY = 2003,                        //--- Средства
-        [DataMember]
+        [EnumMember]
         CONDITION_BALANCE = 2004,                        //--- Баланс
-        [DataMember]
+        [EnumMember]
         CONDITION_PROFIT = 2005,                        //--- Нереализованная прибыль
-        [DataMember]
+        [EnumMember]
         CONDITION_DAILY_DEALS = 3000,                        //--- Количество сделок за день
-        [DataMember]
+        [EnumMember]
         CONDITION_DAILY_DEALS_PERIOD = 3001,                        //--- Количество сделок за день
-        [DataMember]
+        [EnumMember]
         CONDITION_DAILY_PROFIT = 3002,                        //--- Прибыток за предыдущий день
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_VOLUME = 4000,                        //--- Общий объём открытых позиций клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_PROFIT = 4001,                        //--- Cуммарная нереализованная прибыль по открытым позициям клиента 
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_AGE = 4002,                        //--- Возраст позиции
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_MODIFY_TIME = 4003,                        //--- Время последнего изменения открытой позиции
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_AVERAGE_TIME = 4004,                        //--- Среднее время существования позиций клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_TOTAL = 4005,                        //--- Количество открытых позиций клиента
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_TOTAL_SYMBOL = 4006,                        //--- Количество открытых позиций клиента по заданному инструменту
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_TOTAL = 4007,                        //--- Количество отложенных ордеров
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_TOTAL_SYMBOL = 4008,                        //--- Количество отложенных ордеров по заданному инструменту
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_SL_TOUCHED = 4009,                        //--- Уровень StopLoss позиции достигнут
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_TP_TOUCHED = 4010,                        //--- Уровень TakeProfit позиции достигнут
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_SL_TOUCHED = 4011,                        //--- Уровень StopLoss отложенного ордера достигнут
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_TP_TOUCHED = 4012,                        //--- Уровень TakeProfit отложенного ордера достигнут
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_ENTRY_IN = 4013,                        //--- Входящая сделка (вход в позицию)
-        [DataMember]
+        [EnumMember]
         CONDITION_ORDER_ENTRY_OUT = 4014,                        //--- Выходящая сделка (выход из позиции)
-        [DataMember]
+        [EnumMember]
         CONDITION_POSITION_VALUE = 4015,                        //--- тип активов позиции суммарная стоимость открытых позиций
-        [DataMember]
+        [EnumMember]
         CONDITION_SYMBOL_SPREAD = 5000                         //--- Spread
     };
 
@@ -162,17 +162,17 @@ namespace StructNxLib
         /// Each rule compares the observed value Y (left side) against the configured data (right
         /// side). GREATER means Y &gt; data, not data &gt; Y.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         RULE_EQ = 0,            //--- У == Data
-        [DataMember]
+        [EnumMember]
         RULE_NOT_EQ = 1,            //--- У != Данные
-        [DataMember]
+        [EnumMember]
         RULE_GREATER = 2,            //--- У > Данные
-        [DataMember]
+        [EnumMember]
         RULE_NOT_LESS = 3,            //--- Y >= Данные
-        [DataMember]
+        [EnumMember]
         RULE_LESS = 4,            //--- Y<Данные 
-        [DataMember]
+        [EnumMember]
         RULE_NOT_GREATER = 5,           //--- Y <= Данные 
     };
 
@@ -185,31 +185,31 @@ namespace StructNxLib
         /// Tells how a condition's stored value is to be read and compared. TYPE_NONE (0) is also
         /// what an unset field holds.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         TYPE_NONE = 0,
-        [DataMember]
+        [EnumMember]
         TYPE_STRING = 1,
-        [DataMember]
+        [EnumMember]
         TYPE_INT = 2,
-        [DataMember]
+        [EnumMember]
         TYPE_UINT = 3,
-        [DataMember]
+        [EnumMember]
         TYPE_DOUBLE = 4,
-        [DataMember]
+        [EnumMember]
         TYPE_COLOR = 5,
-        [DataMember]
+        [EnumMember]
         TYPE_MONEY = 6,
-        [DataMember]
+        [EnumMember]
         TYPE_VOLUME = 7,
-        [DataMember]
+        [EnumMember]
         TYPE_DATETIME = 8,
-        [DataMember]
+        [EnumMember]
         TYPE_LEVERAGE = 9,
-        [DataMember]
+        [EnumMember]
         TYPE_BOOL = 10,
-        [DataMember]
+        [EnumMember]
         TYPE_TIME = 11,
-        [DataMember]
+        [EnumMember]
         TYPE_WEEKDAY = 12,
     };
 
@@ -223,71 +223,71 @@ namespace StructNxLib
         /// REQUEST_MARKET = 12. A new member must take an unused bit so it does not alias an
         /// existing one.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         REQUEST_NONE = 0,                    //--- все в ноль - вообще не используем маршрутизацию
         /// <summary>
         /// Marked as unused, but the bit is still counted in REQUEST_ALL.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         REQUEST_PRICE = 1,                    //--- НЕ ИСПОЛЬЗУЕТСЯ !!! Запрос цены
-        [DataMember]
+        [EnumMember]
         REQUEST_REQUEST = 2,                    //--- Запрос котировки ТС по рыночным ценам
         /// <summary>
         /// This number was earlier used under the name REQUEST_REQUOTE, so stored values of 4 mean
         /// instant execution.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         REQUEST_INSTANT = 4,                    //--- Немедленное исполнение ОЛД Instant !!!! REQUEST_REQUOTE - имя ранее - совпадение по номеру
-        [DataMember]
+        [EnumMember]
         REQUEST_MARKET = 8,                    //--- Исполнение по Рыночным ценам, с попыткой учета ликвидности (Переиначить на исполнение по рынку - но в случае объемов)
-        [DataMember]
+        [EnumMember]
         REQUEST_EXCHANGE = 16,                   //--- Исполнение по Рыночным ценам, естественной ликвидности
-        [DataMember]
+        [EnumMember]
         REQUEST_PENDING = 32,                   //--- Метод работы с отложенными ордами
-        [DataMember]
+        [EnumMember]
         REQUEST_SLTP = 64,                   //--- Модификация Уровней SL и TP
-        [DataMember]
+        [EnumMember]
         REQUEST_MODIFY = 128,                  //--- Модификация отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_REMOVE = 256,                  //--- Удаление отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_ACTIVATE = 512,                  //--- Активация 
-        [DataMember]
+        [EnumMember]
         REQUEST_STOPLIMIT = 1024,                 //--- Stop Limit
-        [DataMember]
+        [EnumMember]
         REQUEST_SL = 2048,                 //--- Stop Loss 
-        [DataMember]
+        [EnumMember]
         REQUEST_TP = 4096,                 //--- Take Profit
-        [DataMember]
+        [EnumMember]
         REQUEST_STOPOUT_ORDER = 8192,                 //--- Stopout Отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_STOPOUT_POSITION = 16384,                //--- Stopout Позиции
-        [DataMember]
+        [EnumMember]
         REQUEST_EXPIRATION = 32768,                //--- Истечение срока исполнения ожидаемого ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_POS_EXECUTE = 65536,                //--- Команда от Диллера - Исполнение позиции
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_ORD_PENDING = 131072,               //--- Команда от Диллера - Создание отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_POS_MODIFY = 262144,               //--- Команда от Диллера - Модификация позиции
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_ORD_MODIFY = 524288,               //--- Команда от Диллера - Модификация отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_ORD_REMOVE = 1048576,              //--- Команда от Диллера - Удаление отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_ORD_ACTIVATE = 2097152,              //--- Команда от Диллера - Актнивация отложенного ордера
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_ORD_SLIMIT = 4194304,              //--- Команда от Диллера - Актнивация limit ордер
-        [DataMember]
+        [EnumMember]
         REQUEST_DEALER_CLOSE_BY = 8388608,              //--- Команда от Диллера - Закрытие встречной позиции
-        [DataMember]
+        [EnumMember]
         REQUEST_CLOSE_BY = 16777216,             //--- Закрытие встречной позиции
         /// <summary>
         /// REQUEST_ALL is 33554431, which is 2^25 - 1: every bit from 1 (REQUEST_PRICE) up to
         /// 16777216 (REQUEST_CLOSE_BY). A flag added above bit 24 is not covered until this value
         /// is raised to the next 2^n - 1.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         REQUEST_ALL = 33554431
     };
 
@@ -453,11 +453,11 @@ namespace StructNxLib
     [DataContract]
     public enum EN_FIREWALL_ACCESS : int
     {
-        [DataMember]
+        [EnumMember]
         BLOCK  = 0,   //--- block
-        [DataMember]
+        [EnumMember]
         PERMIT = 1,   //--- permit
-        [DataMember]
+        [EnumMember]
         PERMIT_ALWAYS = 2,   //--- always permit
     };
 

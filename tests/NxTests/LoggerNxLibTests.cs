@@ -53,6 +53,13 @@ namespace NxTests
             Assert.Equal("coredb first", oErr.lstLogs.Single().Log);
             Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", oErr.lstLogs[0].dtTime);
             Assert.Equal(0, oLog.GET_ADM_LOGS(new LogFilter_Param { dtFrom = "2000-01-01", dtTo = "2001-01-01", Filter = "", oSeverity = LogItemSeverity.ALL }).Count);
+
+            // the filter for every severity and a listed row travel as data contracts
+            var oStream = new MemoryStream();
+            new System.Runtime.Serialization.DataContractSerializer(typeof(LogFilter_Param)).WriteObject(oStream, new LogFilter_Param { Filter = "coredb", oSeverity = LogItemSeverity.ALL });
+            oStream.Position = 0;
+            Assert.Equal(LogItemSeverity.ALL, ((LogFilter_Param)new System.Runtime.Serialization.DataContractSerializer(typeof(LogFilter_Param)).ReadObject(oStream)).oSeverity);
+            new System.Runtime.Serialization.DataContractSerializer(typeof(LogDB)).WriteObject(new MemoryStream(), new LogDB { Log = "coredb", Source = LogSource.Admin, oSeverity = LogItemSeverity.WARNING });
         }
     }
 }
