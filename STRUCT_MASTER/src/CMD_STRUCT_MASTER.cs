@@ -214,17 +214,13 @@ namespace STRUCT_MASTER
         REJECT = 3
     }
 
-    /// <summary>
-    /// A value of 1 deserializes to whichever of NEFT or IMPS the runtime resolves first, so a 1
-    /// cannot be told apart after a round trip.
-    /// </summary>
     [DataContract]
     public enum CMT_PG_TYPE
     {
         [EnumMember]
         NEFT = 1,
         [EnumMember]
-        IMPS = 1,
+        IMPS = 3,
         [EnumMember]
         RTGS = 2
     }
