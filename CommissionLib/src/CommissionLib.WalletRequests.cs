@@ -712,7 +712,8 @@ namespace CommissionLib
                                 oTrade.oUsrInfo.Last = Convert.ToString(oReader.GetValue(3));
                                 oTrade.oUsrInfo.oContact.Phone = Convert.ToString(oReader.GetValue(4));
                                 oTrade.oUsrInfo.oContact.Email = Convert.ToString(oReader.GetValue(5));
-                                oTrade.oUsrInfo.Password = Convert.ToString(oReader.GetValue(6));
+                                // The stored password (column 6) is not handed out in the listing.
+                                oTrade.oUsrInfo.Password = "";
 
                                 oTrade.sLogin = (ENABLE_DISABLE)Convert.ToInt32(oReader.GetValue(7));
                                 oTrade.sTrans = (ENABLE_DISABLE)Convert.ToInt32(oReader.GetValue(8));

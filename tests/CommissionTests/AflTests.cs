@@ -235,6 +235,7 @@ namespace CommissionTests
             Assert.Equal(1, oById.Count);
             Assert.Equal("dan@afl.test", Assert.Single(oById.lstUsers).oUsrInfo.oContact.Email);
             Assert.Equal("AFL-P1", oById.lstUsers[0].Commission);
+            Assert.Equal("", oById.lstUsers[0].oUsrInfo.Password);
             AFL_ADM_USER_ALL oByMail = oAfl.GET_ADM_AFL_USERS(new FILTER_INFO { oType = FILTER_TYPE.EMAIL, Value = "fay@", Initial = 1, MaxCount = 50 });
             Assert.Equal(357, Assert.Single(oByMail.lstUsers).Profile);
 
