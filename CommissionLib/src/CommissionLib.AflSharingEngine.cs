@@ -30,6 +30,7 @@ namespace CommissionLib
         {
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     if (quAFL_Raw.Count > 0)

@@ -391,8 +391,13 @@ namespace CommissionLib
         /// </summary>
         void PROCESS_TRADE_TRANS()
         {
+            // The accounts already queued for the window that ends at dtDone, so that a pass
+            // repeated after a failure queues each of them only once.
+            DateTime dtDone = DateTime.MinValue;
+            ArrayList arrDone = new ArrayList();
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     // The window is [dtCalc, dtCalc + Duration_Hr minutes]. AddMinutes is used, so
@@ -418,10 +423,16 @@ namespace CommissionLib
                         // dtLastIBCalc is set before any account is read, so it already shows the
                         // new end while processing is under way.
                         dtLastIBCalc = dtMax;
+                        if (dtDone != dtMax)
+                        {
+                            dtDone = dtMax;
+                            arrDone.Clear();
+                        }
                         foreach (DictionaryEntry oDict in ht_IB_Profile_AccountX)
                         {
                             long Account = (long)oDict.Key;
                             IB_PROFILE_ACCOUNT IBAccount = (IB_PROFILE_ACCOUNT)oDict.Value;
+                            if (arrDone.Contains(Account)) continue;
 
                             // Accounts whose profile is unknown, or whose plan id has no
                             // commission entry, are skipped silently.
@@ -610,12 +621,13 @@ namespace CommissionLib
                                         quIB_Raw.Enqueue(oTrade);
                                 }                                
                             }
+                            arrDone.Add(Account);
                         }//COMM PLAN
 
                         // The cursor moves forward, in memory and in the database, only after
                         // every account has been handled. An exception earlier leaves dtCalc
-                        // unchanged, so the same window is read again on the next pass, and items
-                        // already queued for it can be queued again.
+                        // unchanged, so the same window is read again on the next pass, for the
+                        // accounts not yet queued for it.
                         dtCalc = dtMax;
 
                         // There is no WHERE clause: tbl_Stat_CalcTm is treated as a single-row
@@ -758,6 +770,7 @@ namespace CommissionLib
         {
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     while(quReferObj.Count>0)

@@ -38,6 +38,7 @@ namespace CommissionLib
                     // table is logged and the remaining tables are still updated for that event.
                     while (quUser_Stat.Count > 0)
                     {
+                        lock (oDBLock)
                         try
                         {
                             StructCRMLib.CMT_USER_STAT_TM oUsrStatTM = (StructCRMLib.CMT_USER_STAT_TM)quUser_Stat.Dequeue();

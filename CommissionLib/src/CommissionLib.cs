@@ -31,6 +31,8 @@ namespace CommissionLib
         string connString = "";
         LoggerNxLib.LoggerNxLib oLogMsg = null;
         SqlConnection oConnection = null;
+        // The worker threads take turns on the one shared connection.
+        readonly object oDBLock = new object();
 
         MT5ManagerAPI.MT5ManagerAPI oMT5Manager = null;
 
@@ -217,6 +219,7 @@ namespace CommissionLib
                 while (quAFL_DB.Count > 0)
                 {
                     StructCRMLib.ADL_DB_CFG oCfg = (StructCRMLib.ADL_DB_CFG) quAFL_DB.Dequeue();
+                    lock (oDBLock)
                     if (oCfg != null)
                     {
                         // Items of any other Type are dequeued and discarded without a log line.
@@ -425,6 +428,7 @@ namespace CommissionLib
 
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     DateTime dtNow = System.DateTime.Now.ToUniversalTime();
@@ -572,6 +576,7 @@ namespace CommissionLib
             ht.Add(500001L, 0.20);
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     DateTime dtNow = System.DateTime.Now.ToUniversalTime();
@@ -758,6 +763,7 @@ namespace CommissionLib
         {
             while (true)
             {
+                lock (oDBLock)
                 try
                 {
                     // At most one queued commission is processed per 10 second cycle.
