@@ -24,14 +24,14 @@ namespace GenerateRefLib
         private String connString = "";
         private SqlConnection oConnection = null;
         private LoggerNxLib.LoggerNxLib oLogMsg = null;
-        private Queue quRefUsrPwd = new Queue();
-        private Queue quRefNShort = new Queue();
-        private Queue quRefNLong = new Queue();
-        private Queue quRefANShort = new Queue();
-        private Queue quRefANLong = new Queue();
-        private Queue quRefSHUNiq = new Queue();
-        private Queue quTransRefNum = new Queue();
-        private Queue quTransRefALNU = new Queue();
+        private Queue quRefUsrPwd = Queue.Synchronized(new Queue());
+        private Queue quRefNShort = Queue.Synchronized(new Queue());
+        private Queue quRefNLong = Queue.Synchronized(new Queue());
+        private Queue quRefANShort = Queue.Synchronized(new Queue());
+        private Queue quRefANLong = Queue.Synchronized(new Queue());
+        private Queue quRefSHUNiq = Queue.Synchronized(new Queue());
+        private Queue quTransRefNum = Queue.Synchronized(new Queue());
+        private Queue quTransRefALNU = Queue.Synchronized(new Queue());
         private Hashtable ht_Status = new Hashtable();
         private  DateTime dtConst = new DateTime(2026, 1, 1, 0, 0, 0);
 
@@ -397,6 +397,7 @@ namespace GenerateRefLib
             string strRef = "";
             try
             {
+                lock (quRefUsrPwd.SyncRoot)
                 if (quRefUsrPwd.Count > 0)
                     strRef = (string)quRefUsrPwd.Dequeue();               
             }
@@ -508,6 +509,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quRefANShort.SyncRoot)
                 if (quRefANShort.Count > 0)
                     strRef = (string)quRefANShort.Dequeue();
                 else
@@ -529,6 +531,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quRefANLong.SyncRoot)
                 if (quRefANLong.Count > 0)
                     strRef = (string)quRefANLong.Dequeue();
                 else
@@ -644,6 +647,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quRefNLong.SyncRoot)
                 if (quRefNLong.Count > 0)
                     strRef = (string)quRefNLong.Dequeue();
                 else
@@ -749,6 +753,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quRefNShort.SyncRoot)
                 if (quRefNShort.Count > 0)
                     strRef = (string)quRefNShort.Dequeue();
                 else
@@ -949,6 +954,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quRefSHUNiq.SyncRoot)
                 if (quRefSHUNiq.Count > 0)
                     strRef = (string)quRefSHUNiq.Dequeue();
                 else
@@ -1031,6 +1037,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quTransRefNum.SyncRoot)
                 if (quTransRefNum.Count > 0)
                     strRef = (string)quTransRefNum.Dequeue();
                 else
@@ -1169,6 +1176,7 @@ namespace GenerateRefLib
 
             try
             {
+                lock (quTransRefALNU.SyncRoot)
                 if (quTransRefALNU.Count > 0)
                     strRef = (string)quTransRefALNU.Dequeue();
                 else
