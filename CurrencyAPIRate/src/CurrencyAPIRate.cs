@@ -495,11 +495,12 @@ namespace CurrencyAPIRate
             // again.
             int Sleep1 = 1800000;
 
-            try
-            {
-                int SourceID = oRateObj.CurrSourceID;
+            int SourceID = oRateObj.CurrSourceID;
 
-                while (true)
+            while (true)
+            {
+                // A failed fetch is dropped and the source is fetched again after the sleep.
+                try
                 {
 
                     // The status is reread from ht_Source_Info each pass, so UPDATE_SOURCE_STATUS
@@ -582,13 +583,13 @@ namespace CurrencyAPIRate
 
                         }
                     }
-                    System.Threading.Thread.Sleep(Sleep1);
                 }
-            }
 
-            catch (Exception ex)
-            {
+                catch (Exception ex)
+                {
 
+                }
+                System.Threading.Thread.Sleep(Sleep1);
             }
             return oOrder_Book;
         }
