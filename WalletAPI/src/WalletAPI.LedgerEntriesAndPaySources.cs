@@ -562,9 +562,9 @@ namespace WalletAPI
                     // one.
                     if (oUser_Pay.UserWdrawID > 0)
                     {
-                        // The update is keyed by UserWdrawID alone, and overwrites every column,
-                        // including Status and Default, from the input.
-                        string Query5 = "UPDATE tbl_User_WDraw SET LoginID = @profile, [Status] = @status, [Default] = @default,SourceType = @oSource_Type, Reserve1 = @reserve1,Reserve2 = @reserve2, Reserve3 = @reserve3, Reserve4 = @reserve4, Reserve5 = @reserve5, Reserve6 = @reserve6, Reserve7 = @reserve7, Reserve8 = @reserve8, Reserve9 = @reserve9, Reserve10 = @reserve10, UpdatedOn = @update  WHERE UserWdrawID = @userWdrawID";
+                        // The update is keyed by UserWdrawID and the caller's own LoginID, and
+                        // overwrites every column, including Status and Default, from the input.
+                        string Query5 = "UPDATE tbl_User_WDraw SET LoginID = @profile, [Status] = @status, [Default] = @default,SourceType = @oSource_Type, Reserve1 = @reserve1,Reserve2 = @reserve2, Reserve3 = @reserve3, Reserve4 = @reserve4, Reserve5 = @reserve5, Reserve6 = @reserve6, Reserve7 = @reserve7, Reserve8 = @reserve8, Reserve9 = @reserve9, Reserve10 = @reserve10, UpdatedOn = @update  WHERE UserWdrawID = @userWdrawID and LoginID = @profile";
                         using (SqlCommand oCmd = new SqlCommand(Query5, oConnection))
                         {
                             oCmd.Parameters.Add("@userWdrawID", SqlDbType.Int).Value = oUser_Pay.UserWdrawID;
@@ -583,9 +583,8 @@ namespace WalletAPI
                             oCmd.Parameters.Add("@reserve9", SqlDbType.NVarChar).Value = oUser_Pay.Reserve9;
                             oCmd.Parameters.Add("@reserve10", SqlDbType.NVarChar).Value = oUser_Pay.Reserve10;
                             oCmd.Parameters.Add("@update", System.Data.SqlDbType.DateTime).Value = UTC;
-                            oCmd.ExecuteNonQuery();
-                            RetObj.Result = true;
-                            RetObj.MSG_USER = "User withdraw source modified successfully ";
+                            RetObj.Result = oCmd.ExecuteNonQuery() > 0;
+                            RetObj.MSG_USER = RetObj.Result ? "User withdraw source modified successfully " : "Invalid withdraw source";
                         }
                     }
                     else

@@ -336,6 +336,11 @@ namespace WalletTests
             Assert.True(W.ADD_USER_WDRAW_PAY_SOURCE(oWd).Result);
             List<CMT_USER_PAY_WDRAW_SOURCE> lstWd = W.GET_USER_WDRAW_PAY_SOURCE("", 215);
             Assert.Equal(2, lstWd.Count);
+            // an edit that names another profile's withdraw source leaves that source as it was
+            Assert.True(W.ADD_USER_WDRAW_PAY_SOURCE(Fill(new CMT_USER_PAY_WDRAW_SOURCE { Profile = 299, oSource_Type = CMT_PAYMENT_OUT_SOURCE.BANK_WIRE, Status = CMT_STATUS.PENDING, Reserve1 = "IBAN299" })).Result);
+            oWd.UserWdrawID = W.GET_USER_WDRAW_PAY_SOURCE("", 299).Single().UserWdrawID;
+            Assert.False(W.ADD_USER_WDRAW_PAY_SOURCE(oWd).Result);
+            Assert.Equal("IBAN299", W.GET_USER_WDRAW_PAY_SOURCE("", 299).Single().Reserve1);
             Assert.True(W.DEL_USER_WDRAW_PAY_SOURCE("", 215, lstWd[0].UserWdrawID).Result);
         }
 
