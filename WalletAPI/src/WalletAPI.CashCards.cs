@@ -393,7 +393,18 @@ namespace WalletAPI
 
                         if (oCC_Info.Pin == oCC_Redeem.Pin)
                         {
-
+                            // The card is claimed before the credit: of two redeems of one card,
+                            // only the one whose claim changes the row goes on to credit it.
+                            int Claimed = 0;
+                            string sql_Claim = "Update tbl_CashCard set [Status] = @Status where Cashcard = @Cashcard and [Status] = @Pending ";
+                            using (SqlCommand cmd = new SqlCommand(sql_Claim, oConnection))
+                            {
+                                cmd.Parameters.Add("@Status", System.Data.SqlDbType.Int).Value = (int)CMT_CC_SUCCESS.CC_SUCCESS_REDEEM;
+                                cmd.Parameters.Add("@Cashcard", System.Data.SqlDbType.VarChar).Value = oCC_Redeem.Cashcard;
+                                cmd.Parameters.Add("@Pending", System.Data.SqlDbType.Int).Value = (int)CMT_STATUS.PENDING;
+                                Claimed = cmd.ExecuteNonQuery();
+                            }
+                            if (Claimed <= 0) oRetObj.MSG_USER = "Cash card already been redeemed";
 
                             CMT_USER_TRANS oLedgerFrom = new CMT_USER_TRANS();
                             oLedgerFrom.Account = oCC_Redeem.Account;
@@ -409,7 +420,7 @@ namespace WalletAPI
                             oLedgerFrom.Trans_Source = CMT_DEBIT_CREDIT.CREDIT;
                             oLedgerFrom.Trans_type = CMT_TRANS_TYPE.LW_FUNDS_WITHDRAW;
 
-                            Ret_BIGINT_W oRetBig = ADD_USER_LEDGER(oLedgerFrom);
+                            Ret_BIGINT_W oRetBig = Claimed > 0 ? ADD_USER_LEDGER(oLedgerFrom) : new Ret_BIGINT_W();
                             if (oRetBig.Result > 0)
                             {
                                 CMT_PARAM_USER_TRANS oUserTrans = new CMT_PARAM_USER_TRANS();
