@@ -342,9 +342,10 @@ namespace WalletAPI
                 }
                 else
                 {
-                    // The update overwrites every listed column from the input object. The caller
-                    // must send the full record, not only the changed fields.
-                    string Query2 = "UPDATE tbl_User_Dept set LoginID = @profile, SourceID = @sourceID, USER_ADMIN = @cLIENT_ADMIN, SourceType = @oSource_Type, Reserve1 = @reserve1,Reserve2 = @reserve2, Reserve3 = @reserve3, Reserve4 = @reserve4, Reserve5 = @reserve5, Reserve6 = @reserve6, Reserve7 = @reserve7, Reserve8 = @reserve8, Reserve9 = @reserve9, Reserve10 = @reserve10, UpdatedOn = @update WHERE UserSourceID = @userSourceID";
+                    // The update overwrites every listed column from the input object, in a row of
+                    // the caller's own profile. The caller must send the full record, not only the
+                    // changed fields.
+                    string Query2 = "UPDATE tbl_User_Dept set LoginID = @profile, SourceID = @sourceID, USER_ADMIN = @cLIENT_ADMIN, SourceType = @oSource_Type, Reserve1 = @reserve1,Reserve2 = @reserve2, Reserve3 = @reserve3, Reserve4 = @reserve4, Reserve5 = @reserve5, Reserve6 = @reserve6, Reserve7 = @reserve7, Reserve8 = @reserve8, Reserve9 = @reserve9, Reserve10 = @reserve10, UpdatedOn = @update WHERE UserSourceID = @userSourceID and LoginID = @profile";
                     using (SqlCommand oCmd = new SqlCommand(Query2, oConnection))
                     {
                         oCmd.Parameters.Add("@profile", SqlDbType.Int).Value = oUser_Pay.Profile;
@@ -364,9 +365,8 @@ namespace WalletAPI
                         oCmd.Parameters.Add("@reserve10", SqlDbType.NVarChar).Value = oUser_Pay.Reserve10;
                         oCmd.Parameters.Add("@createdOn", System.Data.SqlDbType.DateTime).Value = UTC;
                         oCmd.Parameters.Add("@update", System.Data.SqlDbType.DateTime).Value = UTC;
-                        oCmd.ExecuteNonQuery();
-                        RetObj.Result = true;
-                        RetObj.MSG_USER = "USER DEPT PAY SOURCE Updated successfully ";
+                        RetObj.Result = oCmd.ExecuteNonQuery() > 0;
+                        RetObj.MSG_USER = RetObj.Result ? "USER DEPT PAY SOURCE Updated successfully " : "Invalid deposit pay source";
                     }
                 }
                 return RetObj;

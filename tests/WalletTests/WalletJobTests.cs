@@ -327,6 +327,11 @@ namespace WalletTests
                 Assert.True(W.ADD_USER_DEPT_PAY_SOURCE(Fill(new CMT_USER_PAY_DEPT_SOURCE { Profile = 215, SourceID = i, Status = CMT_STATUS.PENDING, oSource_Type = CMT_PAYMENT_OUT_SOURCE.BANK_WIRE, CLIENT_ADMIN = 1, Reserve1 = "IBAN" + i })).Result);
             List<CMT_USER_PAY_DEPT_SOURCE> lstDept = W.GET_USER_DEPT_PAY_SOURCE(215);
             Assert.Equal(new[] { "IBAN1", "IBAN2" }, lstDept.Select(s => s.Reserve1).OrderBy(s => s));
+            // an edit that names another profile's deposit source leaves that source as it was
+            Assert.True(W.ADD_USER_DEPT_PAY_SOURCE(Fill(new CMT_USER_PAY_DEPT_SOURCE { Profile = 299, SourceID = 1, Status = CMT_STATUS.PENDING, oSource_Type = CMT_PAYMENT_OUT_SOURCE.BANK_WIRE, CLIENT_ADMIN = 1, Reserve1 = "IBAN299" })).Result);
+            int iOther = W.GET_USER_DEPT_PAY_SOURCE(299).Single().UserSourceID;
+            Assert.False(W.ADD_USER_DEPT_PAY_SOURCE(Fill(new CMT_USER_PAY_DEPT_SOURCE { Profile = 215, SourceID = 1, UserSourceID = iOther, oSource_Type = CMT_PAYMENT_OUT_SOURCE.BANK_WIRE, CLIENT_ADMIN = 1, Reserve1 = "IBAN1" })).Result);
+            Assert.Equal("IBAN299", W.GET_USER_DEPT_PAY_SOURCE(299).Single().Reserve1);
             Assert.True(W.DEL_USER_PAY_SOURCE("", 215, lstDept[0].UserSourceID).Result);
 
             CMT_USER_PAY_WDRAW_SOURCE oWd = Fill(new CMT_USER_PAY_WDRAW_SOURCE { Profile = 215, oSource_Type = CMT_PAYMENT_OUT_SOURCE.CRYPTO, Status = CMT_STATUS.PENDING, Default = 1 });
