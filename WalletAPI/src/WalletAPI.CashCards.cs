@@ -298,7 +298,7 @@ namespace WalletAPI
                     oCommand.Parameters.Add("@Remarks", System.Data.SqlDbType.VarChar).Value = oCC_Info.Remarks;
                     oCommand.Parameters.Add("@CreatedOn", System.Data.SqlDbType.DateTime).Value = dtNow;
                     oCommand.Parameters.Add("@UpdatedOn", System.Data.SqlDbType.DateTime).Value = dtNow;
-                    oCommand.ExecuteReader();
+                    oCommand.ExecuteNonQuery();
                     oRetObj.Result = true;
                     oRetObj.MSG_USER = "Cash card added successfully ";
 

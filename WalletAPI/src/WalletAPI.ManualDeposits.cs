@@ -134,7 +134,7 @@ namespace WalletAPI
                         oCmd.Parameters.Add("@UserID", SqlDbType.Int).Value = oTrans.oTrans.UserID;
                         oCmd.Parameters.Add("@BankID", SqlDbType.Int).Value = oTrans.oTrans.BankID;
                         oCmd.Parameters.Add("@Source", SqlDbType.Int).Value = oTrans.oTrans.Source;
-                        oCmd.Parameters.Add("@type", SqlDbType.Int).Value = rRet.Result;
+                        oCmd.Parameters.Add("@type", SqlDbType.Int).Value = (int)STRUCT_MASTER.CMT_TRANS_TYPE.DEPOSIT;
                         oCmd.Parameters.Add("@Status", SqlDbType.Int).Value = oTrans.oTrans.Status;
                         oCmd.Parameters.Add("@Amount", SqlDbType.Float).Value = oTrans.oTrans.Amount;
                         oCmd.Parameters.Add("@Currency", SqlDbType.NVarChar).Value = oTrans.oTrans.Currency;

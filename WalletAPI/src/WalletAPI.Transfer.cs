@@ -501,7 +501,9 @@ namespace WalletAPI
                     }
                 }
 
-                SQL = " select Balance from tbl_User_Account_Lmt with (nolock) where Account = @Account ";
+                // The close is the first snapshot from the end date on, as in GET_WLT_ACCOUNT_SNAP, and
+                // the current balance while the end date has no snapshot yet.
+                SQL = " select isnull((select top 1 oSnap.Balance from tbl_WLT_User_Bal_Snap oSnap with (nolock) where oSnap.[Timestamp] >= @dtTime and oSnap.[Account] = @Account order by oSnap.[Timestamp] asc), Balance) from tbl_User_Account_Lmt with (nolock) where Account = @Account ";
                 using (SqlCommand cmd = new SqlCommand(SQL, oConnection))
                 {
                     cmd.Parameters.Add("@dtTime", oDateTo);

@@ -91,7 +91,7 @@ namespace WalletAPI
                                 oUserRisk.Balance = Convert.ToDouble(oSQLDataReader.GetValue(4));
                                 oUserRisk.Pending = Convert.ToDouble(oSQLDataReader.GetValue(5));
 
-                                oUserRisk.oRecv.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(CMT_TRANS_TYPE), oSQLDataReader.GetValue(6).ToString());
+                                oUserRisk.oRecv.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(ENABLE_DISABLE), oSQLDataReader.GetValue(6).ToString());
                                 oUserRisk.oRecv.Lmt_Stat.Lmt_PerTrans = Convert.ToDouble(oSQLDataReader.GetValue(7));
                                 oUserRisk.oRecv.Lmt_Stat.Lmt_Daily = Convert.ToDouble(oSQLDataReader.GetValue(8));
                                 oUserRisk.oRecv.Curr_Daily = Convert.ToDouble(oSQLDataReader.GetValue(9));
@@ -99,7 +99,7 @@ namespace WalletAPI
                                 oUserRisk.oRecv.Lmt_Stat.Lmt_Overall = Convert.ToDouble(oSQLDataReader.GetValue(10));
                                 oUserRisk.oRecv.Curr_Overall = Convert.ToDouble(oSQLDataReader.GetValue(11));
 
-                                oUserRisk.oSend.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(CMT_TRANS_TYPE), oSQLDataReader.GetValue(12).ToString());
+                                oUserRisk.oSend.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(ENABLE_DISABLE), oSQLDataReader.GetValue(12).ToString());
                                 oUserRisk.oSend.Lmt_Stat.Lmt_PerTrans = Convert.ToDouble(oSQLDataReader.GetValue(13));
                                 oUserRisk.oSend.Lmt_Stat.Lmt_Daily = Convert.ToDouble(oSQLDataReader.GetValue(14));
                                 oUserRisk.oSend.Curr_Daily = Convert.ToDouble(oSQLDataReader.GetValue(15));
@@ -107,7 +107,7 @@ namespace WalletAPI
                                 oUserRisk.oSend.Lmt_Stat.Lmt_Overall = Convert.ToDouble(oSQLDataReader.GetValue(16));
                                 oUserRisk.oSend.Curr_Overall = Convert.ToDouble(oSQLDataReader.GetValue(17));
 
-                                oUserRisk.oDeposit.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(CMT_TRANS_TYPE), oSQLDataReader.GetValue(18).ToString());
+                                oUserRisk.oDeposit.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(ENABLE_DISABLE), oSQLDataReader.GetValue(18).ToString());
                                 oUserRisk.oDeposit.Lmt_Stat.Lmt_PerTrans = Convert.ToDouble(oSQLDataReader.GetValue(19));
                                 oUserRisk.oDeposit.Lmt_Stat.Lmt_Daily = Convert.ToDouble(oSQLDataReader.GetValue(20));
                                 oUserRisk.oDeposit.Curr_Daily = Convert.ToDouble(oSQLDataReader.GetValue(21));
@@ -115,7 +115,7 @@ namespace WalletAPI
                                 oUserRisk.oDeposit.Lmt_Stat.Lmt_Overall = Convert.ToDouble(oSQLDataReader.GetValue(22));
                                 oUserRisk.oDeposit.Curr_Overall = Convert.ToDouble(oSQLDataReader.GetValue(23));
 
-                                oUserRisk.oWithdraw.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(CMT_TRANS_TYPE), oSQLDataReader.GetValue(24).ToString());
+                                oUserRisk.oWithdraw.Lmt_Stat.Status = (ENABLE_DISABLE)Enum.Parse(typeof(ENABLE_DISABLE), oSQLDataReader.GetValue(24).ToString());
                                 oUserRisk.oWithdraw.Lmt_Stat.Lmt_PerTrans = Convert.ToDouble(oSQLDataReader.GetValue(25));
                                 oUserRisk.oWithdraw.Lmt_Stat.Lmt_Daily = Convert.ToDouble(oSQLDataReader.GetValue(26));
                                 oUserRisk.oWithdraw.Curr_Daily = Convert.ToDouble(oSQLDataReader.GetValue(27));

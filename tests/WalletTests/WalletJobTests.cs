@@ -290,7 +290,7 @@ namespace WalletTests
         public void BankReceiptIsUploadedListedAndApproved()
         {
             Assert.True(W.MAKE_MANUAL_TRANS_RECEIPT(new WLT_MANUAL_TRANS_ADD { oTrans = new WLT_MANUAL_TRANS { UserID = 214, BankID = 1, Source = WLT_TRANS_SOURCE.BANK, Amount = 100.5, Currency = "USD", UTR = "U214", Receipt = "r2.png" } }).Result);
-            int iPay = Convert.ToInt32(F.Scalar("select PayID from tbl_Trans_Manual_Recpt where UTR = 'U214' and Amount = 100.5 and [Currency] = 'USD'"));
+            int iPay = Convert.ToInt32(F.Scalar("select PayID from tbl_Trans_Manual_Recpt where UTR = 'U214' and Amount = 100.5 and [Currency] = 'USD' and [Type] = 3"));
             WLT_UPD_RECEIPT oUpd = new WLT_UPD_RECEIPT { PayID = iPay, Amount = 99, Status = STATUS.APPROVED, AgentID = 7, Profile = 214 };
             Assert.Equal("Amount does not match the receipt ", W.UPDATE_TRANS_MANUAL_TRANS_RECEIPT(oUpd).MSG_USER);
             oUpd.Amount = 100.5;
@@ -401,6 +401,9 @@ namespace WalletTests
             CMT_WLT_PARAM oDay = new CMT_WLT_PARAM { Field1 = "220001", Field2 = Today, Field3 = Today };
             CMT_WLT_ACCOUNT_SNAP oSnap = W.GET_WLT_ACCOUNT_SNAP(oDay), oSnap2 = W.GET_WLT_ACCOUNT_SNAP_v2(oDay);
             Assert.Equal(new[] { 10.0, 110, 10, 110 }, new[] { oSnap.Bal_Open, oSnap.Bal_Close, oSnap2.Bal_Open, oSnap2.Bal_Close });
+            string sYesterday = DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
+            oSnap2 = W.GET_WLT_ACCOUNT_SNAP_v2(new CMT_WLT_PARAM { Field1 = "220001", Field2 = sYesterday, Field3 = sYesterday });
+            Assert.Equal(new[] { 3.0, 10 }, new[] { oSnap2.Bal_Open, oSnap2.Bal_Close });
         }
 
         [Fact]
