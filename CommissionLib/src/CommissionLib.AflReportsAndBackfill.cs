@@ -45,101 +45,104 @@ namespace CommissionLib
             try
             {
                 if (oComm == null) return oRet;
-
-                if (oConnection.State != ConnectionState.Open)
-                    InitializeDB();
-
-                double Value = 0;
-                double DailyCash = 0;
-                double LvlIncome = 0;
-                double Val1 = 0;
-                double Val2 = 0;
-                double Val3 = 0;
-                double Val4 = 0;
-                double Val5 = 0;
-
-                // The table is read as holding a single totals row; only the first row returned is
-                // used.
-                string strQry = "Select DailyCash, LvlIncome,Val1,Val2,Val3,Val4,Val5 from tbl_AFL_Adm_Ovl_Com with (nolock) ";
-
-                using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
+                lock (oDBLock)
                 {
-                    using (SqlDataReader oRead = oCmd.ExecuteReader())
+
+                    if (oConnection.State != ConnectionState.Open)
+                        InitializeDB();
+
+                    double Value = 0;
+                    double DailyCash = 0;
+                    double LvlIncome = 0;
+                    double Val1 = 0;
+                    double Val2 = 0;
+                    double Val3 = 0;
+                    double Val4 = 0;
+                    double Val5 = 0;
+
+                    // The table is read as holding a single totals row; only the first row returned is
+                    // used.
+                    string strQry = "Select DailyCash, LvlIncome,Val1,Val2,Val3,Val4,Val5 from tbl_AFL_Adm_Ovl_Com with (nolock) ";
+
+                    using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
                     {
-                        if (oRead.Read())
+                        using (SqlDataReader oRead = oCmd.ExecuteReader())
                         {
-                            // If the first column is null, all totals stay zero and the increment
-                            // is applied on top of zero.
-                            if (!oRead.IsDBNull(0))
+                            if (oRead.Read())
                             {
-                                DailyCash = Convert.ToDouble(oRead.GetValue(0));
-                                LvlIncome = Convert.ToDouble(oRead.GetValue(1));
-                                Val1 = Convert.ToDouble(oRead.GetValue(2));
-                                Val2 = Convert.ToDouble(oRead.GetValue(3));
-                                Val3 = Convert.ToDouble(oRead.GetValue(4));
-                                Val4 = Convert.ToDouble(oRead.GetValue(5));
-                                Val5 = Convert.ToDouble(oRead.GetValue(6));
+                                // If the first column is null, all totals stay zero and the increment
+                                // is applied on top of zero.
+                                if (!oRead.IsDBNull(0))
+                                {
+                                    DailyCash = Convert.ToDouble(oRead.GetValue(0));
+                                    LvlIncome = Convert.ToDouble(oRead.GetValue(1));
+                                    Val1 = Convert.ToDouble(oRead.GetValue(2));
+                                    Val2 = Convert.ToDouble(oRead.GetValue(3));
+                                    Val3 = Convert.ToDouble(oRead.GetValue(4));
+                                    Val4 = Convert.ToDouble(oRead.GetValue(5));
+                                    Val5 = Convert.ToDouble(oRead.GetValue(6));
+                                }
                             }
                         }
                     }
-                }
 
 
-                strQry = "Update tbl_AFL_Adm_Ovl_Com set ";
+                    strQry = "Update tbl_AFL_Adm_Ovl_Com set ";
 
-                // Type selects exactly one column, 1 to 7, in the order DailyCash, LvlIncome, Val1
-                // to Val5. Each type adds Val to the stored value of its column.
-                if (oComm.Type == 1)
-                {
-                    Value = DailyCash + oComm.Val;
-                    strQry += " DailyCash = @Value ";
-                }
+                    // Type selects exactly one column, 1 to 7, in the order DailyCash, LvlIncome, Val1
+                    // to Val5. Each type adds Val to the stored value of its column.
+                    if (oComm.Type == 1)
+                    {
+                        Value = DailyCash + oComm.Val;
+                        strQry += " DailyCash = @Value ";
+                    }
 
-                if (oComm.Type == 2)
-                {
-                    Value = LvlIncome + oComm.Val;
-                    strQry += " LvlIncome = @Value ";
-                }
+                    if (oComm.Type == 2)
+                    {
+                        Value = LvlIncome + oComm.Val;
+                        strQry += " LvlIncome = @Value ";
+                    }
 
-                if (oComm.Type == 3)
-                {
-                    Value = Val1 + oComm.Val;
-                    strQry += " Val1 = @Value ";
-                }
+                    if (oComm.Type == 3)
+                    {
+                        Value = Val1 + oComm.Val;
+                        strQry += " Val1 = @Value ";
+                    }
 
-                if (oComm.Type == 4)
-                {
-                    Value = Val2 + oComm.Val;
-                    strQry += " Val2 = @Value ";
-                }
+                    if (oComm.Type == 4)
+                    {
+                        Value = Val2 + oComm.Val;
+                        strQry += " Val2 = @Value ";
+                    }
 
-                if (oComm.Type == 5)
-                {
-                    Value = Val3 + oComm.Val;
-                    strQry += " Val3 = @Value ";
-                }
+                    if (oComm.Type == 5)
+                    {
+                        Value = Val3 + oComm.Val;
+                        strQry += " Val3 = @Value ";
+                    }
 
-                if (oComm.Type == 6)
-                {
-                    Value = Val4 + oComm.Val;
-                    strQry += " Val4 = @Value ";
-                }
+                    if (oComm.Type == 6)
+                    {
+                        Value = Val4 + oComm.Val;
+                        strQry += " Val4 = @Value ";
+                    }
 
-                if (oComm.Type == 7)
-                {
-                    Value = Val5 + oComm.Val;
-                    strQry += " Val5 = @Value ";
-                }
+                    if (oComm.Type == 7)
+                    {
+                        Value = Val5 + oComm.Val;
+                        strQry += " Val5 = @Value ";
+                    }
 
-                // The new value is computed in code from the earlier read and then written back.
-                // Two callers running at the same time can both read the same old value.
-                using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
-                {
-                    oCmd.Parameters.Add("@Value", Value);
-                    oCmd.ExecuteNonQuery();
+                    // The new value is computed in code from the earlier read and then written back,
+                    // under the lock, so two callers at once do not both read the same old value.
+                    using (SqlCommand oCmd = new SqlCommand(strQry, oConnection))
+                    {
+                        oCmd.Parameters.Add("@Value", Value);
+                        oCmd.ExecuteNonQuery();
 
-                    oRet.Result = true;
-                    oRet.MSG_USER = "Overall commission been updated ";
+                        oRet.Result = true;
+                        oRet.MSG_USER = "Overall commission been updated ";
+                    }
                 }
 
             }

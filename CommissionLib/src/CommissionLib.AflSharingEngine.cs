@@ -76,9 +76,10 @@ namespace CommissionLib
 
                             // Levels run from 1 to the chain depth. Each level gets its own
                             // commission list from the chosen plan row, and a level whose list is
-                            // null is skipped.
+                            // null, or above level 10, is skipped.
                             for (int iL = 1; iL < lstData.Count; iL++)
                             {
+                                lstLvlComm = null;
                                 if(iL == 1) lstLvlComm = oShareSrc.lstCommission1;
                                 if (iL == 2) lstLvlComm = oShareSrc.lstCommission2;
                                 if (iL == 3) lstLvlComm = oShareSrc.lstCommission3;

@@ -329,6 +329,7 @@ namespace CommissionLib
                     }
 
                     double ExistCommt = 0;
+                    int Cntt1 = 1;
                     // The overall admin table is read as a single row. The first row returned
                     // supplies the running total.
                     string strSQLt = "Select [Commission], [FromCount] from tbl_IB_Adm_Earn_Ovl with (nolock) ";
@@ -340,12 +341,13 @@ namespace CommissionLib
                             {
                                 if (!oSqlResult.IsDBNull(0))
                                     ExistCommt = Convert.ToDouble(oSqlResult.GetValue(0));
+                                if (!oSqlResult.IsDBNull(1))
+                                    Cntt1 = Convert.ToInt32(oSqlResult.GetValue(1));
                             }
                         }
                     }
 
-                    // The FromCount written here comes from Cntx1, the daily count computed above,
-                    // not from the overall row's own FromCount.
+                    // The overall row keeps its own FromCount, as the daily row does.
                     if (ExistCommt <= 0)
                     {
                         string strSQL = "Insert into tbl_IB_Adm_Earn_Ovl ([Commission], [FromCount]) values (@Comm,  @Count) ";
@@ -353,21 +355,21 @@ namespace CommissionLib
                         using (SqlCommand oSqlCmd = new SqlCommand(strSQL, oConnection))
                         {
                             oSqlCmd.Parameters.Add("@Comm", SqlDbType.Float).Value = oReferObj.Comm;
-                            oSqlCmd.Parameters.Add("@Count", SqlDbType.Int).Value = Cntx1;
+                            oSqlCmd.Parameters.Add("@Count", SqlDbType.Int).Value = Cntt1;
                             oSqlCmd.ExecuteNonQuery();
                         }
                     }
                     else
                     {
                         ExistCommt += oReferObj.Comm;
-                        Cntx1++;
+                        Cntt1++;
                         // There is no WHERE clause, so every row of the table gets the same
                         // values.
                         string strSQL = "Update tbl_IB_Adm_Earn_Ovl set [Commission] = @Comm, [FromCount] = @Count  ";
                         using (SqlCommand oSqlCmd = new SqlCommand(strSQL, oConnection))
                         {
                             oSqlCmd.Parameters.Add("@Comm", SqlDbType.Float).Value = ExistCommt;
-                            oSqlCmd.Parameters.Add("@Count", SqlDbType.Int).Value = Cntx1;
+                            oSqlCmd.Parameters.Add("@Count", SqlDbType.Int).Value = Cntt1;
                             oSqlCmd.ExecuteNonQuery();
                         }
                     }

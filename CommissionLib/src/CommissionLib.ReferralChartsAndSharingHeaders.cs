@@ -402,10 +402,9 @@ namespace CommissionLib
                                         if (ht_Commission.Contains(subreferralChild.CommissionID))
                                         {
                                             StructCRMLib.IBNx_COMISSION_ADD_GET commissionInfo = (StructCRMLib.IBNx_COMISSION_ADD_GET)ht_Commission[subreferralChild.CommissionID];
-                                            // The plan text found for each row is written onto the
-                                            // master object, so after the walk it holds the plan
-                                            // of the last row read.
-                                            retInfo.oMasterObj.Commission = commissionInfo.oCommmission.Commission;
+                                            // The plan text found for each row is written onto
+                                            // that row, as in the view charts.
+                                            subreferralChild.Commission = commissionInfo.oCommmission.Commission;
                                         }
                                         sReferralInfo.Add(subreferralChild);
                                         // The referrer of this row becomes the next frontier,

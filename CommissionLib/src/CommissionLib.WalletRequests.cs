@@ -651,7 +651,7 @@ namespace CommissionLib
                 if (oParam.oType == FILTER_TYPE.EMAIL) str_Input = str_Input + " where [Email] LIKE '%' + @Value + '%'";
                 if (oParam.oType == FILTER_TYPE.WORD_PHONE) str_Input = str_Input + " where [Phone] LIKE '%' + @Value + '%'";
 
-                if (oParam.oType == FILTER_TYPE.NAME_DETAIL) str_Input = str_Input + " where [First] LIKE '%' + @Value + '%' OR [Last] LIKE '%' + @Value + '%'";
+                if (oParam.oType == FILTER_TYPE.NAME_DETAIL) str_Input = str_Input + " where ([First] LIKE '%' + @Value + '%' OR [Last] LIKE '%' + @Value + '%')";
 
                 if (iStatus > 0)
                 {

@@ -238,6 +238,8 @@ namespace CommissionTests
             Assert.Equal("", oById.lstUsers[0].oUsrInfo.Password);
             AFL_ADM_USER_ALL oByMail = oAfl.GET_ADM_AFL_USERS(new FILTER_INFO { oType = FILTER_TYPE.EMAIL, Value = "fay@", Initial = 1, MaxCount = 50 });
             Assert.Equal(357, Assert.Single(oByMail.lstUsers).Profile);
+            Assert.Equal(356, Assert.Single(oAfl.GET_ADM_AFL_USERS(new FILTER_INFO { oType = FILTER_TYPE.NAME_DETAIL, Value = "Eve", Reserve1 = "1", Initial = 1, MaxCount = 50 }).lstUsers).Profile);
+            Assert.Equal(0, oAfl.GET_ADM_AFL_USERS(new FILTER_INFO { oType = FILTER_TYPE.NAME_DETAIL, Value = "Eve", Reserve1 = "2", Initial = 1, MaxCount = 50 }).Count);
 
             Assert.Equal("User status been updated ", oAfl.UPDATE_AFL_USR_STATUS(new AFL_USER_STATUS_UPT { Profile = 353, Login_Trans = 2, Value = 2 }).MSG_USER);
             Assert.Equal("1/2", fx.Scalar("SELECT CAST(Status_Login AS nvarchar(5)) + '/' + CAST(Status_Trade AS nvarchar(5)) FROM tbl_AFL_Users WHERE ProfileID = 353"));

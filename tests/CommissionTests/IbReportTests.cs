@@ -41,6 +41,7 @@ namespace CommissionTests
             Assert.Equal(1.5, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [EarNID] = 78 AND [Profile] = 311"));
 
             double dOvl = Convert.ToDouble(fx.Scalar("SELECT count(*) FROM tbl_IB_Adm_Earn_Ovl")) > 0 ? (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Adm_Earn_Ovl") : 0;
+            int nOvl = dOvl > 0 ? Convert.ToInt32(fx.Scalar("SELECT [FromCount] FROM tbl_IB_Adm_Earn_Ovl")) : 0;
             var oEarn = new IB_REFERAL_COMM_INFO { Account = 5311, Profile = 311, ReferBy = 310, Lvl = 1, Comm = 1.5, Lot = 0.3, dtScan = new DateTime(2024, 5, 1, 14, 37, 0) };
             oIB.ADD_IB_SUBIB_EARN(oEarn, null);
             oIB.ADD_IB_SUBIB_EARN(oEarn, null);
@@ -52,6 +53,7 @@ namespace CommissionTests
             Assert.Equal(15.5, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Earn WHERE [Profile] = 310"), 6);
             Assert.Equal(3.0, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Adm_Daily_Earn WHERE [Timestamp] = @p0 AND [FromCount] = 2", dtDay), 6);
             Assert.Equal(dOvl + 3.0, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Adm_Earn_Ovl"), 6);
+            Assert.Equal(nOvl + 2, Convert.ToInt32(fx.Scalar("SELECT [FromCount] FROM tbl_IB_Adm_Earn_Ovl")));
         }
 
         [Fact]
