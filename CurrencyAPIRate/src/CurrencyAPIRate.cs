@@ -23,6 +23,8 @@ namespace CurrencyAPIRate
     {
         string connString = "";
         SqlConnection oConnection = null;
+        // The source threads take turns on the connection and the quote tables.
+        readonly object oQuoteLock = new object();
         System.Collections.Hashtable ht_Source_Quote = new System.Collections.Hashtable();
         LoggerNxLib.LoggerNxLib oLogMsg = null;
 
@@ -220,11 +222,14 @@ namespace CurrencyAPIRate
 
                     // The stored entry is replaced whole, so EUR or GBP fields missing on this
                     // pass stay at their defaults instead of keeping older values.
-                    if (ht_Realtm_Quote.Contains(oBase.Currency))
-                        ht_Realtm_Quote[oBase.Currency] = oBase;
-                    else
+                    lock (oQuoteLock)
                     {
-                        ht_Realtm_Quote.Add(oBase.Currency, oBase);
+                        if (ht_Realtm_Quote.Contains(oBase.Currency))
+                            ht_Realtm_Quote[oBase.Currency] = oBase;
+                        else
+                        {
+                            ht_Realtm_Quote.Add(oBase.Currency, oBase);
+                        }
                     }
 
                 }
@@ -791,108 +796,110 @@ namespace CurrencyAPIRate
             rateObj.MasterPair = pair;
             try
             {
-
-                if (oConnection.State != ConnectionState.Open)
-                    InitializeDB();
-
-                oLogMsg.logMsg("MANAGER_QUOTE_HT: " + pair + "," + Rate.ToString(), StructNxLib.LogItemSeverity.Value);
-
-
-                // ht_Source_Quote maps a source ID to an inner Hashtable of pair to RATE_SYMBOL,
-                // so each source keeps its own latest rates.
-                if (!ht_Source_Quote.Contains(rateObj.SourceID))
+                lock (oQuoteLock)
                 {
-                    System.Collections.Hashtable ht_Source = new System.Collections.Hashtable();
-                    ht_Source.Add(rateObj.MasterPair, rateObj);
 
-                    ht_Source_Quote.Add(rateObj.SourceID, ht_Source);
-                }
-                else
-                {
-                    System.Collections.Hashtable ht_Source = (System.Collections.Hashtable)ht_Source_Quote[rateObj.SourceID];
+                    if (oConnection.State != ConnectionState.Open)
+                        InitializeDB();
 
-                    // In an existing per-source table, a pair is replaced only when it is already
-                    // present. A pair not quoted on that source's first pass is never added to the
-                    // inner table.
-                    if (ht_Source.Contains(rateObj.MasterPair))
-                        ht_Source[rateObj.MasterPair] = rateObj;
-
-                    ht_Source_Quote[rateObj.SourceID] = ht_Source;
-                }
+                    oLogMsg.logMsg("MANAGER_QUOTE_HT: " + pair + "," + Rate.ToString(), StructNxLib.LogItemSeverity.Value);
 
 
-
-                // The upsert is a count followed by an insert or update. It is not atomic, so two
-                // sources' threads writing the same SourceID and pair at once could both see zero
-                // and both insert.
-                int found = 0;
-
-                string sQuery = "Select count(*) from tbl_Curr_Master with (nolock) where [SourceID] = @SourceID and [SourcePair] = @SourcePair ";
-
-                using (SqlCommand oCmd = new SqlCommand(sQuery, oConnection))
-                {
-                    oCmd.Parameters.Add("@SourceID", rateObj.SourceID);
-                    oCmd.Parameters.Add("@SourcePair", pair);
-
-                    using (SqlDataReader oReader = oCmd.ExecuteReader())
+                    // ht_Source_Quote maps a source ID to an inner Hashtable of pair to RATE_SYMBOL,
+                    // so each source keeps its own latest rates.
+                    if (!ht_Source_Quote.Contains(rateObj.SourceID))
                     {
-                        if (oReader.Read())
+                        System.Collections.Hashtable ht_Source = new System.Collections.Hashtable();
+                        ht_Source.Add(rateObj.MasterPair, rateObj);
+
+                        ht_Source_Quote.Add(rateObj.SourceID, ht_Source);
+                    }
+                    else
+                    {
+                        System.Collections.Hashtable ht_Source = (System.Collections.Hashtable)ht_Source_Quote[rateObj.SourceID];
+
+                        // In an existing per-source table, a pair is replaced only when it is already
+                        // present. A pair not quoted on that source's first pass is never added to the
+                        // inner table.
+                        if (ht_Source.Contains(rateObj.MasterPair))
+                            ht_Source[rateObj.MasterPair] = rateObj;
+
+                        ht_Source_Quote[rateObj.SourceID] = ht_Source;
+                    }
+
+
+
+                    // The upsert is a count followed by an insert or update, run under the lock so
+                    // that two sources' threads do not both see zero and both insert.
+                    int found = 0;
+
+                    string sQuery = "Select count(*) from tbl_Curr_Master with (nolock) where [SourceID] = @SourceID and [SourcePair] = @SourcePair ";
+
+                    using (SqlCommand oCmd = new SqlCommand(sQuery, oConnection))
+                    {
+                        oCmd.Parameters.Add("@SourceID", rateObj.SourceID);
+                        oCmd.Parameters.Add("@SourcePair", pair);
+
+                        using (SqlDataReader oReader = oCmd.ExecuteReader())
                         {
-                            if (!oReader.IsDBNull(0))
+                            if (oReader.Read())
                             {
-                                found = Convert.ToInt32(oReader.GetValue(0));
+                                if (!oReader.IsDBNull(0))
+                                {
+                                    found = Convert.ToInt32(oReader.GetValue(0));
+                                }
                             }
                         }
                     }
-                }
 
-                if (found <= 0)
-                {
-                    string ins_QueryBilling = "Insert into tbl_Curr_Master ( [SourceID], [SourcePair], Rate ) values (@SourceID, @SourcePair, @Rate)";
-
-                    using (SqlCommand ins_oCmdBlng = new SqlCommand(ins_QueryBilling, oConnection))
+                    if (found <= 0)
                     {
-                        ins_oCmdBlng.Parameters.Add("@SourceID", rateObj.SourceID);
-                        ins_oCmdBlng.Parameters.Add("@SourcePair", pair);
-                        ins_oCmdBlng.Parameters.Add("@Rate", Rate);
-                        ins_oCmdBlng.ExecuteReader();
+                        string ins_QueryBilling = "Insert into tbl_Curr_Master ( [SourceID], [SourcePair], Rate ) values (@SourceID, @SourcePair, @Rate)";
+
+                        using (SqlCommand ins_oCmdBlng = new SqlCommand(ins_QueryBilling, oConnection))
+                        {
+                            ins_oCmdBlng.Parameters.Add("@SourceID", rateObj.SourceID);
+                            ins_oCmdBlng.Parameters.Add("@SourcePair", pair);
+                            ins_oCmdBlng.Parameters.Add("@Rate", Rate);
+                            ins_oCmdBlng.ExecuteNonQuery();
+                        }
                     }
-                }
-                else
-                {
-
-                    string upd_QueryBilling = "Update tbl_Curr_Master set [Rate] = @Rate where [SourceID] = @SourceID and [SourcePair] = @SourcePair ";
-
-                    using (SqlCommand ins_oCmdBlng = new SqlCommand(upd_QueryBilling, oConnection))
+                    else
                     {
 
-                        ins_oCmdBlng.Parameters.Add("@SourceID", rateObj.SourceID);
-                        ins_oCmdBlng.Parameters.Add("@SourcePair", pair);
-                        ins_oCmdBlng.Parameters.Add("@Rate", Rate);
-                        ins_oCmdBlng.ExecuteReader();
+                        string upd_QueryBilling = "Update tbl_Curr_Master set [Rate] = @Rate where [SourceID] = @SourceID and [SourcePair] = @SourcePair ";
+
+                        using (SqlCommand ins_oCmdBlng = new SqlCommand(upd_QueryBilling, oConnection))
+                        {
+
+                            ins_oCmdBlng.Parameters.Add("@SourceID", rateObj.SourceID);
+                            ins_oCmdBlng.Parameters.Add("@SourcePair", pair);
+                            ins_oCmdBlng.Parameters.Add("@Rate", Rate);
+                            ins_oCmdBlng.ExecuteNonQuery();
+                        }
                     }
+
+                    // Every quote replaces the pair's entry, so GET_SYMBOL_PRICE and the EUR/GBP legs
+                    // in CALC_RATE_BY_BASE use the latest value.
+                    ht_Master_Quote[pair] = Rate;
+
+
+                    // ht_Master_Source is keyed by MasterPair, which is read from the SymbolMap
+                    // column. Only fetched pairs that match a configured SymbolMap get an inverse, and
+                    // it is stored under that row's Symbol.
+                    if (ht_Master_Source.Contains(pair))
+                    {
+                        string PAIR = (string)ht_Master_Source[pair];
+                        // A zero rate makes this 1/0, which in double arithmetic is positive infinity
+                        // rather than an exception, so infinity would be stored as the inverse quote.
+                        double Rev = 1 / Rate;
+                        Rev = Math.Round(Rev, 5);
+
+                        ht_Master_Quote[PAIR] = Rev;
+                    }
+
+                    oLogMsg.logMsg("MANAGER_QUOTE_HT: " + pair + "," + Rate.ToString(), StructNxLib.LogItemSeverity.Value);
                 }
-
-                // Every quote replaces the pair's entry, so GET_SYMBOL_PRICE and the EUR/GBP legs
-                // in CALC_RATE_BY_BASE use the latest value.
-                ht_Master_Quote[pair] = Rate;
-
-
-                // ht_Master_Source is keyed by MasterPair, which is read from the SymbolMap
-                // column. Only fetched pairs that match a configured SymbolMap get an inverse, and
-                // it is stored under that row's Symbol.
-                if (ht_Master_Source.Contains(pair))
-                {
-                    string PAIR = (string)ht_Master_Source[pair];
-                    // A zero rate makes this 1/0, which in double arithmetic is positive infinity
-                    // rather than an exception, so infinity would be stored as the inverse quote.
-                    double Rev = 1 / Rate;
-                    Rev = Math.Round(Rev, 5);
-
-                    ht_Master_Quote[PAIR] = Rev;
-                }
-
-                oLogMsg.logMsg("MANAGER_QUOTE_HT: " + pair + "," + Rate.ToString(), StructNxLib.LogItemSeverity.Value);
 
                 // This runs last so the EUR/GBP lookups can use quotes stored above. It can sleep
                 // 10 seconds when the currency has no markup, which stalls the calling fetch loop
