@@ -54,9 +54,9 @@ namespace WalletAPI
                     CMT_ADM_ACT_TYPE oPkg = (CMT_ADM_ACT_TYPE)ht_Wallet_Pkg[oAccountReq.PkgID];
                     int iTags = 0;
                     // This count enforces one account per package. When Multiple is disabled, it
-                    // counts the login's accounts in the requested currency. When Multiple is
-                    // enabled, it counts accounts with the requested tag. For any other value, it
-                    // counts every account of the login.
+                    // counts the login's accounts in the package's currency, the one the account is
+                    // stored in. When Multiple is enabled, it counts accounts with the requested tag.
+                    // For any other value, it counts every account of the login.
                     string sSql2 = "Select count(*) from tbl_User_Account_Lmt with (nolock) where LoginId = @LoginId ";
                     if (oPkg.Multiple == ENABLE_DISABLE.DISABLED){
                         sSql2 += " and [Currency] = @Currency "; 
@@ -71,7 +71,7 @@ namespace WalletAPI
                         // two must change together, or the command will reference a parameter it
                         // never received.
                         if (oPkg.Multiple == ENABLE_DISABLE.DISABLED)
-                            oCmd.Parameters.Add("@Currency", oAccountReq.Currency);
+                            oCmd.Parameters.Add("@Currency", oPkg.Currency);
                         if (oPkg.Multiple == ENABLE_DISABLE.ENABLED)
                         {
                             oCmd.Parameters.Add("@Tag", oAccountReq.Tag);

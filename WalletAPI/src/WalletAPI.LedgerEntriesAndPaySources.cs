@@ -46,13 +46,16 @@ namespace WalletAPI
                 // The appended pieces end in "and" so the date condition always closes the WHERE
                 // clause. A new optional condition must be inserted before line 43 with its own
                 // trailing "and".
-                string Query = "Select count(*) from tbl_UserLedger with (nolock) where";
-                Query = Query + " [TransType] = @TransType and ";
+                string Query = "Select count(*) from tbl_UserLedger oLedger with (nolock) JOIN tbl_Users oUserObj WITH (NOLOCK) ON oLedger.[LoginId] = oUserObj.[ProfileID] where";
+                Query = Query + " oLedger.[TransType] = @TransType and ";
                 if (oFilter.oFilter == CMT_FILTER_TYPE.BYPROFILEID)
-                    Query = Query + "  [LoginId] = @LoginId and";
-                // The count applies only the transaction type, the optional LoginId and the date
-                // window. The email and name filters are applied to the page query alone.
-                Query = Query + "  CreatedOn > @dtFrom and CreatedOn <= @dtTo ";
+                    Query = Query + "  oLedger.[LoginId] = @LoginId and";
+                // The count applies the same filters as the page query.
+                if (oFilter.oFilter == CMT_FILTER_TYPE.BYEMAIL)
+                    Query = Query + "  oUserObj.Email LIKE @Value and";
+                if (oFilter.oFilter == CMT_FILTER_TYPE.BYCUSTOMERNAME)
+                    Query = Query + "  oUserObj.[NAME] LIKE @Value and";
+                Query = Query + "  oLedger.CreatedOn > @dtFrom and oLedger.CreatedOn <= @dtTo ";
                 using (SqlCommand oCmd = new SqlCommand(Query, oConnection))
                 {
                     if (oFilter.oFilter == CMT_FILTER_TYPE.BYPROFILEID)
@@ -61,6 +64,8 @@ namespace WalletAPI
                         int LoginId = Convert.ToInt32(oFilter.Value);
                         oCmd.Parameters.Add("@LoginId", SqlDbType.Int).Value = LoginId;
                     }
+                    if (oFilter.oFilter == CMT_FILTER_TYPE.BYEMAIL || oFilter.oFilter == CMT_FILTER_TYPE.BYCUSTOMERNAME)
+                        oCmd.Parameters.Add("@Value", SqlDbType.NVarChar).Value = "%" + oFilter.Value + "%";
                     oCmd.Parameters.Add("@TransType", SqlDbType.Int).Value = oFilter.oTransType;
                     oCmd.Parameters.Add("@dtFrom", SqlDbType.DateTime).Value = dtFrom;
                     oCmd.Parameters.Add("@dtTo", SqlDbType.DateTime).Value = dtTo;

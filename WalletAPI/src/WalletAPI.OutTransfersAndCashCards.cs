@@ -538,7 +538,8 @@ namespace WalletAPI
                                     oUserTrans.Profile = oCashCard_Req.ProfileID;
                                     oUserTrans.Trans_Type = CMT_DEBIT_CREDIT.Debit;
 
-                                    Ret_BOOL oRetObjTrans = MAKE_TRANS_ENTRY(oUserTrans);
+                                    // The balance is debited only once the card is stored.
+                                    Ret_BOOL oRetObjTrans = oRetObj.Result ? MAKE_TRANS_ENTRY(oUserTrans) : new Ret_BOOL();
 
                                     if (oRetObjTrans.Result == true)
                                     {

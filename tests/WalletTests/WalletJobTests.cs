@@ -101,6 +101,8 @@ namespace WalletTests
             Assert.Equal(sAcc, W.GET_USER_ACCOUNT_BY_TAG(203, "BALANCE").Account);
             Assert.True(ServiceFixture.WaitFor(() => Directory.GetFiles(F.MailDir, "*.eml").Select(File.ReadAllText).Any(m => m.Contains("X-Rcpt-To: cid@w.test") && m.Contains("Subject: Wallet " + sAcc))));
             Assert.Equal("You already have account under this package", W.OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 203, PkgID = oEur.AccountTypeId, Currency = "EUR" }).MSG_USER);
+            // the check counts the package's currency, whatever currency the request names
+            Assert.Equal("You already have account under this package", W.a_OPEN_AN_ACCOUNT(new CMT_OPEN_ACCOUNT { Profile = 203, PkgID = oEur.AccountTypeId, Currency = "JPY", Tag = "BALANCE" }).MSG_USER);
 
             // The new account joins the BALANCE mini statement, credits shown as credits.
             W.MAKE_WALLET_CREDIT(203, sAcc, 7);
@@ -212,12 +214,18 @@ namespace WalletTests
             CMT_USER_LEDGER_ADM_ALL oLedger = W.GET_ADM_LEDGER(new WLT_FILTER_INFO { Reserve1 = "GBP", dtFrom = Today, dtTo = Today, Initial = 1, MaxCount = 50 });
             Assert.Equal(new[] { 4, 160.0, 10 }, new[] { oLedger.Count, oLedger.Dept, oLedger.WDraw });
             Assert.Contains(oLedger.lstLedgerADM, l => l.Name == "Ida" && l.oTrans.Amount == 10);
+            // the running balance goes forward from the oldest row: 100 first, 150 at the close
+            Assert.Equal(new[] { 100.0, 100, 150, 150 }, new[] { oLedger.lstLedgerADM[0].oTrans.Amount, oLedger.lstLedgerADM[0].Balance, oLedger.lstLedgerADM[3].Balance, oLedger.Closing });
             WLT_FILTER_INFO oFilter = new WLT_FILTER_INFO { oTransType = CMT_TRANS_TYPE.DEPOSIT, oFilter = CMT_FILTER_TYPE.BYPROFILEID, Value = "208", dtFrom = Today, dtTo = Today, Initial = 1, MaxCount = 10, Callback_URL = "cb" };
             CMT_ADM_USER_TRANS_ALL oUser = W.GET_ADM_USER_TRANS(oFilter);
             Assert.Equal(2, oUser.Count);
             Assert.All(oUser.lstLedger, l => Assert.Equal("hal@w.test", l.Email));
             Assert.Equal(2, W.GET_USER_TRANS_DEMO(oFilter).lstLedger.Count);
             Assert.Contains("\"Count\":2", Gateway("get_usr_trans", () => W.GET_USER_TRANS(oFilter)));
+            // the count takes the page's email filter too: Ida made no deposit
+            oFilter.oFilter = CMT_FILTER_TYPE.BYEMAIL;
+            oFilter.Value = "ida@";
+            Assert.Equal(0, W.GET_ADM_USER_TRANS(oFilter).Count);
         }
 
         [Fact]
