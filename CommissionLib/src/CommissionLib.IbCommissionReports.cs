@@ -45,11 +45,12 @@ namespace CommissionLib
                     cmdF.Parameters.Add("@Profile", ReferBy);
                     using (SqlDataReader reader = cmdF.ExecuteReader())
                     {
-                        if (reader.Read())
+                        // The profile's commission is the sum of its earning rows.
+                        while (reader.Read())
                         {
                             if (!reader.IsDBNull(0))
                             {
-                                oCommObj.Commission = Convert.ToDouble(reader.GetValue(0));
+                                oCommObj.Commission += Convert.ToDouble(reader.GetValue(0));
                                 oCommObj.T_Business = Convert.ToDouble(reader.GetValue(1));
                                 oCommObj.T_Lots = Convert.ToDouble(reader.GetValue(2));
                                 oCommObj.T_Referred = Convert.ToInt32(reader.GetValue(3));

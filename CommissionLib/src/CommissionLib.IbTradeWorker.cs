@@ -148,6 +148,7 @@ namespace CommissionLib
 
                     double ExistCommx = 0;
                     double ExistVlot = 0;
+                    int Exist = 0;
                     // The row is keyed by Profile, Referral, Timestamp (the day) and Level.
                     string strSQLEarnx = "Select [Commission], [Lot]  from tbl_IB_SubIB_Earn with (nolock) where [Profile] = @Profile and [Referral] = @Referral and [Timestamp] = @Timestamp and [Level] = @Level ";
                     using (SqlCommand oSqlCmdEarnx = new SqlCommand(strSQLEarnx, this.oConnection))
@@ -166,13 +167,14 @@ namespace CommissionLib
 
                                 if (!oSqlResult.IsDBNull(1))
                                     ExistVlot = Convert.ToDouble(oSqlResult[1]);
+                                Exist = 1;
                             }
                         }
                     }
 
-                    // An existing row is recognised by a positive Lot. A row whose Lot is zero or
-                    // null counts as absent, so the insert branch runs instead.
-                    if (ExistVlot > 0)
+                    // An existing row for the day is updated, whatever its Lot, so a commission
+                    // without lots adds to it too.
+                    if (Exist > 0)
                     {
                         // Example: the day holds 10.0 commission and 2 lots, and an event of 1.5
                         // commission and 0.3 lots makes 11.5 and 2.3.

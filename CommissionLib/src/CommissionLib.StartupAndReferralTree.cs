@@ -42,6 +42,7 @@ namespace CommissionLib
                         try
                         {
                             StructCRMLib.CMT_USER_STAT_TM oUsrStatTM = (StructCRMLib.CMT_USER_STAT_TM)quUser_Stat.Dequeue();
+                            if (oConnection.State != ConnectionState.Open) InitializeDB();
                             // Daily rows are keyed by the calendar day of the event with the time
                             // cut to midnight, so every event from the same day lands on the same
                             // snapshot row. For example, 14:37:05 on a given day becomes 00:00:00

@@ -276,7 +276,7 @@ namespace CommissionLib
                                                 if (oComm.oCommmission.InvestType == StructCRMLib.AFL_SHARING_TYPE.FEE)
                                                     RawValue =  oEarn.Comm;
 
-                                                SharingID = oComm.oCommmission.Dept_ShareID;
+                                                SharingID = oComm.oCommmission.Invest_ShareID;
                                             }
 
                                             if (oEarn.oSource == StructCRMLib.AFL_COMMISSION_SOURCE.MONTHLY_EQUITY_BONUS)

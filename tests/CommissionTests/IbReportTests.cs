@@ -54,13 +54,19 @@ namespace CommissionTests
             Assert.Equal(3.0, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Adm_Daily_Earn WHERE [Timestamp] = @p0 AND [FromCount] = 2", dtDay), 6);
             Assert.Equal(dOvl + 3.0, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_Adm_Earn_Ovl"), 6);
             Assert.Equal(nOvl + 2, Convert.ToInt32(fx.Scalar("SELECT [FromCount] FROM tbl_IB_Adm_Earn_Ovl")));
+
+            // a day's row without lots is still the day's row: a second commission adds to it
+            oEarn = new IB_REFERAL_COMM_INFO { Account = 5311, Profile = 311, ReferBy = 310, Lvl = 2, Comm = 1, Lot = 0, dtScan = new DateTime(2024, 5, 2, 9, 0, 0) };
+            oIB.ADD_IB_SUBIB_EARN(oEarn, null);
+            oIB.ADD_IB_SUBIB_EARN(oEarn, null);
+            Assert.Equal(2.0, (double)fx.Scalar("SELECT [Commission] FROM tbl_IB_SubIB_Earn WHERE [Profile] = 311 AND [Level] = 2 AND [Timestamp] = @p0", new DateTime(2024, 5, 2)), 6);
         }
 
         [Fact]
         public void ClientReports_ListTheIbsCommissionByClientAccountAndEntry()
         {
             TRX_IB_EARN_ALL_v2 oByRefer = oIB.GET_CLIENT_IB_COMM(June("340"));
-            Assert.Contains(oByRefer.Commission, new[] { 7.5, 2.25 });
+            Assert.Equal(9.75, oByRefer.Commission);
             // the IB's own totals (its referral row), not its client's
             Assert.Equal(new[] { 50.5, 1.25, 1 }, new[] { oByRefer.T_Business, oByRefer.T_Lots, oByRefer.T_Referred });
             Assert.Equal(1, oByRefer.Count);
