@@ -30,6 +30,8 @@ namespace GenerateRefLib
         private Queue quRefANShort = Queue.Synchronized(new Queue());
         private Queue quRefANLong = Queue.Synchronized(new Queue());
         private Queue quRefSHUNiq = Queue.Synchronized(new Queue());
+        // The short unique references handed out today, by the buffer and by GET_REF_SH_UNIQ.
+        private ArrayList refsuNiqList = new ArrayList();
         private Queue quTransRefNum = Queue.Synchronized(new Queue());
         private Queue quTransRefALNU = Queue.Synchronized(new Queue());
         private Hashtable ht_Status = new Hashtable();
@@ -301,7 +303,7 @@ namespace GenerateRefLib
         private string GENERATE_REF_INITIAL(string Ref, int Len)
         {
             string str = Ref;
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
             string cstr = new string(Enumerable.Repeat(str, Len).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToLower();
             return cstr;
         }
@@ -476,10 +478,10 @@ namespace GenerateRefLib
             try
             {
                 string strA = "01234567890123456789";
-                Random random = new Random();
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 string str = new string(Enumerable.Repeat(strA, Len).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToLower();
                 string strY = AlphabetBig;
-                Random random1 = new Random();
+                Random random1 = new Random(Guid.NewGuid().GetHashCode());
                 string str1 = new string(Enumerable.Repeat(strY, Len).Select(s => s[random1.Next(s.Length)]).ToArray()).ToString().ToLower();
                 string strRed = str + str1;
                 
@@ -563,7 +565,7 @@ namespace GenerateRefLib
 
             try
             {
-                Random random = new Random();
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 string str1 = new string(Enumerable.Repeat(strA, Len).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToLower();
                 TimeSpan TS = _CurrentTm - dtConst;
                 long nNano = (long)TS.TotalMilliseconds;
@@ -673,7 +675,7 @@ namespace GenerateRefLib
 
             try
             {
-                Random random = new Random();
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 string strRef = new string(Enumerable.Repeat(strA, Len).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToLower();
                 TimeSpan TS = _CurrentTm - dtConst;
                 long nNano = (long)TS.TotalMilliseconds;
@@ -840,7 +842,7 @@ namespace GenerateRefLib
 
             try
             {
-                Random random = new Random();
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 string str = new string(Enumerable.Repeat(strA, Len).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToLower();
 
                 return str;
@@ -895,7 +897,6 @@ namespace GenerateRefLib
         private void GENERATE_REF_SH_UNI()
         {
             REF_TYPE refType = REF_TYPE.SH_UNI;
-            ArrayList refsuNiqList = new ArrayList();
             DateTime _CurrentTm = DateTime.Now.ToUniversalTime();
             DateTime _CheckTm = new DateTime(_CurrentTm.Year, _CurrentTm.Month, _CurrentTm.Day, 0, 0, 0);
             while (true)
@@ -917,6 +918,7 @@ namespace GenerateRefLib
                                     if (_CheckTm.Day == _CNT.Day && _CheckTm.Year == _CNT.Year && _CheckTm.Month == _CNT.Month)
                                     {
                                         string strRef = GENERATE_REF_SH_UQ();
+                                        lock (quRefSHUNiq.SyncRoot)
                                         if (!refsuNiqList.Contains(strRef))
                                         {
                                             quRefSHUNiq.Enqueue(strRef);
@@ -959,7 +961,14 @@ namespace GenerateRefLib
                     strRef = (string)quRefSHUNiq.Dequeue();
                 else
                 {
+                    // The reference changes each second: one already handed out waits for the next.
                     strRef = GENERATE_REF_SH_UQ();
+                    while (refsuNiqList.Contains(strRef))
+                    {
+                        Thread.Sleep(100);
+                        strRef = GENERATE_REF_SH_UQ();
+                    }
+                    refsuNiqList.Add(strRef);
                 }
             }
 
@@ -1143,7 +1152,7 @@ namespace GenerateRefLib
                 string strdt = sDay + sMon + sYr + shrs;
                 if (Flag == 2)
                 {
-                    Random random = new Random();
+                    Random random = new Random(Guid.NewGuid().GetHashCode());
                     int nrand = random.Next(10000, 99999);
                     trnref = strdt + nrand.ToString();
                 }
@@ -1151,7 +1160,7 @@ namespace GenerateRefLib
                 if (Flag == 1)
                 {
 
-                    Random random = new Random();
+                    Random random = new Random(Guid.NewGuid().GetHashCode());
                     int nrand = random.Next(100, 999);
                     string sMin = _CurrentTm.Minute.ToString();
                     if (sMin.Length == 1)
@@ -1204,7 +1213,7 @@ namespace GenerateRefLib
             
             try
             {
-                Random random = new Random();
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 string strRef = new string(Enumerable.Repeat(strA, 16).Select(s => s[random.Next(s.Length)]).ToArray()).ToString().ToUpper();
                 str = strRef;
             }

@@ -20,6 +20,8 @@ namespace NxTests
             Assert.StartsWith(DateTime.UtcNow.ToString("ddMMyyyyHH"), sDaily);
             Assert.Matches("^[A-VX-Z0-9]{16}$", oRef.GET_REF_TRANS_ALP_NUM_DAILY());
             Assert.Matches("^[A-L][0-9A-Z]{7}[0-9]{2}$", oRef.GET_REF_ALPHA_NUMERIC_SHORT());
+            // with no buffer, two short unique references in one second still differ
+            Assert.NotEqual(oRef.GET_REF_SH_UNIQ(), oRef.GET_REF_SH_UNIQ());
         }
 
         [Fact]
