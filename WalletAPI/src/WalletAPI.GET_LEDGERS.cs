@@ -444,7 +444,7 @@ namespace WalletAPI
                     }
                 }
 
-                string sql_Select      = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oLedger.CreatedOn asc) RowNr, oLedger.[LedgerId], oLedger.[LoginId], oLedger.[Account], oLedger.[Status], oLedger.[Source], " +
+                string sql_Select      = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oLedger.CreatedOn asc, oLedger.LedgerId asc) RowNr, oLedger.[LedgerId], oLedger.[LoginId], oLedger.[Account], oLedger.[Status], oLedger.[Source], " +
                                          " oLedger.[TransType], oLedger.[Amount], oLedger.[Fee], oLedger.[Debit_Credit], oLedger.[Reference],oLedger.[Remarks_Client], oLedger.[Remarks_Admin], " +
                                          "oLedger.[Remarks_Trans], oLedger.[CreatedOn], oLedger.[ScheduledOn],  " +
                                          " oLedger.[ExchRate], oUser.First, oUser.Last, oUser.Email from tbl_UserLedger oLedger , tbl_Users oUser, tbl_User_Account_Lmt oUsrLmt ";
