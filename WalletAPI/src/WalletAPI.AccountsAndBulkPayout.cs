@@ -93,7 +93,7 @@ namespace WalletAPI
                     // no rows and leaves the opening totals as they are.
                     string sql_bal = "select top " + Count1.ToString() + " oLedger.[Status], oLedger.[Amount], oLedger.[Debit_Credit] from tbl_UserLedger oLedger, tbl_User_Account_Lmt oLim where oLedger.Account = oLim.Account ";
                     sql_bal += " and oLedger.CreatedOn > @dtFrom and oLedger.CreatedOn < @dtTo ";
-                    sql_bal = sql_bal + "and oLim.Tag = @Tag order by oLedger.CreatedOn asc";
+                    sql_bal = sql_bal + "and oLim.Tag = @Tag order by oLedger.CreatedOn asc, oLedger.LedgerId asc";
                     using (SqlCommand cmd4 = new SqlCommand(sql_bal, oConnection))
                     {
                         cmd4.Parameters.Add("@dtFrom", FromDate);
@@ -137,7 +137,7 @@ namespace WalletAPI
                 // Rows are numbered over the whole filtered range and then cut to RowNr
                 // Initial..MaxCount, so MaxCount is an absolute end row, not a page size. Example:
                 // Initial 21, MaxCount 40 returns rows 21 to 40.
-                string sql = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oLedger.CreatedOn asc) RowNr, oLedger.[LedgerId], oLedger.[LoginId], oLedger.[Account], oLedger.[Status], oLedger.[Source], ";
+                string sql = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY oLedger.CreatedOn asc, oLedger.LedgerId asc) RowNr, oLedger.[LedgerId], oLedger.[LoginId], oLedger.[Account], oLedger.[Status], oLedger.[Source], ";
                 sql += " oLedger.[TransType], oLedger.[Amount], oLedger.[Fee], oLedger.[Debit_Credit], oLedger.[Reference],oLedger.[Remarks_Client], oLedger.[Remarks_Admin], ";
                 sql += "oLedger.[Remarks_Trans], oLedger.[CreatedOn], oLedger.[ScheduledOn],  ";
                 sql += " oLedger.[ExchRate], oUser.First, oUser.Last, oUser.Email, oUser.[Phone] from tbl_UserLedger oLedger , tbl_Users oUser, tbl_User_Account_Lmt oUsrLmt ";

@@ -159,7 +159,7 @@ namespace WalletAPI
                     string sql_CorrectBal       = "SELECT TOP " + Inital.ToString() + " [Status], [Amount], [Debit_Credit] from tbl_UserLedger with (nolock) where " +
                                                   " [LoginId] = @LoginId and [Account] = @Account and [CreatedOn] > @dtFrom and ";
 
-                    sql_CorrectBal              += " [CreatedOn] <= @dtTo order by [CreatedOn] asc ";
+                    sql_CorrectBal              += " [CreatedOn] <= @dtTo order by [CreatedOn] asc, [LedgerId] asc ";
 
                     using (SqlCommand cmd = new SqlCommand(sql_CorrectBal, oConnection))
                     {
@@ -211,7 +211,7 @@ namespace WalletAPI
 
 
 
-                string sql_Select  = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] asc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn] from tbl_UserLedger " +
+                string sql_Select  = " SELECT* FROM(SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] asc, [LedgerId] asc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn] from tbl_UserLedger " +
                                      " with (nolock) " +
                                      " where [LoginId] = @LoginId and [Account] = @Account and [CreatedOn] > @dtFrom and [CreatedOn] <= @dtTo";
 

@@ -375,7 +375,7 @@ namespace WalletAPI
                         int UpperBoundInit = oFilter.Initial - 1;
                         SQL = "SELECT TOP " + UpperBoundInit.ToString() + " [Status], [Amount], [Debit_Credit] from tbl_UserLedger with (nolock) where " 
                             + " [LoginId] = @LoginId and [Account] = @Account and [CreatedOn] > @dtFrom and ";
-                        SQL += " [CreatedOn] <= @dtTo order by [CreatedOn] asc ";
+                        SQL += " [CreatedOn] <= @dtTo order by [CreatedOn] asc, [LedgerId] asc ";
                         using (SqlCommand cmd = new SqlCommand(SQL, oConnection))
                         {
                             cmd.Parameters.Add("@LoginId", oFilter.Profile);
@@ -412,7 +412,7 @@ namespace WalletAPI
                     
                     }
                 }
-                SQL = " SELECT * FROM (SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] asc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn], [LoginId], Remarks_Client ";
+                SQL = " SELECT * FROM (SELECT ROW_NUMBER() OVER(ORDER BY [CreatedOn] asc, [LedgerId] asc) RowNr, [LedgerId], [Status], [Amount], [Fee], [Debit_Credit], [Reference], Remarks_Trans, [CreatedOn], [LoginId], Remarks_Client ";
                 SQL += " from tbl_UserLedger with (nolock)  where [LoginId] = @LoginId and [Account] = @Account and [CreatedOn] > @dtFrom and [CreatedOn] <= @dtTo ";
                 SQL = SQL + " ) t WHERE RowNr BETWEEN " + oFilter.Initial.ToString() + " AND " + oFilter.MaxCount.ToString();
                 using (SqlCommand cmd = new SqlCommand(SQL, oConnection))
